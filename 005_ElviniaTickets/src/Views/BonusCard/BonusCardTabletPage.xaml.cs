@@ -1,0 +1,15 @@
+using Elvinia.Tickets.Views.Common;
+using Xamarin.Forms.Xaml;
+
+namespace Elvinia.Tickets.Views.BonusCard
+{
+    [XamlFilePath("Views/BonusCard/BonusCardTabletPage.xaml")]
+    public partial class BonusCardTabletPage : SplitViewPage
+    {
+        public BonusCardTabletPage()
+        {
+            // Loads the XAML layout; this page has no other code-behind logic.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Elvinia.Tickets.Views.Controls
+{
+    /// <summary>
+    /// Adds no members; it differs from ScrollView only by its type.
+    /// </summary>
+    public class ExternalScrollView : ScrollView
+    {
+    }
+}

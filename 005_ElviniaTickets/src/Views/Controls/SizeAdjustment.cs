@@ -1,0 +1,12 @@
+namespace Elvinia.Tickets.Views.Controls
+{
+	/// <summary>
+	/// None means no dimension is adjusted.
+	/// </summary>
+	public enum SizeAdjustment
+	{
+		None,
+		Width,
+		Height
+	}
+}

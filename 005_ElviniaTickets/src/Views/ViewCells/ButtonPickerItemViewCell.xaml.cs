@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace Elvinia.Tickets.Views.ViewCells {
+    [XamlFilePath("Views/ViewCells/ButtonPickerItemViewCell.xaml")]
+    public partial class ButtonPickerItemViewCell : ExtendedViewCell {
+        public ButtonPickerItemViewCell() {
+            // Builds the XAML button, which passes this cell's own bound item to Command.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Elvinia.Tickets.Data.Exceptions
+{
+    /// <summary>
+    /// Kinds of API failure. Numeric values follow member order, so inserting or reordering members
+    /// changes them.
+    /// </summary>
+    public enum ErrorKind
+    {
+        Unknown,
+        NetworkError,
+        NoNetworkConnection,
+        NoInternetConnection,
+        Unauthorized,
+        Cancelled,
+
+        // Login errors
+        Login_AccountIsNotActivated,
+
+        // Authentication errors
+        Authentication_SessionExpired,
+
+        // If error code will not present in both enums server and client they will be declared in order they have 
+        // come in enums
+    }
+}

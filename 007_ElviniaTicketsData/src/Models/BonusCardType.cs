@@ -1,0 +1,31 @@
+using System.Runtime.Serialization;
+
+namespace Elvinia.Tickets.Data.Models
+{
+    /// <summary>
+    /// Members with EnumMember use names containing spaces when converted to strings, and the
+    /// others use their own names. Free means no active card.
+    /// </summary>
+    public enum BonusCardType
+    {
+        Free,
+        CBC,
+
+        [EnumMember(Value = "CBC Black")]
+        CBCBlack,
+
+        [EnumMember(Value = "Basic Level")]
+        BasicLevel,
+
+        [EnumMember(Value = "Gold Level")]
+        GoldLevel,
+
+        [EnumMember(Value = "Platinum Level")]
+        PlatinumLevel,
+
+        [EnumMember(Value = "Silver Level")]
+        SilverLevel,
+
+        FFC
+    }
+}

@@ -1,0 +1,13 @@
+namespace Elvinia.Tickets.Data.Models
+{
+    /// <summary>
+    /// Broad area an error belongs to. Generic is the default value.
+    /// </summary>
+    public enum ErrorType
+    {
+        Generic,
+        Payment,
+        SeatPlan,
+        Auth
+    }
+}

@@ -1,0 +1,13 @@
+namespace Elvinia.Tickets.Data.Models
+{
+    /// <summary>
+    /// Implicit ordinals from zero, with NoRestriction first as the default.
+    /// </summary>
+    public enum ShoppingType
+    {
+        NoRestriction,
+        Online,
+        Desk,
+        Locked
+    }
+}

@@ -1,0 +1,12 @@
+namespace Elvinia.Tickets.Data.Models
+{
+    /// <summary>
+    /// Unknown comes first, so an unset value defaults to it.
+    /// </summary>
+    public enum SocialLinkType
+    {
+        Unknown,
+        Instagram,
+        Facebook
+    }
+}

@@ -1,0 +1,11 @@
+namespace Elvinia.Tickets.Data.Models
+{
+    /// <summary>
+    /// Implicit ordinals; append new kinds to keep existing values.
+    /// </summary>
+    public enum WatchlistCollectionKind
+    {
+        Movies,
+        Events
+    }
+}

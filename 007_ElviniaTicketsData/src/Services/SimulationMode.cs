@@ -1,0 +1,14 @@
+namespace Elvinia.Tickets.Data.Services
+{
+    /// <summary>
+    /// Makes data calls fail or return nothing on purpose so error and empty states can be tested.
+    /// </summary>
+    public enum SimulationMode
+    {
+        RealData,
+        SimulateNoInternetAccess,
+        SimulateUnknownError,
+        SimulateExceptionWhileExecuting,
+        SimulateEmptyData,
+    }
+}
