@@ -7,7 +7,7 @@ namespace BaseTools.Core.Utility
 		/// <summary>
 		/// Round-trips through JSON, so only members Json.NET serializes survive the copy.
 		/// </summary>
-		public static T FullClone<T>(T obj)
+		public static T FullClone<T>(this T obj)
 		{
 			var clonedString = JsonConvert.SerializeObject(obj);
 			return JsonConvert.DeserializeObject<T>(clonedString);

@@ -23,6 +23,57 @@ namespace BaseTools.Core.Utility
             return numberOfRemovedElements;
         }
 
+        public static int RemoveAll<T>(this ICollection<T> collection, Func<T, bool> predicate)
+        {
+            var itemsToRemove = collection.Where(predicate).ToList();
+            foreach (var item in itemsToRemove)
+            {
+                collection.Remove(item);
+            }
+
+            return itemsToRemove.Count;
+        }
+
+        /// <summary>
+        /// Only a collection that is also a list has positions to insert at.
+        /// </summary>
+        public static void Insert<T>(this ICollection<T> collection, int index, T item)
+        {
+            ((IList<T>)collection).Insert(index, item);
+        }
+
+        /// <summary>
+        /// Order-sensitive; two nulls are equal, a null and a sequence are not.
+        /// </summary>
+        public static bool IsSequenceEqualTo<T>(this IEnumerable<T> first, IEnumerable<T> second, IEqualityComparer<T> comparer = null)
+        {
+            if (first == null || second == null)
+                return first == null && second == null;
+
+            return first.SequenceEqual(second, comparer ?? EqualityComparer<T>.Default);
+        }
+
+        /// <summary>
+        /// Order-insensitive: both hold the same items, each as many times.
+        /// </summary>
+        public static bool IsEquivalentTo<T>(this IEnumerable<T> first, IEnumerable<T> second, IEqualityComparer<T> comparer = null)
+        {
+            if (first == null || second == null)
+                return first == null && second == null;
+
+            comparer = comparer ?? EqualityComparer<T>.Default;
+            var remaining = second.ToList();
+            foreach (var item in first)
+            {
+                var index = remaining.FindIndex(other => comparer.Equals(item, other));
+                if (index < 0)
+                    return false;
+                remaining.RemoveAt(index);
+            }
+
+            return remaining.Count == 0;
+        }
+
         public static void InsertSorted<T>(this IList<T> collection, T item) where T : IComparable<T>
         {
             InsertSorted(collection, item, Comparer<T>.Create((x, y) => x.CompareTo(y)));

@@ -30,6 +30,10 @@ namespace Elvinia.Tickets.Data.Bootstrapping
             builder.Register(context => (PersistentDataCache)context.ResolveKeyed<IDataCacheService>("PersistentCache"))
                 .SingleInstance();
 
+            // The services that cache take both caches: the in-memory one and the persistent one.
+            builder.Register(context => new CacheServices(SimpleCacheService.Instance, context.ResolveKeyed<IDataCacheService>("PersistentCache")))
+                .SingleInstance();
+
             // Exposes Akavache's LocalMachine cache as a single instance.
             builder.Register(context => BlobCache.LocalMachine).SingleInstance();
         }

@@ -55,6 +55,8 @@ namespace Elvinia.Tickets.Data.Exceptions
         /// <param name="kind"> Вид ошибки. </param>
         public ApiException(string message, ErrorKind kind) : this (message, kind, null) { }
 
+        public ApiException(string message) : this (message, ErrorKind.Unknown, null) { }
+
         /// <summary>
         /// Инициализирует новый экземпляр класса <see cref="T:ApiException"/>.
         /// </summary>

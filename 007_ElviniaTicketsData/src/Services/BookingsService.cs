@@ -72,9 +72,9 @@ namespace Elvinia.Tickets.Data.Services
             return booking;
         }
 
-        public async Task<ObservableCollection<Booking>> FetchBookings(CacheFetchingMode cacheMode, RequestPriority priority)
+        public async Task<ObservableCollection<Booking>> FetchBookings(CacheFetchingMode fetchingMode, RequestPriority priority = RequestPriority.UserInitiated)
         {
-            var settings = new CollectionRequestSettings { CacheMode = cacheMode };
+            var settings = new CollectionRequestSettings { CacheMode = fetchingMode };
             var bookings = await _cachedApi.ExecuteRequest(BookingsCacheKey, settings, async () => new ObservableCollection<Booking>(
                     (await _apiService.FetchBookings(priority))
                         .OrderBy(b => b.SessionStartDate)));

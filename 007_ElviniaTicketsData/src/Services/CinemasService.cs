@@ -7,7 +7,6 @@ using Elvinia.Tickets.Data.Models;
 using Akavache;
 using BaseTools.Core.Services.Data;
 using Elvinia.Tickets.Data.Exceptions;
-using ModernHttpClient;
 using BaseTools.Core.Utility;
 using Elvinia.Tickets.Data.SharedPreferences;
 using BaseTools.Core.Threading;

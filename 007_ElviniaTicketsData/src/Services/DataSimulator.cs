@@ -7,14 +7,6 @@ using Elvinia.Tickets.Data.Exceptions;
 
 namespace Elvinia.Tickets.Data.Services
 {
-    public enum SimulationMode
-    {
-        SimulatorDisabled,
-        SimulateNoInternetAccess,
-        SimulateExceptionWhileExecuting,
-        SimulateEmptyData
-    }
-
     public class DataSimulator
     {
         public static readonly DataSimulator Instance = new DataSimulator();

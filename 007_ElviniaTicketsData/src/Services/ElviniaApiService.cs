@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Polly;
 using Refit;
+using ApiException = Elvinia.Tickets.Data.Exceptions.ApiException;
 using BaseTools.Core.Utility;
 using System;
 using System.Collections.Generic;
@@ -119,7 +120,8 @@ namespace Elvinia.Tickets.Data.Services
         private IElviniaApi UserInitiatedApi => _userInitiatedApi.Value;
 
         private static readonly SemaphoreSlim ApiRequestSemaphore = new SemaphoreSlim(1, 1);
-        private Uri _baseAddress = new Uri("https://app.tickets-backend.example/");
+        // The setting ELVINIA_API_ADDRESS (an environment variable) points the app at another server.
+        private Uri _baseAddress = new Uri(Environment.GetEnvironmentVariable("ELVINIA_API_ADDRESS") ?? "https://app.tickets-backend.example/");
 
         #region Required info
 

@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Akavache;
-using BaseTools.Core.CrossCutting.Authentication;
 using Elvinia.Tickets.Data.Models;
 
 namespace Elvinia.Tickets.Data.Services

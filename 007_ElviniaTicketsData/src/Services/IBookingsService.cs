@@ -12,7 +12,7 @@ namespace Elvinia.Tickets.Data.Services
         /// The cache mode decides whether cached bookings are returned or refetched; priority is
         /// passed on with the request.
         /// </summary>
-        Task<ObservableCollection<Booking>> FetchBookings(CacheFetchingMode cacheMode, RequestPriority priority);
+        Task<ObservableCollection<Booking>> FetchBookings(CacheFetchingMode fetchingMode, RequestPriority priority = RequestPriority.UserInitiated);
         
         /// <summary>
         /// The flag decides whether the fetched booking is also written to the cache.

@@ -14,7 +14,7 @@ namespace Elvinia.Tickets.Data.Services
     {
         event EventHandler NotificationsChanged;
 
-        Task<NotificationsResponse> FetchNotifications(CacheFetchingMode mode, DataRange range, RequestPriority priority);
+        Task<NotificationsResponse> FetchNotifications(CacheFetchingMode fetchingMode, DataRange range = null, RequestPriority priority = RequestPriority.UserInitiated);
 
         Task MarkAsRead(IEnumerable<int> ids);
 

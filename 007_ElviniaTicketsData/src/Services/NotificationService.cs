@@ -44,11 +44,12 @@ namespace Elvinia.Tickets.Data.Services
             }
         }
 
-        public async Task<NotificationsResponse> FetchNotifications(CacheFetchingMode mode, DataRange range, RequestPriority priority)
+        public async Task<NotificationsResponse> FetchNotifications(CacheFetchingMode fetchingMode, DataRange range = null, RequestPriority priority = RequestPriority.UserInitiated)
         {
+            range = range ?? new DataRange();
             var args = new CollectionRequestSettings()
             {
-                CacheMode = mode,
+                CacheMode = fetchingMode,
                 Range = range,
                 CacheDuration = TimeSpan.FromMinutes(4) //Otherwise the cache can return old data
             };

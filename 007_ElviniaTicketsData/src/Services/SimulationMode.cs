@@ -5,7 +5,7 @@ namespace Elvinia.Tickets.Data.Services
     /// </summary>
     public enum SimulationMode
     {
-        RealData,
+        SimulatorDisabled,
         SimulateNoInternetAccess,
         SimulateUnknownError,
         SimulateExceptionWhileExecuting,

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace BaseTools.Core.Services.Data
+{
+    public interface IDataStorage
+    {
+        Task<T> ReadAsync<T>(string key);
+
+        Task WriteAsync<T>(string key, T value);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace BaseTools.Core.Threading
+{
+    public interface IMainThreadService
+    {
+        bool IsMainThread { get; }
+
+        void BeginPostToMainThread(Action action);
+    }
+}

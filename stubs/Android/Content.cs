@@ -1,0 +1,267 @@
+// Stand-in for the Android device/SDK surface (Android.Content, Android.Content.PM, Android.Net, Android.Manifest):
+// a context with a real cache folder, intents, and a package manager that resolves intents against the
+// activities installed on the device stand-in.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Content.PM;
+using Android.StandIn;
+
+namespace Android.Content
+{
+    public class Context : Java.Lang.Object
+    {
+        public const string AlarmService = "alarm";
+
+        private static readonly AlarmManager Alarms = new AlarmManager();
+        private static readonly PackageManager Packages = new PackageManager();
+        private static string _packageName = "com.elvinia.tickets";
+
+        public string PackageName
+        {
+            get => _packageName;
+            set => _packageName = value;
+        }
+
+        public Java.IO.File CacheDir => new Java.IO.File(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageName, "cache")).FullName);
+
+        public PackageManager PackageManager => Packages;
+
+        public Java.Lang.Object GetSystemService(string name)
+        {
+            return name == AlarmService ? Alarms : null;
+        }
+
+        public Permission CheckSelfPermission(string permission)
+        {
+            lock (AndroidDevice.GrantedPermissions)
+            {
+                return AndroidDevice.GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
+            }
+        }
+
+        public virtual void StartActivity(Intent intent)
+        {
+            lock (AndroidDevice.StartedActivities)
+            {
+                AndroidDevice.StartedActivities.Add(intent);
+            }
+        }
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        GrantReadUriPermission = 0x1,
+        NewTask = 0x10000000
+    }
+
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionSendto = "android.intent.action.SENDTO";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+
+        private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
+
+        public Intent()
+        {
+        }
+
+        public Intent(Context packageContext, System.Type type)
+        {
+            ComponentType = type;
+        }
+
+        public System.Type ComponentType { get; }
+
+        public string Action { get; private set; }
+
+        public string Type { get; private set; }
+
+        public Android.Net.Uri Data { get; private set; }
+
+        public ActivityFlags Flags { get; private set; }
+
+        public ICollection<string> Categories { get; } = new List<string>();
+
+        public Intent SetAction(string action)
+        {
+            Action = action;
+            return this;
+        }
+
+        public Intent SetType(string type)
+        {
+            Type = type;
+            Data = null;
+            return this;
+        }
+
+        public Intent SetData(Android.Net.Uri data)
+        {
+            Data = data;
+            Type = null;
+            return this;
+        }
+
+        public Intent SetDataAndType(Android.Net.Uri data, string type)
+        {
+            Data = data;
+            Type = type;
+            return this;
+        }
+
+        public Intent SetFlags(ActivityFlags flags)
+        {
+            Flags = flags;
+            return this;
+        }
+
+        public Intent AddCategory(string category)
+        {
+            Categories.Add(category);
+            return this;
+        }
+
+        public Intent PutExtra(string name, int value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string[] value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public int GetIntExtra(string name, int defaultValue)
+        {
+            return _extras.TryGetValue(name, out var value) && value is int i ? i : defaultValue;
+        }
+
+        public string GetStringExtra(string name)
+        {
+            return _extras.TryGetValue(name, out var value) ? value as string : null;
+        }
+
+        public string[] GetStringArrayExtra(string name)
+        {
+            return _extras.TryGetValue(name, out var value) ? value as string[] : null;
+        }
+
+        // Extras do not take part, as on Android.
+        public bool FilterEquals(Intent other)
+        {
+            return other != null && Action == other.Action && Type == other.Type && ComponentType == other.ComponentType
+                && Data?.ToString() == other.Data?.ToString() && Categories.OrderBy(c => c).SequenceEqual(other.Categories.OrderBy(c => c));
+        }
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0
+    }
+
+    [Flags]
+    public enum PackageInfoFlags
+    {
+        MatchDefaultOnly = 0x10000
+    }
+
+    public class PackageManager : Java.Lang.Object
+    {
+        internal PackageManager()
+        {
+        }
+
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
+        {
+            lock (AndroidDevice.InstalledActivities)
+            {
+                return AndroidDevice.InstalledActivities.Where(a => a.Matches(intent)).ToList();
+            }
+        }
+    }
+
+    // An installed activity's intent filter: a null scheme or MIME type accepts any.
+    public class ResolveInfo : Java.Lang.Object
+    {
+        private readonly string _action;
+        private readonly string _scheme;
+        private readonly string _mimeType;
+
+        public ResolveInfo(string action, string scheme = null, string mimeType = null)
+        {
+            _action = action;
+            _scheme = scheme;
+            _mimeType = mimeType;
+        }
+
+        internal bool Matches(Intent intent)
+        {
+            return intent.Action == _action && (_scheme == null || _scheme == intent.Data?.Scheme) && (_mimeType == null || _mimeType == intent.Type);
+        }
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object
+    {
+        private readonly string _value;
+
+        private Uri(string value)
+        {
+            _value = value;
+        }
+
+        public string Scheme => _value.Contains(':') ? _value.Substring(0, _value.IndexOf(':')) : null;
+
+        public static Uri Parse(string uriString)
+        {
+            return new Uri(uriString);
+        }
+
+        public override string ToString()
+        {
+            return _value;
+        }
+    }
+}
+
+namespace Android
+{
+    public static class Manifest
+    {
+        public static class Permission
+        {
+            public const string WriteCalendar = "android.permission.WRITE_CALENDAR";
+        }
+    }
+}
