@@ -4,7 +4,6 @@ using System.Linq;
 using Acr.UserDialogs;
 using Autofac;
 using BaseTools.Core.DI;
-using BaseTools.XamarinForms.UI.Helpers;
 using Elvinia.Tickets.Bootstrapping;
 using Elvinia.Tickets.Data;
 using Elvinia.Tickets.Data.SharedPreferences;

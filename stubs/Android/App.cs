@@ -1,5 +1,5 @@
-// Stand-in for the Android device/SDK surface (Android.App): activities and the application context, and an
-// AlarmManager whose alarms really fire their PendingIntent's BroadcastReceiver after the delay.
+// Stand-in for the Android device/SDK surface (Android.App): activities with their lifecycle, the application
+// context, and an AlarmManager whose alarms really fire their PendingIntent's BroadcastReceiver after the delay.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -11,6 +11,58 @@ namespace Android.App
 {
     public class Activity : Context
     {
+        public Intent Intent { get; set; }
+
+        public bool IsFinishing { get; private set; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
+        protected virtual void OnStop()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        internal void PerformLaunch()
+        {
+            OnCreate(null);
+            OnStart();
+            OnResume();
+        }
+
+        // Pauses, stops and destroys the activity and takes it off the device's activity stack.
+        public void Finish()
+        {
+            if (IsFinishing)
+            {
+                return;
+            }
+            IsFinishing = true;
+            OnPause();
+            OnStop();
+            OnDestroy();
+            lock (AndroidDevice.Activities)
+            {
+                AndroidDevice.Activities.Remove(this);
+            }
+        }
+
         public void RequestPermissions(string[] permissions, int requestCode)
         {
             lock (AndroidDevice.RequestedPermissions)

@@ -1,6 +1,6 @@
 // Stand-in for the Android device/SDK surface (Android.Content, Android.Content.PM, Android.Net, Android.Manifest):
-// a context with a real cache folder, intents, and a package manager that resolves intents against the
-// activities installed on the device stand-in.
+// a context with a real cache folder, the device's resources and theme, intents, and a package manager that
+// resolves intents against the activities installed on the device stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,8 @@ namespace Android.Content
 
         private static readonly AlarmManager Alarms = new AlarmManager();
         private static readonly PackageManager Packages = new PackageManager();
+        private static readonly Res.Resources DeviceResources = new Res.Resources();
+        private static readonly Res.Resources.Theme DeviceTheme = new Res.Resources.Theme();
         private static string _packageName = "com.elvinia.tickets";
 
         public string PackageName
@@ -28,6 +30,10 @@ namespace Android.Content
         public Java.IO.File CacheDir => new Java.IO.File(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), PackageName, "cache")).FullName);
 
         public PackageManager PackageManager => Packages;
+
+        public Res.Resources Resources => DeviceResources;
+
+        public Res.Resources.Theme Theme => DeviceTheme;
 
         public Java.Lang.Object GetSystemService(string name)
         {

@@ -1,11 +1,20 @@
 // Stand-in for the Android device/SDK surface (Java.Lang, Java.IO, Android.Runtime): Java objects are plain
-// .NET objects and Java.IO.File wraps a real file.
+// .NET objects (disposable, as bound objects are) and Java.IO.File wraps a real file.
 using System;
 
 namespace Java.Lang
 {
-    public class Object : Android.Runtime.IJavaObject
+    public class Object : Android.Runtime.IJavaObject, IDisposable
     {
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
     }
 }
 
@@ -44,6 +53,18 @@ namespace Android.Runtime
         {
             return (TResult)instance;
         }
+    }
+
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0,
+        TransferLocalRef = 1
+    }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers;
     }
 
     public static class ResourceIdManager

@@ -6,7 +6,13 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        Lollipop = 21,
         S = 31
+    }
+
+    // Saved instance state; the device stand-in never kills an activity, so OnCreate always gets null.
+    public class Bundle : Java.Lang.Object
+    {
     }
 
     public static class Build

@@ -1,5 +1,4 @@
 using Android.App;
-using BaseTools.XamarinForms.Extensions;
 using BaseTools.XamarinForms.UI.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Elvinia.Tickets.Extensions.Globalization;
-using Elvinia.Tickets.Extensions.Types;
 
 namespace Elvinia.Tickets.Models
 {

@@ -1,5 +1,11 @@
 using System.Collections.Generic;
 using Elvinia.Tickets.ViewModels;
+using Elvinia.Tickets.ViewModels.Bookings;
+using Elvinia.Tickets.ViewModels.CinemaDetails;
+using Elvinia.Tickets.ViewModels.Common;
+using Elvinia.Tickets.ViewModels.Info;
+using Elvinia.Tickets.ViewModels.Login;
+using Elvinia.Tickets.ViewModels.Search;
 
 namespace Elvinia.Tickets.Services
 {

@@ -1,4 +1,3 @@
-using BaseTools.XamarinForms.Services.Interfaces;
 using System;
 using System.IO;
 using System.Net;

@@ -5,7 +5,6 @@ using System.Net;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Elvinia.Tickets.Data.Exceptions;
-using Elvinia.Tickets.Data.Extensions;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Models.Parameters;
 using Elvinia.Tickets.Data.Services;

@@ -4,6 +4,7 @@ using Elvinia.Tickets.Models;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;
 using Elvinia.Tickets.ViewModels.Common;
+using Elvinia.Tickets.ViewModels.List;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using BaseTools.Core.Extensions;
 using BaseTools.Core.Utility;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Services;

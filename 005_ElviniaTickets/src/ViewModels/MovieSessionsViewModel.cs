@@ -1,5 +1,4 @@
 using BaseTools.Core.Utility;
-using Elvinia.Tickets.Cache;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Models.Parameters;
 using Elvinia.Tickets.ViewModels.Common;

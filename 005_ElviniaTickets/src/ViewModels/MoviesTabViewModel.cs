@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using BaseTools.Core.Helpers;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Models.Parameters;
 using Elvinia.Tickets.Resources;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using BaseTools.Core.Common;
-using BaseTools.Core.Helpers;
 using Elvinia.Tickets.Data.SharedPreferences;
 using Elvinia.Tickets.Helpers;
 using Elvinia.Tickets.Resources;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using BaseTools.XamarinForms.Helpers;
 using Elvinia.Tickets.Data.Exceptions;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Models.Requests;
@@ -11,7 +10,6 @@ using Elvinia.Tickets.Data.Services;
 using Elvinia.Tickets.Helpers;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;
-using Elvinia.Tickets.Services.Analytics;
 using Elvinia.Tickets.ViewModels.Common;
 using Xamarin.Forms;
 

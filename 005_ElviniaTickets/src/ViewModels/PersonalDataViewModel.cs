@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
-using BaseTools.XamarinForms.Helpers;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Services;
 using Elvinia.Tickets.Helpers;

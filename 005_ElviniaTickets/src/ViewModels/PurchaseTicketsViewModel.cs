@@ -7,7 +7,6 @@ using Elvinia.Tickets.Data.Exceptions;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Models.Parameters;
 using Elvinia.Tickets.Data.Models.Requests;
-using Elvinia.Tickets.Data.Resources;
 using Elvinia.Tickets.Data.Services;
 using Elvinia.Tickets.Helpers;
 using Elvinia.Tickets.Resources;

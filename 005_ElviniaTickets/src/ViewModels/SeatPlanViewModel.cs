@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Elvinia.Tickets.Data.Cache;
 using Elvinia.Tickets.Data.Exceptions;
 using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Data.Models.Parameters;

@@ -1,10 +1,6 @@
 using BaseTools.Core;
 using BaseTools.Core.Common;
-using BaseTools.Core.Interfaces;
-using BaseTools.Core.XamarinForms;
-using Elvinia.Tickets.Constants;
 using Elvinia.Tickets.Data.Models;
-using Elvinia.Tickets.Data.ViewModels;
 using Elvinia.Tickets.Models;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;

@@ -1,4 +1,5 @@
 using Elvinia.Tickets.Data.Exceptions;
+using Elvinia.Tickets.ViewModels.Common;
 using System;
 
 namespace Elvinia.Tickets.ViewModels

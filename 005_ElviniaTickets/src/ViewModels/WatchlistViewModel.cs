@@ -12,7 +12,6 @@ using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;
 using Elvinia.Tickets.ViewModels.Common;
 using BaseTools.Core.Common;
-using BaseTools.XamarinForms.Presentation;
 using Xamarin.Forms;
 
 namespace Elvinia.Tickets.ViewModels

@@ -30,8 +30,10 @@ namespace Elvinia.Tickets.Data.Exceptions
         /// <param name="apiError"> Данные об ошибке. </param>
         public ApiException(ApiError apiError)
         {
-            // Only ApiError is set here, so HttpCode stays null and ErrorKind stays Unknown.
+            // Only ApiError is set here, so HttpCode stays null; the kind says the server answered
+            // with an error.
             this.ApiError = apiError;
+            ErrorKind = ErrorKind.ApiErrored;
         }
 
         /// <summary>
@@ -41,8 +43,8 @@ namespace Elvinia.Tickets.Data.Exceptions
         /// <param name="httpCode"> Код ответа сервера. </param>
         public ApiException(ApiError apiError, HttpStatusCode httpCode)
         {
-            // ErrorKind stays Unknown with this constructor too.
             this.ApiError = apiError;
+            ErrorKind = ErrorKind.ApiErrored;
             this.HttpCode = httpCode;
         }
 

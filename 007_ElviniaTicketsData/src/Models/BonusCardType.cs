@@ -26,6 +26,19 @@ namespace Elvinia.Tickets.Data.Models
         [EnumMember(Value = "Silver Level")]
         SilverLevel,
 
-        FFC
+        FFC,
+
+        // The names the app reads for the kinds above
+        None = Free,
+        BonusCard = CBC,
+        IndividualCard = CBC,
+        BonusCardBlack = CBCBlack,
+        FamilyCard = CBCBlack,
+        FamilyFilmClub = FFC,
+        FamilyFilmClubCard = FFC,
+        FamilyClub = FFC,
+
+        // Rewards shown without a card of one's own
+        LoyaltyRewards
     }
 }

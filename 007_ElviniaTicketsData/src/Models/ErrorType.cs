@@ -8,6 +8,11 @@ namespace Elvinia.Tickets.Data.Models
         Generic,
         Payment,
         SeatPlan,
-        Auth
+        Auth,
+
+        // Types the server names in errors of the ordering steps
+        reservation,
+        AllocatedSeating,
+        OPERATIONAL,
     }
 }

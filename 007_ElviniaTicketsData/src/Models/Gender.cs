@@ -18,6 +18,8 @@ namespace Elvinia.Tickets.Data.Models
         /// <summary>
         /// Женский.
         /// </summary>
-        Female
+        Female,
+
+        Undefined = None,
     }
 }

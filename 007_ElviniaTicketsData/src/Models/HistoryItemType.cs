@@ -15,6 +15,25 @@ namespace Elvinia.Tickets.Data.Models
         PointsRedeemed,
         PointsExpired,
         AddedManually,
-        MovioPoints
+        MovioPoints,
+
+        // The names the app reads for the kinds above
+        Sale = Tickets,
+        Refund = CanceledTickets,
+        Voucher = Concessions,
+        Top_Up = CardRecharge,
+        Redeem = PointsRedeemed,
+        Expiration = PointsExpired,
+        Adjustment = AddedManually,
+        Credit = MovioPoints,
+        TicketBought = Tickets,
+        TicketCanceled = CanceledTickets,
+        ConcessionBought = Concessions,
+        BonusCardRecharged = CardRecharge,
+        PointsAdded = AddedManually,
+        Item = Tickets,
+        Transaction = CardRecharge,
+        Concession = Concessions,
+        Points = MovioPoints,
     }
 }

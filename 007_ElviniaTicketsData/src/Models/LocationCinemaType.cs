@@ -9,6 +9,9 @@ namespace Elvinia.Tickets.Data.Models
         Location,
         Cinema,
         AllCinemas,
-        AllLocations
+        AllLocations,
+
+        // The app's name for the default choice of an anonymous user
+        NearestCity = AllLocations,
     }
 }

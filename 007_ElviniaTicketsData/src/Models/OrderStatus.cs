@@ -15,6 +15,8 @@ namespace Elvinia.Tickets.Data.Models
         WaitVista,
         [EnumMember(Value = "OUT_OF_TIME")]
         OutOfTime,
-        Error
+        Error,
+
+        Waiting = WaitPaymentProvider,
     }
 }

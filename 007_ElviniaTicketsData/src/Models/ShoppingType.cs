@@ -8,6 +8,11 @@ namespace Elvinia.Tickets.Data.Models
         NoRestriction,
         Online,
         Desk,
-        Locked
+        Locked,
+
+        // The names the app reads
+        BuyOrReserve = NoRestriction,
+        NotAvailable = Locked,
+        FreeEntry,
     }
 }

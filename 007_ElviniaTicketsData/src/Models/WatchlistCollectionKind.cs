@@ -6,6 +6,10 @@ namespace Elvinia.Tickets.Data.Models
     public enum WatchlistCollectionKind
     {
         Movies,
-        Events
+        Events,
+
+        // The names the app reads
+        Movie = Movies,
+        Event = Events,
     }
 }

@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using Elvinia.Tickets.Data.Models.StaticContent;
-using Elvinia.Tickets.Layout.Pages;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.ViewModels;
 using Elvinia.Tickets.ViewModels.Common;

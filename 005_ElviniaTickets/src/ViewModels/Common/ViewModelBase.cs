@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using BaseTools.Core.Attributes;
 using BaseTools.Core.DI;
-using Elvinia.Tickets.Entities;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;
 using FreshMvvm;

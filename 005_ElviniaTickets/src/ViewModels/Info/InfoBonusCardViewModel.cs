@@ -1,6 +1,5 @@
 using Elvinia.Tickets.Data;
 using Elvinia.Tickets.Data.Models.Parameters;
-using Elvinia.Tickets.Data.Models.Response;
 using Elvinia.Tickets.Data.Services;
 using Elvinia.Tickets.Services;
 using Elvinia.Tickets.Services.DeepLinks;

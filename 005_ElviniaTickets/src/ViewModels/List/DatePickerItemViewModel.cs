@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Elvinia.Tickets.ViewModels.Common;
 
 namespace Elvinia.Tickets.ViewModels.List
 {

@@ -1,3 +1,5 @@
+using Elvinia.Tickets.ViewModels.Common;
+
 namespace Elvinia.Tickets.ViewModels.List
 {
     /// <summary>

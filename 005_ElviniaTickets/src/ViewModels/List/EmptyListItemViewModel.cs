@@ -1,3 +1,4 @@
+using Elvinia.Tickets.ViewModels.Common;
 using System.Collections.Generic;
 
 namespace Elvinia.Tickets.ViewModels.List

@@ -9,5 +9,15 @@ namespace Elvinia.Tickets.Data.Models.Parameters
         Redemption,
         Reservation,
         RechargeBonusCard,
+
+        // The names the app reads for the kinds above
+        Buy = Purchase,
+        Reserve = Reservation,
+        RedeemReservation = Redemption,
+        GeneralPayment = RechargeBonusCard,
+        BonusCardRecharge = RechargeBonusCard,
+        B2CSaleTickets = Purchase,
+        B2COptionTickets = Reservation,
+        B2CSaleOptionTickets = Redemption,
     }
 }

@@ -1,0 +1,66 @@
+// Stand-in for the unserved package Plugin.PushNotification: there is no push service here, so
+// registering gives the device a new token of its own, and a device stand-in or a test delivers
+// notifications, token changes and errors through the public methods below.
+using System;
+using System.Collections.Generic;
+
+namespace Plugin.PushNotification
+{
+    public static class CrossPushNotification
+    {
+        public static PushNotificationManager Current { get; } = new PushNotificationManager();
+    }
+
+    public class PushNotificationManager : IPushNotification
+    {
+        public string Token { get; private set; }
+
+        public bool IsRegistered { get; private set; }
+
+        public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
+        public event EventHandler<PushNotificationErrorEventArgs> OnNotificationError;
+        public event EventHandler<PushNotificationDataEventArgs> OnNotificationReceived;
+        public event EventHandler<PushNotificationResponseEventArgs> OnNotificationOpened;
+
+        public void RegisterForPushNotifications()
+        {
+            IsRegistered = true;
+            if (string.IsNullOrEmpty(Token))
+                RefreshToken(Guid.NewGuid().ToString("N"));
+        }
+
+        public void UnregisterForPushNotifications()
+        {
+            IsRegistered = false;
+            Token = null;
+        }
+
+        public void RefreshToken(string token)
+        {
+            Token = token;
+            OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(token));
+        }
+
+        public void ReportError(PushNotificationErrorType type, string message)
+        {
+            OnNotificationError?.Invoke(this, new PushNotificationErrorEventArgs(type, message));
+        }
+
+        /// <summary>
+        /// A notification arriving while the app runs; ignored while unregistered.
+        /// </summary>
+        public void ReceiveNotification(IDictionary<string, object> data)
+        {
+            if (IsRegistered)
+                OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
+        }
+
+        /// <summary>
+        /// The user tapping a notification.
+        /// </summary>
+        public void OpenNotification(IDictionary<string, object> data)
+        {
+            OnNotificationOpened?.Invoke(this, new PushNotificationResponseEventArgs(data));
+        }
+    }
+}

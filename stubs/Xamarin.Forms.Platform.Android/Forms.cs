@@ -1,0 +1,68 @@
+// Stand-in for the Android platform of Xamarin.Forms (the package's Xamarin.Forms.Platform.Android assembly, which
+// only an Android build has): Forms.Init loads the app's assemblies, puts headless platform services into
+// Xamarin.Forms and registers their [assembly: ExportRenderer/ExportEffect/ResolutionGroupName/Dependency]
+// attributes through Xamarin.Forms' own registrar; LoadApplication makes the app current and starts it. Nothing is
+// rendered: pages and views live only as Xamarin.Forms elements.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Android.Content;
+using Android.OS;
+using AndroidX.AppCompat.App;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace Xamarin.Forms
+{
+    public static class Forms
+    {
+        internal static Context Context { get; private set; }
+
+        public static void Init(Context activity, Bundle bundle)
+        {
+            Context = activity;
+            var appAssembly = activity.GetType().Assembly;
+            LoadReferences(appAssembly, new HashSet<string>());
+            ResourceManager.Init(appAssembly);
+            Device.PlatformServices = new AndroidPlatformServices(activity);
+            Device.Info = new AndroidDeviceInfo(activity);
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+        }
+
+        // An installed app has all its assemblies loaded: load those that ship beside it.
+        private static void LoadReferences(Assembly assembly, HashSet<string> seen)
+        {
+            foreach (var name in assembly.GetReferencedAssemblies())
+            {
+                if (seen.Add(name.Name) && File.Exists(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")))
+                {
+                    LoadReferences(Assembly.Load(name), seen);
+                }
+            }
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target)
+            : base(handler, target)
+        {
+        }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : AppCompatActivity
+    {
+        protected void LoadApplication(Application application)
+        {
+            Application.Current = application;
+            application.SendStart();
+        }
+    }
+}
