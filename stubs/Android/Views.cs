@@ -233,6 +233,11 @@ namespace Android.Views
         Mask = 0xff
     }
 
+    public enum TextAlignment
+    {
+        Inherit = 0
+    }
+
     [Flags]
     public enum MetaKeyStates
     {

@@ -7,6 +7,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(BaseTools.XamarinForms.Platform.UI.NativeLetterSpacingEffect), "NativeLetterSpacingEffect")]
 namespace BaseTools.XamarinForms.Platform.UI
 {
     /// <summary>
@@ -55,7 +56,7 @@ namespace BaseTools.XamarinForms.Platform.UI
             float lettering = _effect.LetterSpacing;
             
             // LetterSpacing работает только на 21+ версиях.
-            if ((int)global::Android.OS.Build.VersionCodes.Lollipop <= (int)Build.VERSION.SdkInt)
+            if ((int)global::Android.OS.BuildVersionCodes.Lollipop <= (int)Build.VERSION.SdkInt)
             {
                 var textView = this.Control as global::Android.Widget.TextView;
                 if (textView != null)

@@ -6,6 +6,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(BaseTools.XamarinForms.Platform.UI.NativeLinesCountEffect), "NativeLinesCountEffect")]
 namespace BaseTools.XamarinForms.Platform.UI
 {
     /// <summary>

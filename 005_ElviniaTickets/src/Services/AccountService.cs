@@ -249,7 +249,7 @@ namespace Elvinia.Tickets.Services
             return response.ToList();
         }
 
-        public async Task<List<DateTime>> GetAvailableSessionDates(LocationCinema location, string movieId, string cinemaId, bool isComingSoon, bool isTopMovies)
+        public async Task<List<DateTime>> GetAvailableSessionDates(LocationCinema location, string movieId, string cinemaId, bool isComingSoon = false, bool isTopMovies = false)
         {
             CheckLocation(ref location);
 

@@ -55,7 +55,7 @@ namespace Elvinia.Tickets.Services
 		/// The two flags select which listing the dates apply to. The ids narrow results to one
 		/// movie or cinema.
 		/// </summary>
-		Task<List<DateTime>> GetAvailableSessionDates(LocationCinema location, string movieId, string cinemaId, bool isComingSoon, bool isTopMovies);
+		Task<List<DateTime>> GetAvailableSessionDates(LocationCinema location, string movieId, string cinemaId, bool isComingSoon = false, bool isTopMovies = false);
 		Task<List<DateTime>> GetAvailableMovieMonths(string movieId, bool isComingSoon);
 		Task<List<DateTime>> GetAvailableEventMonths();
 		/// <summary>

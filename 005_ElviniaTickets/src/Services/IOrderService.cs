@@ -13,7 +13,17 @@ namespace Elvinia.Tickets.Services
 		SelectionIsOver,
 		SessionOneMinuteLeft,
 		SessionIsOver,
-		PaymentSessionIsOver
+		PaymentSessionIsOver,
+
+		// The names the screens read for the events above
+		TimeRemainingToBookSessionOverOnError = SessionIsOver,
+		ReservationIsOver = SessionIsOver,
+		PaymentCancelled = SessionIsOver,
+		PaymentIsOver = PaymentSessionIsOver,
+
+		// Warnings that screens can handle and no timer raises
+		TimeRemainingToBookSessionOverOnWarning,
+		FullSelectionWarning,
 	}
 
 	public interface IOrderService {

@@ -8,6 +8,6 @@ namespace Elvinia.Tickets.Services
 	public interface ISharingService
 	{
 		Task<bool> Share (string text, SharingOptions options = null);
-		Task<bool> ShareImage(string filePath, string description, SharingOptions options = null);
+		Task<bool> ShareImage(string filePath, string description = null, SharingOptions options = null);
 	}
 }

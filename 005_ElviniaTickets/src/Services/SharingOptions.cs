@@ -27,4 +27,25 @@ namespace Elvinia.Tickets.Services
 
         public VisualElement AnchorView { get; set; }
     }
+
+	/// <summary>
+	/// Custom covers content that is not text, a link or an image.
+	/// </summary>
+	public enum SharingItemKind 
+	{
+		Text,
+		Link,
+		Image,
+		Custom
+	}
+
+	public enum ScreenshotFormat
+	{
+		Default,
+		Png,
+		Jpeg,
+
+		// Not chosen yet: the file name's extension decides.
+		Unknown = Default,
+	}
 }

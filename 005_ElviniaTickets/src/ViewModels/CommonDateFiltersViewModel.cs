@@ -279,7 +279,7 @@ namespace Elvinia.Tickets.ViewModels
             FilterParameters.MovieId,
             Location?.Id == null ? FilterParameters.CinemaId : null,
             FilterParameters.IsComingSoon,
-            IsTopMovies: IsTopMovies);
+            isTopMovies: IsTopMovies);
 
           AvailableDates = availableDates;
         }

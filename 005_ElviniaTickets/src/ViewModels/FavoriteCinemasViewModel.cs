@@ -208,7 +208,7 @@ namespace Elvinia.Tickets.ViewModels
             // the user already left is not popped.
             if (success && IsViewModelActive)
             {
-                GoBack(sendResult: false);
+                GoBack(isModal: false);
             }
         }
 

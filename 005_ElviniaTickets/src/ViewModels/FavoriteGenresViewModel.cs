@@ -153,7 +153,7 @@ namespace Elvinia.Tickets.ViewModels
             DialogsService.HideLoading();
             if (success && IsViewModelActive)
             {
-                GoBack(sendResult: false);
+                GoBack(isModal: false);
             }
         }
     }

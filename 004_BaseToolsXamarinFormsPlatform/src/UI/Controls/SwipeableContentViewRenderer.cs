@@ -6,6 +6,7 @@ using Android.Views;
 using BaseTools.XamarinForms.UI.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using View = Android.Views.View;
 
 namespace BaseTools.XamarinForms.Platform.UI.Controls
 {

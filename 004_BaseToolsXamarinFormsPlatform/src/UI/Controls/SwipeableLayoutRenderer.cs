@@ -6,6 +6,7 @@ using BaseTools.XamarinForms.UI.Controls;
  using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(SwipeableLayout), typeof(BaseTools.XamarinForms.Platform.UI.Controls.SwipeableLayoutRenderer))]
 namespace BaseTools.XamarinForms.Platform.UI.Controls
 {
     [PreserveAttribute(AllMembers = true)]

@@ -261,7 +261,7 @@ namespace Elvinia.Tickets.ViewModels.Common
         /// Sets error info object depending on current data status.
         /// Calls when load/refresh is finished.
         /// </summary>
-        public bool SetResult(T result, Exception ex)
+        public bool SetResult(T result, Exception ex = null)
         {
             this.IsRefreshing = false;
             this.IsInitiallyLoading = false;

@@ -35,16 +35,16 @@ namespace Elvinia.Tickets.ViewModels.Common
 
         #region Constructor
 
-        public LegalDocumentViewModel(string name, DocumentType documentType, ICommand textTappedCommand, Action valueChanged = null)
+        public LegalDocumentViewModel(string name, DocumentType documentType, ICommand textTappedCommand, Action onIsCheckedChanged = null)
         {
             Name = name;
             DocumentType = documentType;
             TextTappedCommand = textTappedCommand;
-            // IsChecked flips first, so valueChanged sees the new state; the callback is optional.
+            // IsChecked flips first, so onIsCheckedChanged sees the new state; the callback is optional.
             Command = new ActionCommand(() =>
             {
                 IsChecked = !IsChecked;
-                valueChanged?.Invoke();
+                onIsCheckedChanged?.Invoke();
             });
         }
 
