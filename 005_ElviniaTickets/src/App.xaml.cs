@@ -432,7 +432,7 @@ namespace Elvinia.Tickets
 
 		private void InitFilters()
 		{
-			SimpleFiltersViewModel = new SimpleFiltersViewModel(AccountService);
+			SimpleFiltersViewModel = new SimpleFiltersViewModel(AccountService, true, true, true, true, true);
 
 			// The stored location is set before subscribing, so restoring it does not write it
 			// back.

@@ -20,6 +20,9 @@ namespace Android.StandIn
 
         public static List<string> RequestedPermissions { get; } = new List<string>();
 
+        // The user's setting for the app's notifications; on by default, as on Android 12.
+        public static bool NotificationsEnabled { get; set; } = true;
+
         // Activities launched and not yet finished, the top one last.
         public static List<Activity> Activities { get; } = new List<Activity>();
 
@@ -27,15 +30,18 @@ namespace Android.StandIn
         // thread becomes the main thread if there is none yet).
         public static TActivity Launch<TActivity>() where TActivity : Activity, new()
         {
+            return (TActivity)Launch(new Intent(Application.Context, typeof(TActivity)));
+        }
+
+        // Launches the activity an intent names, with that intent.
+        internal static Activity Launch(Intent intent)
+        {
             if (!MainThread.IsPrepared)
             {
                 MainThread.Prepare();
             }
-            var activity = new TActivity { Intent = new Intent(Application.Context, typeof(TActivity)) };
-            lock (Activities)
-            {
-                Activities.Add(activity);
-            }
+            var activity = (Activity)System.Activator.CreateInstance(intent.ComponentType);
+            activity.Intent = intent;
             activity.PerformLaunch();
             return activity;
         }

@@ -1,11 +1,15 @@
-// Stand-in for the Android device/SDK surface (Android.App): activities with their lifecycle, the application
-// context, and an AlarmManager whose alarms really fire their PendingIntent's BroadcastReceiver after the delay.
+// Stand-in for the Android device/SDK surface (Android.App): activities with their lifecycle (one launched on top
+// pauses and stops the one below, which resumes when the top one finishes) and their content view inflated from
+// the app's layout resources, the application context, and an AlarmManager whose alarms really fire their
+// PendingIntent's BroadcastReceiver after the delay.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Android.Content;
 using Android.OS;
 using Android.StandIn;
+using Android.Views;
 
 namespace Android.App
 {
@@ -15,7 +19,30 @@ namespace Android.App
 
         public bool IsFinishing { get; private set; }
 
+        // The root of the view tree set by SetContentView.
+        public View ContentView { get; private set; }
+
+        public Window Window { get; } = new Window();
+
+        public void SetContentView(int layoutResID)
+        {
+            ContentView = Layouts.Inflate(this, layoutResID);
+        }
+
+        public T FindViewById<T>(int id) where T : View
+        {
+            return ContentView?.FindViewById<T>(id);
+        }
+
         protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        protected virtual void OnSaveInstanceState(Bundle outState)
         {
         }
 
@@ -41,12 +68,21 @@ namespace Android.App
 
         internal void PerformLaunch()
         {
+            Activity below;
+            lock (AndroidDevice.Activities)
+            {
+                below = AndroidDevice.Activities.LastOrDefault();
+                AndroidDevice.Activities.Add(this);
+            }
+            below?.OnPause();
             OnCreate(null);
             OnStart();
             OnResume();
+            below?.OnStop();
         }
 
-        // Pauses, stops and destroys the activity and takes it off the device's activity stack.
+        // Pauses, stops and destroys the activity and takes it off the device's activity stack; the activity
+        // below it comes back to the front.
         public void Finish()
         {
             if (IsFinishing)
@@ -54,13 +90,23 @@ namespace Android.App
                 return;
             }
             IsFinishing = true;
-            OnPause();
-            OnStop();
-            OnDestroy();
+            Activity below = null;
             lock (AndroidDevice.Activities)
             {
+                if (AndroidDevice.Activities.LastOrDefault() == this)
+                {
+                    below = AndroidDevice.Activities.Count > 1 ? AndroidDevice.Activities[AndroidDevice.Activities.Count - 2] : null;
+                }
                 AndroidDevice.Activities.Remove(this);
             }
+            OnPause();
+            if (below != null)
+            {
+                below.OnStart();
+                below.OnResume();
+            }
+            OnStop();
+            OnDestroy();
         }
 
         public void RequestPermissions(string[] permissions, int requestCode)
@@ -75,6 +121,30 @@ namespace Android.App
     public class Application : Context
     {
         public static Context Context { get; } = new Application();
+    }
+
+    // What the app's manifest says of an activity; the device stand-in reads none of it.
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+
+        public string Theme { get; set; }
+
+        public bool MainLauncher { get; set; }
+
+        public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
     }
 
     public enum AlarmType

@@ -1,6 +1,7 @@
-// Stand-in for the Android device/SDK surface (Android.Content, Android.Content.PM, Android.Net, Android.Manifest):
-// a context with a real cache folder, the device's resources and theme, intents, and a package manager that
-// resolves intents against the activities installed on the device stand-in.
+// Stand-in for the Android device/SDK surface (Android.Content, Android.Content.PM, Android.Net, Android.Provider,
+// Android.Manifest): a context with a real cache folder, the device's resources and theme, intents (an intent
+// naming one of the app's activities launches it, as the device does), and a package manager that resolves
+// intents against the activities installed on the device stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,12 +15,16 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string AlarmService = "alarm";
+        public const string WindowService = "window";
 
         private static readonly AlarmManager Alarms = new AlarmManager();
         private static readonly PackageManager Packages = new PackageManager();
         private static readonly Res.Resources DeviceResources = new Res.Resources();
         private static readonly Res.Resources.Theme DeviceTheme = new Res.Resources.Theme();
+        private static readonly Android.Views.IWindowManager Windows = new Android.Views.WindowManager();
         private static string _packageName = "com.elvinia.tickets";
+
+        private Res.Resources _resources;
 
         public string PackageName
         {
@@ -31,13 +36,25 @@ namespace Android.Content
 
         public PackageManager PackageManager => Packages;
 
-        public Res.Resources Resources => DeviceResources;
+        public Res.Resources Resources => _resources ?? DeviceResources;
 
         public Res.Resources.Theme Theme => DeviceTheme;
 
         public Java.Lang.Object GetSystemService(string name)
         {
-            return name == AlarmService ? Alarms : null;
+            return name == AlarmService ? Alarms : name == WindowService ? (Java.Lang.Object)Windows : null;
+        }
+
+        // A context whose resources carry the given configuration.
+        public Context CreateConfigurationContext(Res.Configuration overrideConfiguration)
+        {
+            return new Context { _resources = new Res.Resources(overrideConfiguration) };
+        }
+
+        // The headless app ships no drawables, so only a found resource id gives one (without pixels).
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id)
+        {
+            return id == 0 ? null : new Android.Graphics.Drawables.Drawable();
         }
 
         public Permission CheckSelfPermission(string permission)
@@ -54,6 +71,10 @@ namespace Android.Content
             {
                 AndroidDevice.StartedActivities.Add(intent);
             }
+            if (typeof(Activity).IsAssignableFrom(intent.ComponentType))
+            {
+                MainThread.Post(() => AndroidDevice.Launch(intent));
+            }
         }
     }
 
@@ -61,16 +82,24 @@ namespace Android.Content
     public enum ActivityFlags
     {
         GrantReadUriPermission = 0x1,
+        ClearTop = 0x4000000,
         NewTask = 0x10000000
     }
 
-    public class Intent : Java.Lang.Object
+    public class Intent : Java.Lang.Object, Android.OS.IParcelable
     {
         public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendto = "android.intent.action.SENDTO";
+        public const string ActionInsert = "android.intent.action.INSERT";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public const string ExtraStream = "android.intent.extra.STREAM";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
+        public const string ExtraTitle = "android.intent.extra.TITLE";
 
         private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 
@@ -78,9 +107,23 @@ namespace Android.Content
         {
         }
 
+        public Intent(string action)
+        {
+            Action = action;
+        }
+
         public Intent(Context packageContext, System.Type type)
         {
             ComponentType = type;
+        }
+
+        // A chooser intent carrying the target intent and the prompt title, as the system's chooser receives them.
+        public static Intent CreateChooser(Intent target, string title)
+        {
+            var chooser = new Intent(ActionChooser);
+            chooser._extras[ExtraIntent] = target;
+            chooser._extras[ExtraTitle] = title;
+            return chooser;
         }
 
         public System.Type ComponentType { get; }
@@ -140,7 +183,25 @@ namespace Android.Content
             return this;
         }
 
+        public Intent PutExtra(string name, long value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, bool value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
         public Intent PutExtra(string name, string value)
+        {
+            _extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, Android.OS.IParcelable value)
         {
             _extras[name] = value;
             return this;
@@ -155,6 +216,21 @@ namespace Android.Content
         public int GetIntExtra(string name, int defaultValue)
         {
             return _extras.TryGetValue(name, out var value) && value is int i ? i : defaultValue;
+        }
+
+        public bool GetBooleanExtra(string name, bool defaultValue)
+        {
+            return _extras.TryGetValue(name, out var value) && value is bool b ? b : defaultValue;
+        }
+
+        public long GetLongExtra(string name, long defaultValue)
+        {
+            return _extras.TryGetValue(name, out var value) && value is long l ? l : defaultValue;
+        }
+
+        public Java.Lang.Object GetParcelableExtra(string name)
+        {
+            return _extras.TryGetValue(name, out var value) ? value as Java.Lang.Object : null;
         }
 
         public string GetStringExtra(string name)
@@ -180,9 +256,25 @@ namespace Android.Content
         public abstract void OnReceive(Context context, Intent intent);
     }
 
+    public class IntentFilter : Java.Lang.Object
+    {
+        private readonly List<string> _actions = new List<string>();
+
+        public IntentFilter(string action)
+        {
+            _actions.Add(action);
+        }
+
+        internal bool Matches(Intent intent)
+        {
+            return _actions.Contains(intent.Action);
+        }
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class BroadcastReceiverAttribute : Attribute
     {
+        public bool Exported { get; set; }
     }
 }
 
@@ -192,6 +284,13 @@ namespace Android.Content.PM
     {
         Denied = -1,
         Granted = 0
+    }
+
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 0x80,
+        ScreenSize = 0x400
     }
 
     [Flags]
@@ -238,7 +337,7 @@ namespace Android.Content.PM
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object
+    public class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         private readonly string _value;
 
@@ -257,6 +356,17 @@ namespace Android.Net
         public override string ToString()
         {
             return _value;
+        }
+    }
+}
+
+namespace Android.Provider
+{
+    public static class CalendarContract
+    {
+        public static class Events
+        {
+            public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.calendar/events");
         }
     }
 }

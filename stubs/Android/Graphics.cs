@@ -37,6 +37,13 @@ namespace Android.Graphics
             return new Color(red, green, blue, alpha);
         }
 
+        // #RRGGBB or #AARRGGBB.
+        public static Color ParseColor(string colorString)
+        {
+            var value = System.Convert.ToUInt32(colorString.Substring(1), 16);
+            return new Color(unchecked((int)(colorString.Length == 7 ? 0xff000000 | value : value)));
+        }
+
         public static int GetAlphaComponent(int color)
         {
             return (color >> 24) & 0xff;
@@ -119,6 +126,33 @@ namespace Android.Graphics
     public sealed class RectF : Java.Lang.Object
     {
     }
+
+    public enum TypefaceStyle
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2,
+        BoldItalic = 3
+    }
+
+    // A font family and style; the device has no font files, so any family name stands.
+    public class Typeface : Java.Lang.Object
+    {
+        private Typeface(string familyName, TypefaceStyle style)
+        {
+            FamilyName = familyName;
+            Style = style;
+        }
+
+        public string FamilyName { get; }
+
+        public TypefaceStyle Style { get; }
+
+        public static Typeface Create(string familyName, TypefaceStyle style)
+        {
+            return new Typeface(familyName ?? "sans-serif", style);
+        }
+    }
 }
 
 namespace Android.Graphics.Drawables
@@ -169,6 +203,18 @@ namespace Android.Graphics.Drawables
         }
 
         public void SetColor(int argb)
+        {
+        }
+
+        public void SetColor(ColorStateList colorStateList)
+        {
+        }
+
+        public void SetCornerRadius(float radius)
+        {
+        }
+
+        public void SetStroke(int width, ColorStateList colorStateList)
         {
         }
 

@@ -1,8 +1,8 @@
 // Stand-in for the Android platform of Xamarin.Forms: the renderer, cell renderer and effect base classes the app's
 // Android renderers and effects derive from. A renderer holds its element and native control, raises ElementChanged
-// and follows the element's property changes; Platform.CreateRenderer makes the renderer exported for an element
-// and Platform.GetRenderer gives the one stored on it. The headless platform creates no renderers by itself, so
-// effects are resolved but never attached and nothing is drawn.
+// and follows the element's property changes (a label's native text view shows its text); Platform.CreateRenderer
+// makes the renderer exported for an element and Platform.GetRenderer gives the one stored on it. The headless
+// platform creates no renderers by itself, so effects are resolved but never attached and nothing is drawn.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -182,7 +182,20 @@ namespace Xamarin.Forms.Platform.Android
             {
                 SetNativeControl(CreateNativeControl());
             }
+            if (e.NewElement != null)
+            {
+                Control.Text = e.NewElement.Text;
+            }
             base.OnElementChanged(e);
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Label.TextProperty.PropertyName)
+            {
+                Control.Text = Element.Text;
+            }
         }
     }
 

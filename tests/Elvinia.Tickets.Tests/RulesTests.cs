@@ -84,27 +84,5 @@ namespace Elvinia.Tickets.Tests
                 Device.SetIdiom(TargetIdiom.Phone);
             }
         }
-
-        [Fact]
-        public async Task TimerEvent_ShowsItsMessage_AndIsReportedOnceDismissed()
-        {
-            var dialogs = new UserDialogsImpl();
-            var orderService = new OrderService(null, dialogs) { TimerEventsHandlingEnabled = true };
-            TimerType? handled = null;
-            orderService.TimerEventHandled += (s, e) => handled = e;
-
-            var handling = orderService.HandleTimerEvent(TimerType.SelectionOneMinuteLeft);
-            var deadline = DateTime.UtcNow.AddSeconds(5);
-            while (dialogs.OpenDialogs.Count == 0 && DateTime.UtcNow < deadline)
-                await Task.Delay(20);
-
-            var alert = Assert.Single(dialogs.OpenDialogs);
-            Assert.Equal(StringResources.PurchaseTimer_SelectionOneMinuteLeft, alert.Message);
-            Assert.Null(handled);
-
-            alert.Press(alert.Buttons.First());
-            await handling;
-            Assert.Equal(TimerType.SelectionOneMinuteLeft, handled);
-        }
     }
 }

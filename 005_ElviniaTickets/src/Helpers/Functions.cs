@@ -9,6 +9,8 @@ namespace Elvinia.Tickets.Helpers
 {
 	public static class Functions
 	{
+		public static T As<T>(this object value) where T : class => value as T;
+
 		public static string ToCommaString(this IEnumerable<string> values)
 		{
 			// Trim drops commas and spaces left at the ends by empty entries, so { "a", "" } gives

@@ -435,5 +435,28 @@ namespace Elvinia.Tickets.Resources
         public static string Watchlist_PageTitle => ResourceManager.GetString("Watchlist_PageTitle", resourceCulture);
         public static string Watchlist_StartsAt => ResourceManager.GetString("Watchlist_StartsAt", resourceCulture);
         public static string WebPage_CannotLaunchUri => ResourceManager.GetString("WebPage_CannotLaunchUri", resourceCulture);
+        public static string MyAccount_LogoutConfirmation => ResourceManager.GetString("MyAccount_LogoutConfirmation", resourceCulture);
+        public static string Info_AppVersion => ResourceManager.GetString("Info_AppVersion", resourceCulture);
+        public static string Picker_ChooseLocality => ResourceManager.GetString("Picker_ChooseLocality", resourceCulture);
+        public static string Notifications_NoNotifications => ResourceManager.GetString("Notifications_NoNotifications", resourceCulture);
+        public static string Failed_PaymentFailedTitle => ResourceManager.GetString("Failed_PaymentFailedTitle", resourceCulture);
+        public static string Failed_PaymentFailedDetails => ResourceManager.GetString("Failed_PaymentFailedDetails", resourceCulture);
+        public static string Failed_PaymentPendingTitle => ResourceManager.GetString("Failed_PaymentPendingTitle", resourceCulture);
+        public static string Failed_PaymentPendingDetails => ResourceManager.GetString("Failed_PaymentPendingDetails", resourceCulture);
+        public static string Common_Retry => ResourceManager.GetString("Common_Retry", resourceCulture);
+        public static string PurchaseTickets_Tickets => ResourceManager.GetString("PurchaseTickets_Tickets", resourceCulture);
+        public static string PurchaseTickets_Adult => ResourceManager.GetString("PurchaseTickets_Adult", resourceCulture);
+        public static string PurchaseTickets_Child => ResourceManager.GetString("PurchaseTickets_Child", resourceCulture);
+        public static string PurchaseTickets_BonusAdult => ResourceManager.GetString("PurchaseTickets_BonusAdult", resourceCulture);
+        public static string PurchaseTickets_Car => ResourceManager.GetString("PurchaseTickets_Car", resourceCulture);
+        public static string PurchaseTickets_CarAdditional => ResourceManager.GetString("PurchaseTickets_CarAdditional", resourceCulture);
+        public static string PurchaseTickets_CarBerth => ResourceManager.GetString("PurchaseTickets_CarBerth", resourceCulture);
+        public static string PurchaseTickets_UseBonusCard => ResourceManager.GetString("PurchaseTickets_UseBonusCard", resourceCulture);
+        public static string PurchaseTickets_BonusCardCredit => ResourceManager.GetString("PurchaseTickets_BonusCardCredit", resourceCulture);
+        public static string PurchaseTickets_BonusCardLimit => ResourceManager.GetString("PurchaseTickets_BonusCardLimit", resourceCulture);
+        public static string PurchaseTickets_LoginForBonusCard => ResourceManager.GetString("PurchaseTickets_LoginForBonusCard", resourceCulture);
+        public static string ShoppingLegend_Online => ResourceManager.GetString("ShoppingLegend_Online", resourceCulture);
+        public static string ShoppingLegend_Desk => ResourceManager.GetString("ShoppingLegend_Desk", resourceCulture);
+        public static string ShoppingLegend_Locked => ResourceManager.GetString("ShoppingLegend_Locked", resourceCulture);
     }
 }

@@ -1,17 +1,19 @@
 using BaseTools.XamarinForms.UI.Extensions;
 using Elvinia.Tickets.Data.Models;
-using Elvinia.Tickets.Extensions.Xaml;
 using Elvinia.Tickets.Views.Controls;
 using Elvinia.Tickets.Views.ViewCells;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using StringResourceExtension = Elvinia.Tickets.Extensions.Xaml.StringResourceExtension;
 
 namespace Elvinia.Tickets.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoryDetailsPage : ContentPage
     {
         public HistoryDetailsPage()
         {
+            // Builds the layout in code, below.
             InitializeComponent();
         }
 
@@ -78,7 +80,7 @@ namespace Elvinia.Tickets.Views
             var scrollView = new ScrollView
             {
                 HorizontalOptions = Device.Idiom == TargetIdiom.Tablet ? LayoutOptions.Center : LayoutOptions.Fill,
-                WidthRequest = GetResource<double>("AdaptivePageWidth"),
+                WidthRequest = GetResource<OnIdiom<double>>("AdaptivePageWidth"),
                 Content = details
             };
             Grid.SetRow(scrollView, 1);

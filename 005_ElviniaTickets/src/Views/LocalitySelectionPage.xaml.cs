@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using BaseTools.Core.Text;
 using BaseTools.XamarinForms.UI;
 using BaseTools.XamarinForms.UI.Extensions;
-using Elvinia.Tickets.Controllers.MessageBus;
-using Elvinia.Tickets.Utils;
 using Elvinia.Tickets.ViewModels;
 using Elvinia.Tickets.Views.Controls;
 using Elvinia.Tickets.Views.ViewCells;

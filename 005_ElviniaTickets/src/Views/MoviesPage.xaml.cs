@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows.Input;
-using BaseTools.Core.Extensions;
 using Elvinia.Tickets.Extensions;
 using Elvinia.Tickets.ViewModels;
 using Elvinia.Tickets.ViewModels.Common;

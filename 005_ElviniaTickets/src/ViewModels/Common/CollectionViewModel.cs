@@ -680,11 +680,7 @@ namespace Elvinia.Tickets.ViewModels.Common
                 var ex = DataStatus.RefreshingError.Exception;
                 var message = SnackbarErrorMessageUtility.GetErrorMessage(ex);
 
-                _snackbarService.ShowSnackbar(
-                    message: message,
-                    backgroundColor: App.MainRedColor,
-                    isDismissOnClick: true,
-                    displayDurationMs: 4500);
+                _snackbarService.ShowSnackbar(message, App.MainRedColor, true, 4500);
             }
         }
 

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Elvinia.Tickets.Views.BonusCard
 {
-    [XamlFilePath("Views/BonusCard/BonusCardTabletPage.xaml")]
     public partial class BonusCardTabletPage : SplitViewPage
     {
         public BonusCardTabletPage()

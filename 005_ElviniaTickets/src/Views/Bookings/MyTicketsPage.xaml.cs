@@ -1,4 +1,3 @@
-using Elvinia.Tickets.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BaseTools.XamarinForms.UI.Extensions;

@@ -184,6 +184,16 @@ namespace Elvinia.Tickets.Views.Controls
 
         #endregion
 
+        /// <summary>
+        /// The layout the ExternalRenderingView descendants draw into (ExternalRenderingView's
+        /// attached GlobalRenderingTarget, set on this control).
+        /// </summary>
+        public Layout<View> GlobalRenderingTarget
+        {
+            get { return ExternalRenderingView.GetGlobalRenderingTarget(this); }
+            set { ExternalRenderingView.SetGlobalRenderingTarget(this, value); }
+        }
+
         #endregion
 
         public DataPlaceholderControl()

@@ -37,6 +37,12 @@ namespace Elvinia.Tickets.Views.Controls
             set => SetValue(RenderingTargetProperty, value);
         }
 
+        public Layout<View> GlobalRenderingTarget
+        {
+            get => GetGlobalRenderingTarget(this);
+            set => SetGlobalRenderingTarget(this, value);
+        }
+
         public static Layout<View> GetGlobalRenderingTarget(BindableObject owner)
         {
             return (Layout<View>)owner.GetValue(GlobalRenderingTargetProperty);

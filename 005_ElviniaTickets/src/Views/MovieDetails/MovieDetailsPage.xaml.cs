@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Elvinia.Tickets.Views.MovieDetails
 {
-    [XamlFilePath("Views/MovieDetails/MovieDetailsPage.xaml")]
     public partial class MovieDetailsPage
     {
         private readonly HeaderTransitionAnimation _headerTransitionAnimation;

@@ -241,7 +241,7 @@ namespace Elvinia.Tickets.Views.Navigation
             // ModalPopped.
             _page.ModalPopping += OnNavigationStarted;
             _page.ModalPushing += _page_ModalPushing;
-            ActualPage = page.MainPage ?? _page;
+            ActualPage = (Element)page.MainPage ?? _page;
             TryAddChild(page.MainPage);
         }
 
@@ -280,7 +280,7 @@ namespace Elvinia.Tickets.Views.Navigation
         {
             ReleaseChildren();
             NotifyAboutNavigation();
-            ActualPage = _page.MainPage ?? _page;
+            ActualPage = (Element)_page.MainPage ?? _page;
             TryAddChild(_page.MainPage);
         }
 

@@ -1,5 +1,4 @@
 using System;
-using Elvinia.Tickets.ViewModels.Base;
 using Elvinia.Tickets.ViewModels.Search;
 using Xamarin.Forms;
 

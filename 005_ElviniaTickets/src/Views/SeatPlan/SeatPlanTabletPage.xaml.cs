@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Elvinia.Tickets.Views.SeatPlan
 {
-	[XamlFilePath("Views/SeatPlan/SeatPlanTabletPage.xaml")]
 	public partial class SeatPlanTabletPage : SplitViewPage, IPageBackswipe
 	{
 		/// <summary>

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Elvinia.Tickets.Views.Styles
 {
-    [XamlFilePath("Views/Styles/DataPlaceholderControlStyles.xaml")]
     public partial class DataPlaceholderControlStyles : ResourceDictionary, ILazyInitializedResources
     {
         /// <summary>

@@ -4,9 +4,15 @@ using Xamarin.Forms.Xaml;
 
 namespace Elvinia.Tickets.Views.Styles
 {
-    [XamlFilePath("Views/Styles/GlobalStyles.xaml")]
     public partial class GlobalStyles : ResourceDictionary, ILazyInitializedResources
     {
+        /// <summary>
+        /// Loads no XAML here, so the dictionary stays empty until lazily initialized.
+        /// </summary>
+        public GlobalStyles()
+        {
+        }
+
         public void Initialize()
         {
             // Parses the linked XAML file and adds its styles to this dictionary.

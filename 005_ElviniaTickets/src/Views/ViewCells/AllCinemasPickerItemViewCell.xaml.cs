@@ -1,4 +1,3 @@
-using Elvinia.Tickets.Views.Partials;
 using Xamarin.Forms;
 
 namespace Elvinia.Tickets.Views.ViewCells

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Elvinia.Tickets.Views.ViewCells {
-    [XamlFilePath("Views/ViewCells/AllLocationsPickerItemViewCell.xaml")]
     public partial class AllLocationsPickerItemViewCell : ExtendedViewCell {
         public AllLocationsPickerItemViewCell() {
             // Builds the XAML grid; label colour follows IsSelected, the pin follows

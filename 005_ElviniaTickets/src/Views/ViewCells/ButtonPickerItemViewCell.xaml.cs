@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Elvinia.Tickets.Views.ViewCells {
-    [XamlFilePath("Views/ViewCells/ButtonPickerItemViewCell.xaml")]
     public partial class ButtonPickerItemViewCell : ExtendedViewCell {
         public ButtonPickerItemViewCell() {
             // Builds the XAML button, which passes this cell's own bound item to Command.

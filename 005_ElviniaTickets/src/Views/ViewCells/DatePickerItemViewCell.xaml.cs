@@ -1,4 +1,3 @@
-using Elvinia.Tickets.Constants;
 using Elvinia.Tickets.Models;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using BaseTools.XamarinForms.UI.Effects;
 using Elvinia.Tickets.Views.Controls;
-using Elvinia.Tickets.Views.Resources;
 using Xamarin.Forms;
 
 namespace Elvinia.Tickets.Views.ViewCells
