@@ -1,11 +1,13 @@
 // Stand-in for the Android device/SDK surface (Android.Content, Android.Content.PM, Android.Net, Android.Provider,
 // Android.Manifest): a context with a real cache folder, the device's resources and theme, intents (an intent
 // naming one of the app's activities launches it, as the device does), and a package manager that resolves
-// intents against the activities installed on the device stand-in.
+// intents against the activities installed on the device stand-in and gives the app's own package info from the
+// AndroidManifest.xml its assembly carries (as an embedded resource of that name).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.StandIn;
@@ -311,6 +313,55 @@ namespace Android.Content.PM
             {
                 return AndroidDevice.InstalledActivities.Where(a => a.Matches(intent)).ToList();
             }
+        }
+
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            var manifest = packageName != Application.Context.PackageName ? null : AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic).Select(a => a.GetManifestResourceStream("AndroidManifest.xml")).FirstOrDefault(m => m != null);
+            if (manifest == null)
+            {
+                throw new NameNotFoundException();
+            }
+            using (manifest)
+            {
+                XNamespace android = "http://schemas.android.com/apk/res/android";
+                var root = XElement.Load(manifest);
+                return new PackageInfo
+                {
+                    VersionName = (string)root.Attribute(android + "versionName"),
+                    LongVersionCode = (long?)root.Attribute(android + "versionCode") ?? 0,
+                    ApplicationInfo = new ApplicationInfo((string)root.Element("application")?.Attribute(android + "label"))
+                };
+            }
+        }
+
+        public class NameNotFoundException : Java.Lang.Exception
+        {
+        }
+    }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string VersionName { get; internal set; }
+
+        public long LongVersionCode { get; internal set; }
+
+        public ApplicationInfo ApplicationInfo { get; internal set; }
+    }
+
+    public class ApplicationInfo : Java.Lang.Object
+    {
+        private readonly string _label;
+
+        internal ApplicationInfo(string label)
+        {
+            _label = label;
+        }
+
+        public string LoadLabel(PackageManager pm)
+        {
+            return _label;
         }
     }
 

@@ -17,6 +17,13 @@ namespace Plugin.PushNotification
 
         public bool IsRegistered { get; private set; }
 
+        /// <summary>
+        /// Builds the device notification of each received push; the app sets it at start.
+        /// </summary>
+        public DefaultPushNotificationHandler NotificationHandler { get; set; }
+
+        public List<AndroidX.Core.App.NotificationCompat.Builder> ShownNotifications { get; } = new List<AndroidX.Core.App.NotificationCompat.Builder>();
+
         public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
         public event EventHandler<PushNotificationErrorEventArgs> OnNotificationError;
         public event EventHandler<PushNotificationDataEventArgs> OnNotificationReceived;
@@ -51,8 +58,16 @@ namespace Plugin.PushNotification
         /// </summary>
         public void ReceiveNotification(IDictionary<string, object> data)
         {
-            if (IsRegistered)
-                OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
+            if (!IsRegistered)
+                return;
+
+            if (NotificationHandler != null)
+            {
+                var builder = new AndroidX.Core.App.NotificationCompat.Builder(Android.App.Application.Context, "default");
+                NotificationHandler.OnBuildNotification(builder, data);
+                ShownNotifications.Add(builder);
+            }
+            OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
         }
 
         /// <summary>

@@ -63,6 +63,20 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application.Current = application;
             application.SendStart();
+
+            // The page set on the window appears, and a page replaced there disappears, as when the
+            // platform shows them.
+            application.PropertyChanging += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    application.MainPage?.SendDisappearing();
+            };
+            application.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    application.MainPage?.SendAppearing();
+            };
+            application.MainPage?.SendAppearing();
         }
     }
 }

@@ -7,13 +7,11 @@ using AndroidX.AppCompat.App;
 using AndroidX.LocalBroadcastManager.Content;
 using Com.Google.Android.Exoplayer2;
 using Com.Google.Android.Exoplayer2.Source;
-using Com.Google.Android.Exoplayer2.Source.Hls;
 using Com.Google.Android.Exoplayer2.Trackselection;
 using Com.Google.Android.Exoplayer2.UI;
 using Com.Google.Android.Exoplayer2.Upstream;
 using Com.Google.Android.Exoplayer2.Util;
 using System;
-using Elvinia.Tickets.Droid;
 using Android.Views;
 
 namespace Elvinia.Tickets.Activities

@@ -50,7 +50,7 @@ namespace Elvinia.Tickets.Renderers
         /// The shared control is first detached and then re-attached, so it always points at this
         /// renderer before the base setup runs.
         /// </summary>
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
            (Element as CustomWebView)?.ApplyNativeControl(null);
            (Element as CustomWebView)?.ApplyNativeControl(this);

@@ -176,7 +176,7 @@ namespace Elvinia.Tickets.Renderers
                 }
                 else
                 {
-                    Linkify.AddLinks(Control, MatchOptions.None);
+                    Linkify.AddLinks(Control, 0);
 
                     Control.MovementMethod = null;
                     Control.SetOnTouchListener(null);

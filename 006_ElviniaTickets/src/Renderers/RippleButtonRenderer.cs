@@ -12,7 +12,6 @@ using Android.Text;
 using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
-using Google.Android.Material.Button;
 using Elvinia.Tickets.Renderers;
 using BaseTools.XamarinForms.Platform.Utility;
 using Elvinia.Tickets.Views.Controls;

@@ -1,0 +1,51 @@
+// The app's start on Android: the launcher activity sets up Xamarin.Forms and the plugins, builds the Autofac
+// container from the modules, and loads the shared app.
+using Acr.UserDialogs;
+using AdvancedTimerPlugin;
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Autofac;
+using BaseTools.Core.DI;
+using BaseTools.XamarinForms.Platform.Bootstrapping;
+using Elvinia.Tickets.Bootstrapping;
+using Elvinia.Tickets.Data.Bootstrapping;
+using Plugin.CurrentActivity;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace Elvinia.Tickets
+{
+    [Activity(Label = "Elvinia Tickets", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    public class MainActivity : FormsAppCompatActivity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            Forms.Init(this, savedInstanceState);
+            CrossCurrentActivity.Current.Activity = this;
+            AdvancedTimerManagerPlatform.Init(this);
+            Plugin.PushNotification.CrossPushNotification.Current.NotificationHandler = new Handlers.PushNotificationHandler();
+
+            // App reads these once, while it is constructed.
+            var metrics = Resources.DisplayMetrics;
+            var statusBarId = Resources.GetIdentifier("status_bar_height", "dimen", "android");
+            App.StatusBarHeight = statusBarId > 0 ? Resources.GetDimensionPixelSize(statusBarId) / metrics.Density : 0;
+            App.DeviceWidth = metrics.WidthPixels / metrics.Density;
+            App.DeviceHeight = metrics.HeightPixels / metrics.Density;
+            App.SafeAreaPadding = new Thickness(0);
+
+            var builder = new ContainerBuilder();
+            builder.RegisterModule<BaseToolsPlatformBootstrapper>();
+            builder.RegisterModule<DataBootstrappingModule>();
+            builder.RegisterModule<ViewModelsModule>();
+            builder.RegisterModule<ServicesModule>();
+            builder.RegisterModule<AndroidServicesModule>();
+            ServiceFactory.Instance = new ServiceFactory(builder.Build());
+            UserDialogs.Instance = ServiceFactory.Instance.Resolve<IUserDialogs>();
+
+            LoadApplication(new App());
+        }
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for Firebase Analytics, an outside service that can't be had here: the screens and events the app
+// reports are kept in memory (none while collection is off) for a test to read.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Elvinia.Tickets.Services
+{
+    public class DroidFirebaseAnalyticsService : IFirebaseAnalyticsService
+    {
+        private readonly List<(string Name, IDictionary<string, string> Parameters)> _events = new List<(string, IDictionary<string, string>)>();
+
+        public bool IsCollectionEnabled { get; private set; } = true;
+
+        public string CurrentScreen { get; private set; }
+
+        public IReadOnlyList<(string Name, IDictionary<string, string> Parameters)> Events
+        {
+            get
+            {
+                lock (_events)
+                    return _events.ToArray();
+            }
+        }
+
+        public void SetAnalyticsCollectionEnabled(bool enabled)
+        {
+            IsCollectionEnabled = enabled;
+        }
+
+        public void SetCurrentScreen(string screenName)
+        {
+            if (IsCollectionEnabled)
+                CurrentScreen = screenName;
+        }
+
+        public void LogEvent(string eventId)
+        {
+            LogEvent(eventId, new Dictionary<string, string>());
+        }
+
+        public void LogEvent(string eventId, string paramName, string value)
+        {
+            LogEvent(eventId, new Dictionary<string, string> { [paramName] = value });
+        }
+
+        public void LogEvent(string eventId, IDictionary<string, string> parameters)
+        {
+            if (!IsCollectionEnabled)
+                return;
+            lock (_events)
+                _events.Add((eventId, parameters?.ToDictionary(p => p.Key, p => p.Value) ?? new Dictionary<string, string>()));
+        }
+    }
+}

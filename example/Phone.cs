@@ -1,0 +1,286 @@
+// The phone's part in the example: it reads the app's current screen as text and acts on it as a
+// person would (tap, type, answer a dialog, go back). It holds no logic of the app.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Acr.UserDialogs;
+using Android.StandIn;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Elvinia.Tickets.Example
+{
+    public class Phone
+    {
+        public UserDialogsImpl Dialogs => UserDialogs.Instance as UserDialogsImpl;
+
+        public Page CurrentPage
+        {
+            get
+            {
+                var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                if (popup != null)
+                    return popup;
+
+                Page page = Application.Current?.MainPage;
+                while (page != null)
+                {
+                    var modal = page.Navigation.ModalStack.LastOrDefault();
+                    if (modal != null && modal != page)
+                    {
+                        page = modal;
+                        continue;
+                    }
+                    if (page is NavigationPage navigation && navigation.CurrentPage != null)
+                        page = navigation.CurrentPage;
+                    else if (page is TabbedPage tabbed && tabbed.CurrentPage != null)
+                        page = tabbed.CurrentPage;
+                    else if (page is FlyoutPage flyout)
+                        page = flyout.Detail;
+                    else
+                        break;
+                }
+                return page;
+            }
+        }
+
+        /// <summary>
+        /// Runs what the app posted to its main thread until it settles.
+        /// </summary>
+        public void Pump(int milliseconds = 300)
+        {
+            MainThread.RunUntil(() => false, TimeSpan.FromMilliseconds(milliseconds));
+        }
+
+        public bool WaitFor(Func<bool> condition, int seconds = 10)
+        {
+            return MainThread.RunUntil(condition, TimeSpan.FromSeconds(seconds));
+        }
+
+        /// <summary>
+        /// The visible elements of the page in reading order, with the rows of its lists.
+        /// </summary>
+        public IEnumerable<Element> Elements(Element root = null)
+        {
+            root = root ?? CurrentPage;
+            if (root == null || root is VisualElement visual && !visual.IsVisible)
+                yield break;
+
+            yield return root;
+            foreach (var child in Children(root))
+            {
+                foreach (var element in Elements(child))
+                    yield return element;
+            }
+        }
+
+        private static IEnumerable<Element> Children(Element element)
+        {
+            if (element is ListView list)
+            {
+                var cells = list.TemplatedItems;
+                for (int i = 0; i < Math.Min(cells.Count, 50); i++)
+                {
+                    if (cells[i] is ViewCell viewCell && viewCell.View != null)
+                        yield return viewCell.View;
+                }
+                yield break;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                yield return child;
+        }
+
+        public static string TextOf(Element element)
+        {
+            switch (element)
+            {
+                case Label label when label.TextType == TextType.Html:
+                    return BaseTools.Core.Utility.HtmlSanitizer.RemoveHtmlFromString(label.Text);
+                case Label label:
+                    return label.FormattedText?.ToString() ?? label.Text;
+                case Button button:
+                    return button.Text;
+                case Entry entry:
+                    return entry.Text;
+                case Editor editor:
+                    return editor.Text;
+                case Page page:
+                    return page.Title;
+                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                    && !view.LogicalChildren.OfType<Label>().Any():
+                    return PictureName(view.BindingContext);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// What a tappable picture without text shows, such as a poster: its item's title or name.
+        /// </summary>
+        private static string PictureName(object item)
+        {
+            foreach (var source in new[] { item, item?.GetType().GetProperty("Model")?.GetValue(item) })
+            {
+                foreach (var name in new[] { "Title", "Name", "MovieTitle" })
+                {
+                    if (source?.GetType().GetProperty(name)?.GetValue(source) is string text && !string.IsNullOrWhiteSpace(text))
+                        return text;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The screen as lines: the title, then labels, fields, buttons and list rows; an open
+        /// dialog last.
+        /// </summary>
+        public List<string> Read()
+        {
+            var lines = new List<string>();
+            var page = CurrentPage;
+            if (page == null)
+                return lines;
+
+            lines.Add($"== {page.Title ?? page.GetType().Name} ==");
+            foreach (var element in Elements(page).Skip(1))
+            {
+                switch (element)
+                {
+                    case Label label when !string.IsNullOrWhiteSpace(TextOf(label)):
+                        lines.Add(TextOf(label).Trim());
+                        break;
+                    case Button button when !string.IsNullOrWhiteSpace(button.Text):
+                        lines.Add($"[{button.Text.Trim()}]");
+                        break;
+                    case Entry entry:
+                        lines.Add($"<{entry.Placeholder}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}>");
+                        break;
+                    case Editor editor:
+                        lines.Add($"<{editor.Placeholder}: {editor.Text}>");
+                        break;
+                    case View picture when TextOf(picture) != null && lines.Last() != $"[{TextOf(picture).Trim()}]":
+                        lines.Add($"[{TextOf(picture).Trim()}]");
+                        break;
+                    case Switch toggle:
+                        lines.Add($"({(toggle.IsToggled ? "on" : "off")})");
+                        break;
+                }
+            }
+
+            foreach (var dialog in Dialogs?.OpenDialogs ?? new List<OpenDialog>())
+            {
+                lines.Add($"!! {dialog.Title} {dialog.Message} {string.Join(" ", dialog.Buttons.Select(b => $"[{b}]"))}".Trim());
+            }
+            return lines;
+        }
+
+        public Element Find(string text)
+        {
+            var elements = Elements().ToList();
+            return elements.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                ?? elements.FirstOrDefault(e => TextOf(e)?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        /// <summary>
+        /// Taps the element showing the text: a button, or the nearest tappable element around it,
+        /// or the list row that holds it.
+        /// </summary>
+        public bool Tap(string text)
+        {
+            var dialog = Dialogs?.OpenDialogs.LastOrDefault();
+            if (dialog != null && dialog.Buttons.Contains(text, StringComparer.OrdinalIgnoreCase))
+            {
+                dialog.Press(dialog.Buttons.First(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase)));
+                return true;
+            }
+
+            var element = Find(text);
+            if (element == null)
+                return false;
+
+            if (element is Page tab && tab.Parent is TabbedPage tabbedPage)
+            {
+                tabbedPage.CurrentPage = tab;
+                return true;
+            }
+
+            for (var current = element; current != null; current = current.Parent)
+            {
+                if (current is Button button)
+                {
+                    button.SendClicked();
+                    return true;
+                }
+
+                if (current is View view)
+                {
+                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if (tap != null)
+                    {
+                        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                            ?.Invoke(tap, new object[] { view });
+                        return true;
+                    }
+                }
+
+                if (current is Cell cell && cell.Parent is ListView list)
+                {
+                    var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                    list.NotifyRowTapped(items.IndexOf(cell.BindingContext), cell);
+                    return true;
+                }
+
+                var command = current.GetType().GetProperty("Command")?.GetValue(current) as System.Windows.Input.ICommand;
+                if (command != null && command.CanExecute(null))
+                {
+                    command.Execute(current.GetType().GetProperty("CommandParameter")?.GetValue(current));
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Types into the field whose placeholder, or the label just before it, shows the name.
+        /// </summary>
+        public bool Type(string field, string value)
+        {
+            var elements = Elements().ToList();
+            InputView input = elements.OfType<Entry>().FirstOrDefault(e => Matches(e.Placeholder, field))
+                ?? (InputView)elements.OfType<Editor>().FirstOrDefault(e => Matches(e.Placeholder, field));
+            if (input == null)
+            {
+                var label = elements.FindIndex(e => e is Label && Matches(TextOf(e), field));
+                input = label < 0 ? null : elements.Skip(label).OfType<InputView>().FirstOrDefault();
+            }
+            if (input == null)
+                return false;
+
+            input.Text = value;
+            return true;
+        }
+
+        private static bool Matches(string shown, string name)
+        {
+            return shown != null && shown.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        public void Back()
+        {
+            var page = CurrentPage;
+            if (page == null)
+                return;
+
+            if (!page.SendBackButtonPressed())
+            {
+                if (page.Navigation.ModalStack.Contains(page))
+                    page.Navigation.PopModalAsync();
+                else if (page.Navigation.NavigationStack.Count > 1)
+                    page.Navigation.PopAsync();
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+// The example plays the phone: it launches the app's MainActivity on the device stand-in, shows
+// the current screen as text and takes typed lines. Start the API stand-in first (see README).
+using System;
+using Android.StandIn;
+
+namespace Elvinia.Tickets.Example
+{
+    public static class Program
+    {
+        private const string Help = "tap <text> | type <field> = <text> | back | show | quit";
+
+        public static int Main(string[] args)
+        {
+            Environment.SetEnvironmentVariable("ELVINIA_API_ADDRESS",
+                args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("ELVINIA_API_ADDRESS") ?? "http://127.0.0.1:5080/");
+
+            MainThread.Prepare();
+            AndroidDevice.Launch<MainActivity>();
+
+            var phone = new Phone();
+            phone.Pump(3000);
+            Show(phone);
+            Console.WriteLine(Help);
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                var space = line.IndexOf(' ');
+                var verb = space < 0 ? line : line.Substring(0, space);
+                var rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+
+                switch (verb.ToLowerInvariant())
+                {
+                    case "quit":
+                        return 0;
+                    case "tap":
+                        if (!phone.Tap(rest))
+                            Console.WriteLine($"nothing shows \"{rest}\"");
+                        break;
+                    case "type":
+                        var parts = rest.Split(new[] { '=' }, 2);
+                        if (parts.Length < 2 || !phone.Type(parts[0].Trim(), parts[1].Trim()))
+                            Console.WriteLine($"no field \"{parts[0].Trim()}\"");
+                        break;
+                    case "back":
+                        phone.Back();
+                        break;
+                    case "show":
+                        break;
+                    default:
+                        Console.WriteLine(Help);
+                        continue;
+                }
+
+                phone.Pump(1500);
+                Show(phone);
+            }
+            return 0;
+        }
+
+        private static void Show(Phone phone)
+        {
+            Console.WriteLine();
+            foreach (var text in phone.Read())
+                Console.WriteLine(text);
+        }
+    }
+}

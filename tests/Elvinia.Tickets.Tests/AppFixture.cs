@@ -1,0 +1,104 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.StandIn;
+using Elvinia.Tickets.Example;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+namespace Elvinia.Tickets.Tests
+{
+    /// <summary>
+    /// Starts the API stand-in in-process, points the app at it and launches MainActivity on the
+    /// device stand-in, on a main thread of its own that keeps pumping. Tests act on the app
+    /// through OnMain, as the phone would.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        private readonly Thread _mainThread;
+        private volatile bool _stopping;
+
+        public AppFixture()
+        {
+            Server = ElviniaApi.ElviniaApiServer.Start(0);
+            Environment.SetEnvironmentVariable("ELVINIA_API_ADDRESS", ElviniaApi.ElviniaApiServer.AddressOf(Server));
+
+            Exception launchError = null;
+            var launched = new ManualResetEventSlim();
+            _mainThread = new Thread(() =>
+            {
+                MainThread.Prepare();
+                try
+                {
+                    AndroidDevice.Launch<MainActivity>();
+                }
+                catch (Exception e)
+                {
+                    launchError = e;
+                }
+                launched.Set();
+                while (!_stopping)
+                {
+                    if (MainThread.RunPending() == 0)
+                        Thread.Sleep(5);
+                }
+            }) { IsBackground = true, Name = "main" };
+            _mainThread.Start();
+            launched.Wait();
+            if (launchError != null)
+                throw launchError;
+        }
+
+        public WebApplication Server { get; }
+
+        public ElviniaApi.State State => ElviniaApi.ElviniaApiServer.StateOf(Server);
+
+        public Phone Phone { get; } = new Phone();
+
+        public T OnMain<T>(Func<T> func)
+        {
+            var result = new TaskCompletionSource<T>();
+            MainThread.Post(() =>
+            {
+                try
+                {
+                    result.SetResult(func());
+                }
+                catch (Exception e)
+                {
+                    result.SetException(e);
+                }
+            });
+            return result.Task.GetAwaiter().GetResult();
+        }
+
+        public void OnMain(Action action) => OnMain(() => { action(); return true; });
+
+        /// <summary>
+        /// Waits until the condition, checked on the main thread, holds.
+        /// </summary>
+        public bool WaitFor(Func<bool> condition, int seconds = 15)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < deadline)
+            {
+                if (OnMain(condition))
+                    return true;
+                Thread.Sleep(50);
+            }
+            return false;
+        }
+
+        public void Dispose()
+        {
+            _stopping = true;
+            _mainThread.Join(2000);
+            Server.DisposeAsync().AsTask().Wait();
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
