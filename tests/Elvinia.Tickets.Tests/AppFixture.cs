@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.StandIn;
@@ -87,6 +88,50 @@ namespace Elvinia.Tickets.Tests
                 Thread.Sleep(50);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Runs an async step of the app on the main thread and waits for it.
+        /// </summary>
+        public void OnMainAsync(Func<Task> step)
+        {
+            OnMain(() => step()).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Back to the first screen: signed out, dialogs closed, popups and pushed pages gone, the
+        /// Movies tab showing.
+        /// </summary>
+        public void Reset()
+        {
+            OnMain(() =>
+            {
+                foreach (var dialog in Phone.Dialogs.OpenDialogs.ToList())
+                    dialog.Dispose();
+            });
+            var accountService = BaseTools.Core.DI.ServiceFactory.Instance.Resolve<Elvinia.Tickets.Services.IAccountService>();
+            if (OnMain(() => accountService.IsLoggedIn))
+                OnMainAsync(() => accountService.SignOut());
+            OnMainAsync(async () =>
+            {
+                while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
+                await ((App)Xamarin.Forms.Application.Current).ResetNavigationStack();
+            });
+            OnMain(() =>
+            {
+                var tabs = ((Elvinia.Tickets.Views.Navigation.CustomFreshTabbedFONavigationContainer)Xamarin.Forms.Application.Current.MainPage).FirstTabbedPage;
+                tabs.CurrentPage = tabs.Children[0];
+            });
+        }
+
+        /// <summary>
+        /// Signs in through the app's own account service, for jobs that start signed in.
+        /// </summary>
+        public void SignIn(string email = "demo@tickets.example", string password = "Demo1234")
+        {
+            var accountService = BaseTools.Core.DI.ServiceFactory.Instance.Resolve<Elvinia.Tickets.Services.IAccountService>();
+            OnMainAsync(() => accountService.SignIn(email, password));
         }
 
         public void Dispose()
