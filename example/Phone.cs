@@ -47,6 +47,30 @@ namespace Elvinia.Tickets.Example
         }
 
         /// <summary>
+        /// The tab bar, while the current page is one of its tabs.
+        /// </summary>
+        public TabbedPage Tabs
+        {
+            get
+            {
+                var page = CurrentPage;
+                return page?.Parent is TabbedPage tabbed && tabbed.Navigation.ModalStack.Count == 0 ? tabbed : null;
+            }
+        }
+
+        /// <summary>
+        /// A tab shows its title, or else its icon, named here by the icon's file.
+        /// </summary>
+        public static string TabName(Page tab)
+        {
+            if (!string.IsNullOrWhiteSpace(tab.Title))
+                return tab.Title;
+
+            var icon = (tab.IconImageSource as FileImageSource)?.File ?? string.Empty;
+            return System.IO.Path.GetFileNameWithoutExtension(icon).Replace("ic_tapbar_", string.Empty);
+        }
+
+        /// <summary>
         /// Runs what the app posted to its main thread until it settles.
         /// </summary>
         public void Pump(int milliseconds = 300)
@@ -170,6 +194,10 @@ namespace Elvinia.Tickets.Example
                 }
             }
 
+            var tabs = Tabs;
+            if (tabs != null)
+                lines.Add("tabs: " + string.Join(" ", tabs.Children.Select(t => t == page ? $"({TabName(t)})" : TabName(t))));
+
             foreach (var dialog in Dialogs?.OpenDialogs ?? new List<OpenDialog>())
             {
                 lines.Add($"!! {dialog.Title} {dialog.Message} {string.Join(" ", dialog.Buttons.Select(b => $"[{b}]"))}".Trim());
@@ -197,15 +225,16 @@ namespace Elvinia.Tickets.Example
                 return true;
             }
 
+            var tab = Tabs?.Children.FirstOrDefault(t => string.Equals(TabName(t), text, StringComparison.OrdinalIgnoreCase));
+            if (tab != null)
+            {
+                Tabs.CurrentPage = tab;
+                return true;
+            }
+
             var element = Find(text);
             if (element == null)
                 return false;
-
-            if (element is Page tab && tab.Parent is TabbedPage tabbedPage)
-            {
-                tabbedPage.CurrentPage = tab;
-                return true;
-            }
 
             for (var current = element; current != null; current = current.Parent)
             {
