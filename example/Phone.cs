@@ -25,14 +25,9 @@ namespace Elvinia.Tickets.Example
                     return popup;
 
                 Page page = Application.Current?.MainPage;
+                page = page?.Navigation.ModalStack.LastOrDefault() ?? page;
                 while (page != null)
                 {
-                    var modal = page.Navigation.ModalStack.LastOrDefault();
-                    if (modal != null && modal != page)
-                    {
-                        page = modal;
-                        continue;
-                    }
                     if (page is NavigationPage navigation && navigation.CurrentPage != null)
                         page = navigation.CurrentPage;
                     else if (page is TabbedPage tabbed && tabbed.CurrentPage != null)
@@ -104,6 +99,8 @@ namespace Elvinia.Tickets.Example
         {
             if (element is ListView list)
             {
+                if (((IListViewController)list).HeaderElement is Element header)
+                    yield return header;
                 var cells = list.TemplatedItems;
                 for (int i = 0; i < Math.Min(cells.Count, 50); i++)
                 {
@@ -133,6 +130,8 @@ namespace Elvinia.Tickets.Example
                     return editor.Text;
                 case Page page:
                     return page.Title;
+                case Image image when image.Source is FileImageSource file && file.File?.StartsWith("ic_checkbox") == true:
+                    return file.File.Contains("active") ? "checkbox on" : "checkbox off";
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                     && !view.LogicalChildren.OfType<Label>().Any():
                     return PictureName(view.BindingContext);
@@ -196,7 +195,11 @@ namespace Elvinia.Tickets.Example
 
             var tabs = Tabs;
             if (tabs != null)
-                lines.Add("tabs: " + string.Join(" ", tabs.Children.Select(t => t == page ? $"({TabName(t)})" : TabName(t))));
+            {
+                // The tab bar marks the account tab with a dot (here *) while the app shows its indicator.
+                var marked = App.GetMyAccountIndicator(tabs) ? tabs.Children[App.UserAccountTabIndex] : null;
+                lines.Add("tabs: " + string.Join(" ", tabs.Children.Select(t => (t == page ? $"({TabName(t)})" : TabName(t)) + (t == marked ? "*" : string.Empty))));
+            }
 
             foreach (var dialog in Dialogs?.OpenDialogs ?? new List<OpenDialog>())
             {
@@ -228,7 +231,11 @@ namespace Elvinia.Tickets.Example
             var tab = Tabs?.Children.FirstOrDefault(t => string.Equals(TabName(t), text, StringComparison.OrdinalIgnoreCase));
             if (tab != null)
             {
-                Tabs.CurrentPage = tab;
+                // A tab whose content opens modally opens it on touch, as the tab bar renderer does.
+                if (tab is Elvinia.Tickets.Views.Navigation.ITabBarModalContainerPage modalTab)
+                    modalTab.ShowModalPage();
+                else
+                    Tabs.CurrentPage = tab;
                 return true;
             }
 
@@ -236,6 +243,14 @@ namespace Elvinia.Tickets.Example
             if (element == null)
                 return false;
 
+            // A title without a tappable part of its own: the field under it is tapped.
+            var elements = Elements().ToList();
+            return TapAt(element) || element is Label
+                && TapAt(elements.Skip(elements.IndexOf(element)).OfType<InputView>().FirstOrDefault());
+        }
+
+        private static bool TapAt(Element element)
+        {
             for (var current = element; current != null; current = current.Parent)
             {
                 if (current is Button button)

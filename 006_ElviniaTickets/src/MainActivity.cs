@@ -44,6 +44,7 @@ namespace Elvinia.Tickets
             builder.RegisterModule<AndroidServicesModule>();
             ServiceFactory.Instance = new ServiceFactory(builder.Build());
             UserDialogs.Instance = ServiceFactory.Instance.Resolve<IUserDialogs>();
+            new BaseTools.Core.Services.GlobalResourceManager(ServiceFactory.Instance.Resolve<BaseTools.Core.Services.ILocalize>()) { DefaultResourceManager = Tickets.Resources.StringResources.ResourceManager };
 
             LoadApplication(new App());
         }

@@ -42,8 +42,8 @@ namespace FreshMvvm
             }
             model.WirePage(page);
             model.CoreMethods = new PageModelCoreMethods(page, model);
-            page.BindingContext = model;
             model.Init(initData);
+            page.BindingContext = model;
             return page;
         }
 
