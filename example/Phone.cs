@@ -9,6 +9,7 @@ using Acr.UserDialogs;
 using Android.StandIn;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace Elvinia.Tickets.Example
 {
@@ -106,6 +107,12 @@ namespace Elvinia.Tickets.Example
                 {
                     if (cells[i] is ViewCell viewCell && viewCell.View != null)
                         yield return viewCell.View;
+                    // A grouped list shows each group's rows under its header.
+                    foreach (var row in list.IsGroupingEnabled ? ((ITemplatedItemsList<Cell>)cells).GetGroup(i).OfType<ViewCell>().Take(50) : Enumerable.Empty<ViewCell>())
+                    {
+                        if (row.View != null)
+                            yield return row.View;
+                    }
                 }
                 yield break;
             }
@@ -157,8 +164,8 @@ namespace Elvinia.Tickets.Example
         }
 
         /// <summary>
-        /// The screen as lines: the title, then labels, fields, buttons and list rows; an open
-        /// dialog last.
+        /// The screen as lines: the title, then labels, fields, buttons, list rows and a web page's
+        /// text; a snackbar (~~) and an open dialog (!!) last.
         /// </summary>
         public List<string> Read()
         {
@@ -190,6 +197,9 @@ namespace Elvinia.Tickets.Example
                     case Switch toggle:
                         lines.Add($"({(toggle.IsToggled ? "on" : "off")})");
                         break;
+                    case WebView web when WebViews.PageOf(web) != null:
+                        lines.AddRange(WebViews.PageOf(web).Lines);
+                        break;
                 }
             }
 
@@ -201,6 +211,10 @@ namespace Elvinia.Tickets.Example
                 lines.Add("tabs: " + string.Join(" ", tabs.Children.Select(t => (t == page ? $"({TabName(t)})" : TabName(t)) + (t == marked ? "*" : string.Empty))));
             }
 
+            var snackbar = (BaseTools.Core.DI.ServiceFactory.Instance?.Resolve<Services.ISnackbarService>() as Services.DroidSnackbarService)?.CurrentText;
+            if (snackbar != null)
+                lines.Add($"~~ {snackbar}");
+
             foreach (var dialog in Dialogs?.OpenDialogs ?? new List<OpenDialog>())
             {
                 lines.Add($"!! {dialog.Title} {dialog.Message} {string.Join(" ", dialog.Buttons.Select(b => $"[{b}]"))}".Trim());
@@ -211,8 +225,26 @@ namespace Elvinia.Tickets.Example
         public Element Find(string text)
         {
             var elements = Elements().ToList();
-            return elements.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), text, StringComparison.OrdinalIgnoreCase))
-                ?? elements.FirstOrDefault(e => TextOf(e)?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            return elements.FirstOrDefault(e => string.Equals(Spaced(TextOf(e))?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                ?? elements.FirstOrDefault(e => Spaced(TextOf(e))?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        /// <summary>
+        /// The text as typed: the no-break spaces of formatted times and prices as plain spaces.
+        /// </summary>
+        private static string Spaced(string text) => text?.Replace('\u202F', ' ').Replace('\u00A0', ' ');
+
+        /// <summary>
+        /// A view in a grid cell without a tap of its own lets the tap through to a tappable view
+        /// beneath it in the same cell.
+        /// </summary>
+        private static View TappableBeneath(View view)
+        {
+            if (!(view.Parent is Grid grid))
+                return null;
+            return grid.Children.TakeWhile(c => c != view).Reverse().FirstOrDefault(c => c.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                && Grid.GetRow(c) <= Grid.GetRow(view) && Grid.GetRow(view) < Grid.GetRow(c) + Grid.GetRowSpan(c)
+                && Grid.GetColumn(c) <= Grid.GetColumn(view) && Grid.GetColumn(view) < Grid.GetColumn(c) + Grid.GetColumnSpan(c));
         }
 
         /// <summary>
@@ -239,6 +271,10 @@ namespace Elvinia.Tickets.Example
                 return true;
             }
 
+            var web = Elements().OfType<WebView>().FirstOrDefault(w => WebViews.PageOf(w)?.Links.ContainsKey(text) == true);
+            if (web != null)
+                return WebViews.Follow(web, text);
+
             var element = Find(text);
             if (element == null)
                 return false;
@@ -261,6 +297,7 @@ namespace Elvinia.Tickets.Example
 
                 if (current is View view)
                 {
+                    view = view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? view : TappableBeneath(view) ?? view;
                     var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                     if (tap != null)
                     {

@@ -47,10 +47,10 @@ namespace AdvancedTimerPlugin
         /// <returns>An AdvancedTimer.</returns>
         public AdvancedTimer StartNew(TimeSpan interval, Action callback, bool isForegroundOnly)
         {
-            // Uptime milliseconds cast to int serve as the timer id; two timers started in the
-            // same millisecond share an id, and the second TryAdd fails, leaving that timer
-            // untracked.
+            // Uptime milliseconds cast to int serve as the timer id; a timer started in the same
+            // millisecond as a running one takes the next free id, so each keeps its own alarm.
             var now = (int)SystemClock.UptimeMillis();
+            while (TimersCollection.ContainsKey(now)) now++;
             var alarmIntent = new Intent(_context, typeof(AlarmReceiver));
 
             alarmIntent.PutExtra(

@@ -158,7 +158,15 @@ namespace ElviniaApi
             {
                 var payment = c.S.Payments.GetValueOrDefault(c.Route("id")) ?? throw Call.NotFound("Payment");
                 var state = payment.Paid ? "paid" : payment.Failed || Lapsed(c, payment) ? "failed" : "waiting for the payment provider";
-                return MediaEndpoints.Html("Card payment", "Payment " + payment.Id + " of " + (payment.AmountCents / 100.0).ToString("0.00") + ": " + state + ".");
+                return MediaEndpoints.Html("Card payment", "Payment " + payment.Id + " of " + (payment.AmountCents / 100.0).ToString("0.00") + ": " + state + ".",
+                    "<p><a href=\"/payment/page/" + payment.Id + "/pay\">Pay</a></p>");
+            });
+            // The provider's answer, sent back to the app's return address: paid only if a test marked it so, else declined.
+            app.On("GET", "/payment/page/{id}/pay", c =>
+            {
+                var payment = c.S.Payments.GetValueOrDefault(c.Route("id")) ?? throw Call.NotFound("Payment");
+                payment.Failed |= !payment.Paid;
+                return Results.Redirect("/purchase/payment/" + (payment.Paid ? "success" : "error") + "?orderId=" + payment.Id);
             });
             app.On("GET", "/payment/success/{id}", c => MediaEndpoints.Html("Card payment", "Nothing to pay for order " + c.Route("id") + "."));
             app.On("POST", "/test/orders/{id}/paid", c => c.S.MarkPaid(c.Route("id")) ? new { result = true } : throw Call.Bad("No pending payment " + c.Route("id") + " can be completed."));

@@ -2,7 +2,7 @@
 // only an Android build has): Forms.Init loads the app's assemblies, puts headless platform services into
 // Xamarin.Forms and registers their [assembly: ExportRenderer/ExportEffect/ResolutionGroupName/Dependency]
 // attributes through Xamarin.Forms' own registrar; LoadApplication makes the app current and starts it. Nothing is
-// rendered: pages and views live only as Xamarin.Forms elements.
+// rendered: pages and views live only as Xamarin.Forms elements (a WebView loads its page headlessly, WebViews.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +62,7 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             Application.Current = application;
+            WebViews.Track(application);
             application.SendStart();
 
             // The page set on the window appears, and a page replaced there disappears, as when the

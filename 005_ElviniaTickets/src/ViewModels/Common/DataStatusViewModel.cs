@@ -215,6 +215,7 @@ namespace Elvinia.Tickets.ViewModels.Common
         {
             this.IsRefreshing = false;
             this.IsInitiallyLoading = false;
+            this.IsRefresingSilently = false;
             this.IsEmpty = false;
             this.IsDataLoaded = false;
 

@@ -203,7 +203,8 @@ namespace Elvinia.Tickets.Views.Controls
                 return false;
             }
 
-            if (!Uri.TryCreate(resultUrl, UriKind.Absolute, out var expected))
+            // On Unix a path such as "/purchase/payment/success" parses as a file address.
+            if (!Uri.TryCreate(resultUrl, UriKind.Absolute, out var expected) || expected.IsFile)
             {
                 return current.AbsolutePath.Contains(resultUrl);
             }

@@ -87,7 +87,7 @@ namespace Elvinia.Tickets.Views.Controls
                 {
                     var button = new Button
                     {
-                        Text = $"{Rows[i].PhysicalName}-{seat.Position.ColumnIndex + 1}",
+                        Text = $"{Rows[i].PhysicalName}-{Rows[i].Seats.IndexOf(seat) + 1}",
                         BackgroundColor = Color.Transparent,
                         TextColor = Color.Transparent,
                         Command = SeatsSelectCommand,
