@@ -78,6 +78,10 @@ namespace Xamarin.Forms.Platform.Android
                     application.MainPage?.SendAppearing();
             };
             application.MainPage?.SendAppearing();
+
+            // An activity started to view a link hands the link to the app.
+            if (Intent?.Action == Intent.ActionView && Intent.Data != null)
+                application.SendOnAppLinkRequestReceived(new Uri(Intent.Data.ToString()));
         }
     }
 }

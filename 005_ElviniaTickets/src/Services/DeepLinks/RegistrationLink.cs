@@ -10,7 +10,7 @@ namespace Elvinia.Tickets.Services.DeepLinks
     {
         public RegistrationLink()
         {
-            PathPattern = "/deeplinks/registration";
+            PathPattern = "deeplinks/registration";
         }
 
         public override void OnLinkParsed(DeepLinkParsingResult result)
