@@ -10,13 +10,11 @@ using Elvinia.Tickets.Services;
 using Elvinia.Tickets.ViewModels;
 using Elvinia.Tickets.ViewModels.CinemaDetails;
 using Elvinia.Tickets.ViewModels.Common;
-using Elvinia.Tickets.ViewModels.Login;
 using Elvinia.Tickets.Views;
 using Elvinia.Tickets.Views.CinemaDetails;
 using Elvinia.Tickets.Views.EventDetails;
 using Elvinia.Tickets.Views.Login;
 using Elvinia.Tickets.Views.MovieDetails;
-using Elvinia.Tickets.Views.Navigation;
 using Plugin.PushNotification;
 using Xamarin.Forms;
 using Xunit;
@@ -38,14 +36,9 @@ namespace Elvinia.Tickets.Tests
 
         private static PushNotificationManager Push => CrossPushNotification.Current;
 
-        // Read these on the main thread.
-        private static TabbedPage Tabs => ((CustomFreshTabbedFONavigationContainer)Application.Current.MainPage).FirstTabbedPage;
+        private Page Top => _app.OnMain(() => _app.Phone.CurrentPage);
 
-        /// <summary>
-        /// The page on top, also inside a modal navigation.
-        /// </summary>
-        private Page Top => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is NavigationPage modal
-            ? modal.CurrentPage : _app.Phone.CurrentPage;
+        private void Tap(string text) => Assert.True(_app.OnMain(() => _app.Phone.Tap(text)), "nothing shows " + text);
 
         private void OpenLink(string path)
         {
@@ -74,7 +67,7 @@ namespace Elvinia.Tickets.Tests
             OpenLink($"deeplinks/movie/m03?cinemaId=102&date={date:yyyy-MM-dd}");
 
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is CinemaDetailsPage && _app.Phone.Read().Contains("[Elvinia Northbridge Mall]")));
-            var details = (CinemaDetailsViewModel)_app.OnMain(() => Top.BindingContext);
+            var details = (CinemaDetailsViewModel)Top.BindingContext;
             Assert.Equal(date, _app.OnMain(() => details.Filters.Dates.SelectedDate.Date));
         }
 
@@ -102,7 +95,7 @@ namespace Elvinia.Tickets.Tests
             if (signedIn)
             {
                 Assert.True(_app.WaitFor(() => _app.Phone.Dialogs.OpenDialogs.Any(d => d.Message == StringResources.Info_YouAreAlreadyRegistered)));
-                Assert.IsType<MoviesPage>(_app.OnMain(() => Top));
+                Assert.IsType<MoviesPage>(Top);
             }
             else
             {
@@ -120,16 +113,10 @@ namespace Elvinia.Tickets.Tests
                     device.User = null;
             }
 
-            // The account tab opens the log-in page on a touch, as the tab bar does.
-            _app.OnMain(() => ((ITabBarModalContainerPage)Tabs.Children[App.UserAccountTabIndex]).ShowModalPage());
-            LoginViewModel login = null;
-            Assert.True(_app.WaitFor(() => (login = Top.BindingContext as LoginViewModel) != null));
-            _app.OnMain(() =>
-            {
-                login.Email = Demo;
-                login.Password = "Demo1234";
-                login.SignInCommand.Execute(null);
-            });
+            Tap("profile");
+            Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is LoginPage));
+            Assert.True(_app.OnMain(() => _app.Phone.Type("Email", Demo) && _app.Phone.Type("Password", "Demo1234")));
+            Tap("LOG IN");
 
             Assert.True(_app.WaitFor(() =>
             {
@@ -160,7 +147,8 @@ namespace Elvinia.Tickets.Tests
         {
             _app.Reset();
             _app.SignIn();
-            var account = (MyAccountViewModel)_app.OnMain(() => Tabs.Children[App.UserAccountTabIndex].BindingContext);
+            Tap("profile");
+            var account = (MyAccountViewModel)Top.BindingContext;
             var counter = account.Items.Single(i => i.MenuItem == MenuItem.MyAccountNotifications);
             int unread;
             lock (_app.State)
@@ -191,7 +179,7 @@ namespace Elvinia.Tickets.Tests
                 lock (_app.State)
                     return note.IsRead;
             }));
-            Assert.True(_app.WaitFor(() => Top.GetType() == page && (shown == null || _app.Phone.Elements(Top).Select(Example.Phone.TextOf).Contains(shown))));
+            Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage.GetType() == page && (shown == null || _app.Phone.Read().Any(line => line.Trim('[', ']') == shown))));
         }
 
         [Theory]
@@ -254,9 +242,9 @@ namespace Elvinia.Tickets.Tests
             var analytics = ServiceFactory.Instance.Resolve<DroidFirebaseAnalyticsService>();
             var before = analytics.Events.Count;
 
-            _app.OnMain(() => Tabs.CurrentPage = Tabs.Children[1]);
+            Tap("cinemas");
             Assert.True(_app.WaitFor(() => _app.Phone.Read().Contains("[Elvinia Northbridge Mall]")));
-            Assert.True(_app.OnMain(() => _app.Phone.Tap("Elvinia Northbridge Mall")));
+            Tap("Elvinia Northbridge Mall");
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is CinemaDetailsPage));
 
             var screens = analytics.Events.Skip(before).Select(e => e.Name).Where(n => n.StartsWith("SCR_")).ToList();
@@ -270,7 +258,7 @@ namespace Elvinia.Tickets.Tests
             var analytics = ServiceFactory.Instance.Resolve<DroidFirebaseAnalyticsService>();
             var before = analytics.Events.Count;
 
-            Assert.True(_app.OnMain(() => _app.Phone.Tap("All locations")));
+            Tap("All locations");
 
             Assert.True(_app.WaitFor(() => analytics.Events.Skip(before).Any(e => e.Name == "SCR_Location_Picker")));
         }
