@@ -15,6 +15,8 @@ namespace Elvinia.Tickets.Example
 {
     public class Phone
     {
+        private int _startedShown;
+
         public UserDialogsImpl Dialogs => UserDialogs.Instance as UserDialogsImpl;
 
         public Page CurrentPage
@@ -129,6 +131,8 @@ namespace Elvinia.Tickets.Example
                     return BaseTools.Core.Utility.HtmlSanitizer.RemoveHtmlFromString(label.Text);
                 case Label label:
                     return label.FormattedText?.ToString() ?? label.Text;
+                case Button button when string.IsNullOrEmpty(button.Text) && button.ImageSource is FileImageSource icon:
+                    return IconName(icon.File);
                 case Button button:
                     return button.Text;
                 case Entry entry:
@@ -138,13 +142,25 @@ namespace Elvinia.Tickets.Example
                 case Page page:
                     return page.Title;
                 case Image image when image.Source is FileImageSource file && file.File?.StartsWith("ic_checkbox") == true:
-                    return file.File.Contains("active") ? "checkbox on" : "checkbox off";
+                    return IconName(file.File);
+                case ImageButton icon when icon.Source is FileImageSource file:
+                    return IconName(file.File);
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                     && !view.LogicalChildren.OfType<Label>().Any():
                     return PictureName(view.BindingContext);
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// What an icon shows, named by its file: a check box as on or off.
+        /// </summary>
+        private static string IconName(string file)
+        {
+            if (file.StartsWith("ic_checkbox"))
+                return file.Contains("active") ? "checkbox on" : "checkbox off";
+            return System.IO.Path.GetFileNameWithoutExtension(file).Replace("ic_", string.Empty);
         }
 
         /// <summary>
@@ -182,8 +198,8 @@ namespace Elvinia.Tickets.Example
                     case Label label when !string.IsNullOrWhiteSpace(TextOf(label)):
                         lines.Add(TextOf(label).Trim());
                         break;
-                    case Button button when !string.IsNullOrWhiteSpace(button.Text):
-                        lines.Add($"[{button.Text.Trim()}]");
+                    case Button button when !string.IsNullOrWhiteSpace(TextOf(button)):
+                        lines.Add($"[{TextOf(button).Trim()}]");
                         break;
                     case Entry entry:
                         lines.Add($"<{entry.Placeholder}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}>");
@@ -197,10 +213,28 @@ namespace Elvinia.Tickets.Example
                     case Switch toggle:
                         lines.Add($"({(toggle.IsToggled ? "on" : "off")})");
                         break;
+                    case ListView list when !list.IsGroupingEnabled:
+                        // The rows on the screen appear, as when the list is scrolled through.
+                        foreach (var cell in list.TemplatedItems.Take(50).ToList())
+                            ((IListViewController)list).SendCellAppearing(cell);
+                        break;
                     case WebView web when WebViews.PageOf(web) != null:
                         lines.AddRange(WebViews.PageOf(web).Lines);
                         break;
                 }
+            }
+
+            lock (AndroidDevice.StartedActivities)
+            {
+                // What the app handed to the device since the last look: a share sheet, a mail or wallet app.
+                foreach (var intent in AndroidDevice.StartedActivities.Skip(_startedShown).Where(i => i.ComponentType == null))
+                {
+                    var target = intent.GetParcelableExtra(Android.Content.Intent.ExtraIntent) as Android.Content.Intent ?? intent;
+                    var to = target.GetStringArrayExtra(Android.Content.Intent.ExtraEmail);
+                    var extras = new[] { to == null ? null : string.Join(", ", to), target.GetStringExtra(Android.Content.Intent.ExtraSubject), target.GetStringExtra(Android.Content.Intent.ExtraText) };
+                    lines.Add($">> {target.Action} {target.Data?.ToString() ?? target.Type} {string.Join(" | ", extras.Where(e => !string.IsNullOrEmpty(e)))}".Trim());
+                }
+                _startedShown = AndroidDevice.StartedActivities.Count;
             }
 
             var tabs = Tabs;
@@ -240,7 +274,8 @@ namespace Elvinia.Tickets.Example
         /// </summary>
         private static View TappableBeneath(View view)
         {
-            if (!(view.Parent is Grid grid))
+            // A layout on top covers what lies beneath it (a swipeable row's hidden actions).
+            if (!(view.Parent is Grid grid) || view is Layout)
                 return null;
             return grid.Children.TakeWhile(c => c != view).Reverse().FirstOrDefault(c => c.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                 && Grid.GetRow(c) <= Grid.GetRow(view) && Grid.GetRow(view) < Grid.GetRow(c) + Grid.GetRowSpan(c)
@@ -279,6 +314,15 @@ namespace Elvinia.Tickets.Example
             if (element == null)
                 return false;
 
+            // A link inside a text: the span showing the text, with its own tap.
+            var spanTap = (element as Label)?.FormattedText?.Spans.Where(span => Matches(Spaced(span.Text), text))
+                .SelectMany(span => span.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
+            if (spanTap?.Command != null)
+            {
+                spanTap.Command.Execute(spanTap.CommandParameter);
+                return true;
+            }
+
             // A title without a tappable part of its own: the field under it is tapped.
             var elements = Elements().ToList();
             return TapAt(element) || element is Label
@@ -310,7 +354,11 @@ namespace Elvinia.Tickets.Example
                 if (current is Cell cell && cell.Parent is ListView list)
                 {
                     var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-                    list.NotifyRowTapped(items.IndexOf(cell.BindingContext), cell);
+                    var group = items.FindIndex(g => list.IsGroupingEnabled && g is IEnumerable rows && rows.Cast<object>().Contains(cell.BindingContext));
+                    if (group >= 0)
+                        list.NotifyRowTapped(group, ((IEnumerable)items[group]).Cast<object>().ToList().IndexOf(cell.BindingContext), cell);
+                    else
+                        list.NotifyRowTapped(items.IndexOf(cell.BindingContext), cell);
                     return true;
                 }
 
@@ -357,7 +405,9 @@ namespace Elvinia.Tickets.Example
 
             if (!page.SendBackButtonPressed())
             {
-                if (page.Navigation.ModalStack.Contains(page))
+                if (page is Rg.Plugins.Popup.Pages.PopupPage popup)
+                    PopupNavigation.Instance.RemovePageAsync(popup);
+                else if (page.Navigation.ModalStack.Contains(page))
                     page.Navigation.PopModalAsync();
                 else if (page.Navigation.NavigationStack.Count > 1)
                     page.Navigation.PopAsync();
