@@ -87,7 +87,7 @@ namespace Elvinia.Tickets.Example
         public IEnumerable<Element> Elements(Element root = null)
         {
             root = root ?? CurrentPage;
-            if (root == null || root is VisualElement visual && !visual.IsVisible)
+            if (root == null || root is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
                 yield break;
 
             yield return root;
@@ -134,7 +134,14 @@ namespace Elvinia.Tickets.Example
                 case Button button when string.IsNullOrEmpty(button.Text) && button.ImageSource is FileImageSource icon:
                     return IconName(icon.File);
                 case Button button:
-                    return button.Text;
+                    return string.IsNullOrEmpty(button.Text) ? IconName(button.ImageSource) : button.Text;
+                case BaseTools.XamarinForms.UI.Controls.ImageButton imageButton:
+                    return IconName(imageButton.Source);
+                case ImageButton imageButton:
+                    return IconName(imageButton.Source);
+                case Xamarin.Forms.CarouselView carousel:
+                    var shown = carousel.ItemsSource?.Cast<object>().ElementAtOrDefault(carousel.Position);
+                    return shown is string url ? FileOf(url) : PictureName(shown);
                 case Entry entry:
                     return entry.Text;
                 case Editor editor:
@@ -143,11 +150,9 @@ namespace Elvinia.Tickets.Example
                     return page.Title;
                 case Image image when image.Source is FileImageSource file && file.File?.StartsWith("ic_checkbox") == true:
                     return IconName(file.File);
-                case ImageButton icon when icon.Source is FileImageSource file:
-                    return IconName(file.File);
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                     && !view.LogicalChildren.OfType<Label>().Any():
-                    return PictureName(view.BindingContext);
+                    return IconName(view) ?? PictureName(view.GetType().GetProperty("CommandParameter")?.GetValue(view)) ?? PictureName(view.BindingContext);
                 default:
                     return null;
             }
@@ -163,12 +168,33 @@ namespace Elvinia.Tickets.Example
             return System.IO.Path.GetFileNameWithoutExtension(file).Replace("ic_", string.Empty);
         }
 
+        /// An icon shows its picture, named as its file (ic_share.png is "share").
+        /// </summary>
+        private static string IconName(ImageSource source)
+        {
+            var file = (source as FileImageSource)?.File;
+            return string.IsNullOrEmpty(file) ? null : IconName(file);
+        }
+
+        /// <summary>
+        /// The icons of a tappable view that shows nothing but icons (or is one).
+        /// </summary>
+        private static string IconName(View view)
+        {
+            var shown = view is Image ? new List<Element> { view } : view.LogicalChildren.Where(c => !(c is VisualElement v) || v.IsVisible).ToList();
+            return shown.Count > 0 && shown.All(c => c is Image image && image.Source is FileImageSource)
+                ? string.Join(" ", shown.Select(c => IconName(((Image)c).Source)))
+                : null;
+        }
+
+        private static string FileOf(string url) => Uri.TryCreate(url, UriKind.Absolute, out var uri) ? System.IO.Path.GetFileName(uri.AbsolutePath) : null;
+
         /// <summary>
         /// What a tappable picture without text shows, such as a poster: its item's title or name.
         /// </summary>
         private static string PictureName(object item)
         {
-            foreach (var source in new[] { item, item?.GetType().GetProperty("Model")?.GetValue(item) })
+            foreach (var source in new[] { item, item?.GetType().GetProperty("Model")?.GetValue(item), item?.GetType().GetProperty("Movie")?.GetValue(item) })
             {
                 foreach (var name in new[] { "Title", "Name", "MovieTitle" })
                 {
@@ -176,16 +202,25 @@ namespace Elvinia.Tickets.Example
                         return text;
                 }
             }
-            return null;
+            // A picture with no title shows as its file, e.g. a gallery picture.
+            return item?.GetType().GetProperty("Url")?.GetValue(item) is string url ? FileOf(url) : null;
         }
 
         /// <summary>
         /// The screen as lines: the title, then labels, fields, buttons, list rows and a web page's
-        /// text; a snackbar (~~) and an open dialog (!!) last.
+        /// text; a snackbar (~~), an open dialog (!!) and what went to the device (>>) last. Another
+        /// app's screen shows instead while it covers the app.
         /// </summary>
         public List<string> Read()
         {
             var lines = new List<string>();
+            var activity = TopActivity;
+            if (activity != null && !(activity is FormsAppCompatActivity))
+            {
+                lines.Add($"== {activity.GetType().Name} ==");
+                lines.Add(activity.Intent?.Data?.ToString());
+                return lines;
+            }
             var page = CurrentPage;
             if (page == null)
                 return lines;
@@ -253,14 +288,55 @@ namespace Elvinia.Tickets.Example
             {
                 lines.Add($"!! {dialog.Title} {dialog.Message} {string.Join(" ", dialog.Buttons.Select(b => $"[{b}]"))}".Trim());
             }
+            lines.AddRange(DeviceLines());
             return lines;
+        }
+
+        private int _intentsShown;
+
+        public static Android.App.Activity TopActivity
+        {
+            get
+            {
+                lock (AndroidDevice.Activities)
+                    return AndroidDevice.Activities.LastOrDefault();
+            }
+        }
+
+        /// <summary>
+        /// What the app handed to the device since the last read, outside its own pages: a share
+        /// sheet or another app opening an address.
+        /// </summary>
+        private IEnumerable<string> DeviceLines()
+        {
+            List<Android.Content.Intent> intents;
+            lock (AndroidDevice.StartedActivities)
+            {
+                intents = AndroidDevice.StartedActivities.Skip(_intentsShown).ToList();
+                _intentsShown = AndroidDevice.StartedActivities.Count;
+            }
+            foreach (var intent in intents.Where(i => i.ComponentType == null))
+            {
+                var target = intent.GetParcelableExtra(Android.Content.Intent.ExtraIntent) as Android.Content.Intent;
+                yield return target != null
+                    ? $">> share: {target.GetStringExtra(Android.Content.Intent.ExtraText)}"
+                    : $">> {intent.Action} {intent.Data}";
+            }
         }
 
         public Element Find(string text)
         {
+            return FindAll(text).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The elements showing the text exactly, then those showing it within a longer text.
+        /// </summary>
+        public IEnumerable<Element> FindAll(string text)
+        {
             var elements = Elements().ToList();
-            return elements.FirstOrDefault(e => string.Equals(Spaced(TextOf(e))?.Trim(), text, StringComparison.OrdinalIgnoreCase))
-                ?? elements.FirstOrDefault(e => Spaced(TextOf(e))?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            return elements.Where(e => string.Equals(Spaced(TextOf(e))?.Trim(), text, StringComparison.OrdinalIgnoreCase))
+                .Concat(elements.Where(e => Spaced(TextOf(e))?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
         }
 
         /// <summary>
@@ -310,12 +386,12 @@ namespace Elvinia.Tickets.Example
             if (web != null)
                 return WebViews.Follow(web, text);
 
-            var element = Find(text);
-            if (element == null)
+            var found = FindAll(text).ToList();
+            if (found.Count == 0)
                 return false;
 
             // A link inside a text: the span showing the text, with its own tap.
-            var spanTap = (element as Label)?.FormattedText?.Spans.Where(span => Matches(Spaced(span.Text), text))
+            var spanTap = (found[0] as Label)?.FormattedText?.Spans.Where(span => Matches(Spaced(span.Text), text))
                 .SelectMany(span => span.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
             if (spanTap?.Command != null)
             {
@@ -323,11 +399,18 @@ namespace Elvinia.Tickets.Example
                 return true;
             }
 
-            // A title without a tappable part of its own: the field under it is tapped.
+            // A title without a tappable part of its own: the field under it is tapped; else the
+            // next element showing the text that takes a tap.
             var elements = Elements().ToList();
-            return TapAt(element) || element is Label
-                && TapAt(elements.Skip(elements.IndexOf(element)).OfType<InputView>().FirstOrDefault());
+            return TapAt(found[0]) || found[0] is Label
+                && TapAt(elements.Skip(elements.IndexOf(found[0])).OfType<InputView>().FirstOrDefault())
+                || found.Skip(1).Any(TapAt);
         }
+
+        /// <summary>
+        /// Taps an element of the screen: it, or the nearest tappable element around it.
+        /// </summary>
+        public bool Tap(Element element) => TapAt(element);
 
         private static bool TapAt(Element element)
         {
@@ -336,6 +419,18 @@ namespace Elvinia.Tickets.Example
                 if (current is Button button)
                 {
                     button.SendClicked();
+                    return true;
+                }
+
+                if (current is BaseTools.XamarinForms.UI.Controls.ImageButton iconButton)
+                {
+                    iconButton.OnClicked();
+                    return true;
+                }
+
+                if (current is ImageButton imageButton)
+                {
+                    ((IButtonController)imageButton).SendClicked();
                     return true;
                 }
 
@@ -383,7 +478,8 @@ namespace Elvinia.Tickets.Example
             if (input == null)
             {
                 var label = elements.FindIndex(e => e is Label && Matches(TextOf(e), field));
-                input = label < 0 ? null : elements.Skip(label).OfType<InputView>().FirstOrDefault();
+                // The label names the field after it, or else one drawn over the field before it.
+                input = label < 0 ? null : elements.Skip(label).OfType<InputView>().FirstOrDefault() ?? elements.Take(label).OfType<InputView>().LastOrDefault();
             }
             if (input == null)
                 return false;
@@ -397,8 +493,39 @@ namespace Elvinia.Tickets.Example
             return shown != null && shown.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
+        /// <summary>
+        /// Swipes right to left across the first view that follows a finger, or else moves the
+        /// first picture carousel on to its next picture.
+        /// </summary>
+        public bool Swipe()
+        {
+            var panned = Elements().OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<PanGestureRecognizer>().Any());
+            if (panned != null)
+            {
+                IPanGestureController pan = panned.GestureRecognizers.OfType<PanGestureRecognizer>().First();
+                pan.SendPanStarted(panned, 1);
+                pan.SendPan(panned, -200, 0, 1);
+                pan.SendPanCompleted(panned, 1);
+                return true;
+            }
+
+            var carousel = Elements().OfType<CarouselView.FormsPlugin.Abstractions.CarouselViewControl>()
+                .FirstOrDefault(c => c.Position + 1 < (c.ItemsSource?.Cast<object>().Count() ?? 0));
+            if (carousel == null)
+                return false;
+            carousel.Position++;
+            return true;
+        }
+
         public void Back()
         {
+            var activity = TopActivity;
+            if (activity != null && !(activity is FormsAppCompatActivity))
+            {
+                activity.Finish();
+                return;
+            }
+
             var page = CurrentPage;
             if (page == null)
                 return;

@@ -7,7 +7,7 @@ namespace Elvinia.Tickets.Example
 {
     public static class Program
     {
-        private const string Help = "tap <text> | type <field> = <text> | back | show | quit";
+        private const string Help = "tap <text> | type <field> = <text> | swipe | back | show | quit";
 
         public static int Main(string[] args)
         {
@@ -45,6 +45,10 @@ namespace Elvinia.Tickets.Example
                         var parts = rest.Split(new[] { '=' }, 2);
                         if (parts.Length < 2 || !phone.Type(parts[0].Trim(), parts[1].Trim()))
                             Console.WriteLine($"no field \"{parts[0].Trim()}\"");
+                        break;
+                    case "swipe":
+                        if (!phone.Swipe())
+                            Console.WriteLine("nothing to swipe");
                         break;
                     case "back":
                         phone.Back();

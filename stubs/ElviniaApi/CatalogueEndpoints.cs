@@ -42,7 +42,7 @@ namespace ElviniaApi
                 .Select(d => DateTime.Today.AddDays(d))));
 
             // Events.
-            app.On("GET", "/api/v1/events", c => Events(c, c.SessionsIn(c.CinemasIn(c.QueryInt("location")), c.QueryDate("date"))));
+            app.On("GET", "/api/v1/events", c => Events(c, c.SessionsIn(c.CinemasIn(c.QueryInt("location")), null)));
             app.On("GET", "/api/v1/events/{id}", c => c.EventJson(c.EventById(c.Route("id"))));
             app.On("GET", "/api/v2/events/{id}/movies", c =>
             {
@@ -121,7 +121,7 @@ namespace ElviniaApi
                 var sessions = c.SessionsIn(c.FavoriteScope(c.Query("cinemaId")), c.QueryDate("date")).Where(s => s.Movie.Top && !s.Movie.EventOnly).ToList();
                 return Call.Distinct(sessions).Select(m => c.MovieSessionsJson(m, sessions)).ToList();
             });
-            app.On("GET", "/api/v1/users/movies/events", c => Events(c, c.SessionsIn(c.FavoriteScope(c.Query("cinema")), c.QueryDate("date"))));
+            app.On("GET", "/api/v1/users/movies/events", c => Events(c, c.SessionsIn(c.FavoriteScope(c.Query("cinema")), null)));
             app.On("GET", "/api/v1/users/movies/cinemas-with-movies", c => CinemasWithMovies(c, c.FavoriteScope(c.Query("cinemaId"))));
             app.On("GET", "/api/v1/users/movies/sessions/available", c =>
                 Dates(c, c.SessionsIn(c.FavoriteScope(c.Query("cinemaId")), null), c.Query("movieId"), null));
@@ -202,8 +202,10 @@ namespace ElviniaApi
             .Select(d => new DateTime(d.Year, d.Month, 1)).Distinct().OrderBy(d => d)
             .Select(State.Day).ToList();
 
+        /// <summary>Events with sessions in the sessions given; a date (the app's month filter) narrows them to its month.</summary>
         private static object Events(Call c, IEnumerable<Session> sessions) => sessions
-            .Where(s => s.Event != null).Select(s => s.Event).Distinct()
+            .Where(s => s.Event != null && (c.QueryDate("date") is not DateTime month || (s.Showtime.Year == month.Year && s.Showtime.Month == month.Month)))
+            .Select(s => s.Event).Distinct()
             .OrderBy(e => e.StartDay).ThenBy(e => e.Title)
             .Select(c.EventJson).ToList();
 

@@ -7,7 +7,7 @@ namespace Elvinia.Tickets.Views.ViewCells
 {
     /// <summary>
     /// A movie of an event (EventMovieViewModel): poster, title and, while the presale has not
-    /// begun, a note saying so; a tap runs OpenMovieCommand.
+    /// begun, a note saying so; a tap runs OpenMovieCommand with the movie.
     /// </summary>
     public class EventMovieView : Grid
     {
@@ -35,6 +35,7 @@ namespace Elvinia.Tickets.Views.ViewCells
 
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(EventMovieViewModel.OpenMovieCommand));
+            tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, nameof(EventMovieViewModel.Model));
             GestureRecognizers.Add(tap);
         }
     }
