@@ -134,14 +134,7 @@ namespace Elvinia.Tickets.Example
                 case Button button when string.IsNullOrEmpty(button.Text) && button.ImageSource is FileImageSource icon:
                     return IconName(icon.File);
                 case Button button:
-                    return string.IsNullOrEmpty(button.Text) ? IconName(button.ImageSource) : button.Text;
-                case BaseTools.XamarinForms.UI.Controls.ImageButton imageButton:
-                    return IconName(imageButton.Source);
-                case ImageButton imageButton:
-                    return IconName(imageButton.Source);
-                case Xamarin.Forms.CarouselView carousel:
-                    var shown = carousel.ItemsSource?.Cast<object>().ElementAtOrDefault(carousel.Position);
-                    return shown is string url ? FileOf(url) : PictureName(shown);
+                    return button.Text;
                 case Entry entry:
                     return entry.Text;
                 case Editor editor:
@@ -150,9 +143,16 @@ namespace Elvinia.Tickets.Example
                     return page.Title;
                 case Image image when image.Source is FileImageSource file && file.File?.StartsWith("ic_checkbox") == true:
                     return IconName(file.File);
+                case ImageButton icon when icon.Source is FileImageSource file:
+                    return IconName(file.File);
+                case BaseTools.XamarinForms.UI.Controls.ImageButton icon when icon.Source is FileImageSource file:
+                    return IconName(file.File);
+                case Xamarin.Forms.CarouselView carousel:
+                    var shown = carousel.ItemsSource?.Cast<object>().ElementAtOrDefault(carousel.Position);
+                    return shown is string url ? FileOf(url) : PictureName(shown);
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
                     && !view.LogicalChildren.OfType<Label>().Any():
-                    return IconName(view) ?? PictureName(view.GetType().GetProperty("CommandParameter")?.GetValue(view)) ?? PictureName(view.BindingContext);
+                    return IconsOf(view) ?? PictureName(view.GetType().GetProperty("CommandParameter")?.GetValue(view)) ?? PictureName(view.BindingContext);
                 default:
                     return null;
             }
@@ -168,22 +168,14 @@ namespace Elvinia.Tickets.Example
             return System.IO.Path.GetFileNameWithoutExtension(file).Replace("ic_", string.Empty);
         }
 
-        /// An icon shows its picture, named as its file (ic_share.png is "share").
-        /// </summary>
-        private static string IconName(ImageSource source)
-        {
-            var file = (source as FileImageSource)?.File;
-            return string.IsNullOrEmpty(file) ? null : IconName(file);
-        }
-
         /// <summary>
         /// The icons of a tappable view that shows nothing but icons (or is one).
         /// </summary>
-        private static string IconName(View view)
+        private static string IconsOf(View view)
         {
             var shown = view is Image ? new List<Element> { view } : view.LogicalChildren.Where(c => !(c is VisualElement v) || v.IsVisible).ToList();
             return shown.Count > 0 && shown.All(c => c is Image image && image.Source is FileImageSource)
-                ? string.Join(" ", shown.Select(c => IconName(((Image)c).Source)))
+                ? string.Join(" ", shown.Select(c => IconName(((FileImageSource)((Image)c).Source).File)))
                 : null;
         }
 
@@ -208,19 +200,16 @@ namespace Elvinia.Tickets.Example
 
         /// <summary>
         /// The screen as lines: the title, then labels, fields, buttons, list rows and a web page's
-        /// text; a snackbar (~~), an open dialog (!!) and what went to the device (>>) last. Another
-        /// app's screen shows instead while it covers the app.
+        /// text; a snackbar (~~) and an open dialog (!!) last. Another app's screen (an activity the
+        /// app started, such as its video player) shows instead while it covers the app.
         /// </summary>
         public List<string> Read()
         {
             var lines = new List<string>();
             var activity = TopActivity;
             if (activity != null && !(activity is FormsAppCompatActivity))
-            {
-                lines.Add($"== {activity.GetType().Name} ==");
-                lines.Add(activity.Intent?.Data?.ToString());
-                return lines;
-            }
+                return new List<string> { $"== {activity.GetType().Name} ==", activity.Intent?.Data?.ToString() };
+
             var page = CurrentPage;
             if (page == null)
                 return lines;
@@ -288,11 +277,8 @@ namespace Elvinia.Tickets.Example
             {
                 lines.Add($"!! {dialog.Title} {dialog.Message} {string.Join(" ", dialog.Buttons.Select(b => $"[{b}]"))}".Trim());
             }
-            lines.AddRange(DeviceLines());
             return lines;
         }
-
-        private int _intentsShown;
 
         public static Android.App.Activity TopActivity
         {
@@ -300,27 +286,6 @@ namespace Elvinia.Tickets.Example
             {
                 lock (AndroidDevice.Activities)
                     return AndroidDevice.Activities.LastOrDefault();
-            }
-        }
-
-        /// <summary>
-        /// What the app handed to the device since the last read, outside its own pages: a share
-        /// sheet or another app opening an address.
-        /// </summary>
-        private IEnumerable<string> DeviceLines()
-        {
-            List<Android.Content.Intent> intents;
-            lock (AndroidDevice.StartedActivities)
-            {
-                intents = AndroidDevice.StartedActivities.Skip(_intentsShown).ToList();
-                _intentsShown = AndroidDevice.StartedActivities.Count;
-            }
-            foreach (var intent in intents.Where(i => i.ComponentType == null))
-            {
-                var target = intent.GetParcelableExtra(Android.Content.Intent.ExtraIntent) as Android.Content.Intent;
-                yield return target != null
-                    ? $">> share: {target.GetStringExtra(Android.Content.Intent.ExtraText)}"
-                    : $">> {intent.Action} {intent.Data}";
             }
         }
 
@@ -386,12 +351,12 @@ namespace Elvinia.Tickets.Example
             if (web != null)
                 return WebViews.Follow(web, text);
 
-            var found = FindAll(text).ToList();
-            if (found.Count == 0)
+            var element = Find(text);
+            if (element == null)
                 return false;
 
             // A link inside a text: the span showing the text, with its own tap.
-            var spanTap = (found[0] as Label)?.FormattedText?.Spans.Where(span => Matches(Spaced(span.Text), text))
+            var spanTap = (element as Label)?.FormattedText?.Spans.Where(span => Matches(Spaced(span.Text), text))
                 .SelectMany(span => span.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
             if (spanTap?.Command != null)
             {
@@ -402,9 +367,9 @@ namespace Elvinia.Tickets.Example
             // A title without a tappable part of its own: the field under it is tapped; else the
             // next element showing the text that takes a tap.
             var elements = Elements().ToList();
-            return TapAt(found[0]) || found[0] is Label
-                && TapAt(elements.Skip(elements.IndexOf(found[0])).OfType<InputView>().FirstOrDefault())
-                || found.Skip(1).Any(TapAt);
+            return TapAt(element) || element is Label
+                && TapAt(elements.Skip(elements.IndexOf(element)).OfType<InputView>().FirstOrDefault())
+                || FindAll(text).Skip(1).Any(TapAt);
         }
 
         /// <summary>
@@ -419,18 +384,6 @@ namespace Elvinia.Tickets.Example
                 if (current is Button button)
                 {
                     button.SendClicked();
-                    return true;
-                }
-
-                if (current is BaseTools.XamarinForms.UI.Controls.ImageButton iconButton)
-                {
-                    iconButton.OnClicked();
-                    return true;
-                }
-
-                if (current is ImageButton imageButton)
-                {
-                    ((IButtonController)imageButton).SendClicked();
                     return true;
                 }
 

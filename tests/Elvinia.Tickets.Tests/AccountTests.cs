@@ -172,6 +172,7 @@ namespace Elvinia.Tickets.Tests
             Shows<FavoriteCinemasPage>();
             Assert.True(Reads("ELVINIA NORTHBRIDGE CENTRAL"));
             Tap("ELVINIA NORTHBRIDGE CENTRAL");
+            Assert.True(Reads("APPLY"));
             Tap("APPLY");
             Shows<CreateAccountMandatoryPage>();
             Type("Email", email);
