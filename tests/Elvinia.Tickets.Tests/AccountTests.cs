@@ -161,6 +161,37 @@ namespace Elvinia.Tickets.Tests
             Assert.IsType<ForgotPasswordPage>(_app.OnMain(() => _app.Phone.CurrentPage));
         }
 
+        /// <summary>
+        /// Taps a row of a chooser once its list is loaded and no load runs that would replace it,
+        /// then applies.
+        /// </summary>
+        private void Choose(string row)
+        {
+            Assert.True(_app.WaitFor(() =>
+            {
+                var model = _app.Phone.CurrentPage.BindingContext;
+                dynamic status = model.GetType().GetProperty("DataStatus")?.GetValue(model);
+                return status != null && status.IsDataLoaded && !status.IsLoading;
+            }));
+            Tap(row);
+            Assert.True(Reads("APPLY"));
+            Tap("APPLY");
+        }
+
+        /// <summary>
+        /// Chooses the city from the stand-in's lists: the locality first, then its city.
+        /// </summary>
+        private void ChooseCity<TPage>(string locality, string city)
+        {
+            Tap("City");
+            Shows<LocalitySelectionPage>();
+            Choose(locality);
+            Shows<CitySelectionPage>();
+            Choose(city);
+            Shows<TPage>();
+            Assert.True(Reads(city));
+        }
+
         private void RegisterUpToConfirmation(string email)
         {
             OpenLogIn();
@@ -170,10 +201,7 @@ namespace Elvinia.Tickets.Tests
             Type("Last name", "New");
             Tap("Favourite cinema");
             Shows<FavoriteCinemasPage>();
-            Assert.True(Reads("ELVINIA NORTHBRIDGE CENTRAL"));
-            Tap("ELVINIA NORTHBRIDGE CENTRAL");
-            Assert.True(Reads("APPLY"));
-            Tap("APPLY");
+            Choose("ELVINIA NORTHBRIDGE CENTRAL");
             Shows<CreateAccountMandatoryPage>();
             Type("Email", email);
             Type("Password", "Nora1234");
@@ -181,7 +209,7 @@ namespace Elvinia.Tickets.Tests
             Tap("NEXT");
             Shows<CreateAccountOptionalPage>();
             Type("Mobile number", "+10 555 0142");
-            Type("City", "Prishtina");
+            ChooseCity<CreateAccountOptionalPage>("Northbridge County", "Millford");
             Tap("NEXT");
             Shows<CreateAccountInfoServicesPage>();
             Tap("Weekly newsletter");
@@ -200,7 +228,7 @@ namespace Elvinia.Tickets.Tests
             Shows<AccountCreatedPage>();
             var user = StandInUser(email);
             Assert.NotNull(user);
-            Assert.Equal(("Nora", "New", "Nora1234", "+10 555 0142", "Prishtina", true), (user.FirstName, user.LastName, user.Password, user.MobilePhone, user.City, user.SendNewsletter));
+            Assert.Equal(("Nora", "New", "Nora1234", "+10 555 0142", "Millford", true), (user.FirstName, user.LastName, user.Password, user.MobilePhone, user.City, user.SendNewsletter));
             Assert.Equal(new[] { "101" }, user.FavoriteCinemas);
             Tap("OK");
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is MoviesPage));
@@ -280,12 +308,13 @@ namespace Elvinia.Tickets.Tests
             Shows<PersonalDataEditPage>();
             Type("Last name", "Testova");
             Type("ZIP code", "10000");
+            ChooseCity<PersonalDataEditPage>("Southport County", "Bayview");
             Tap("Save");
 
             Shows<PersonalDataPage>();
             Assert.True(Reads("Testova"));
             var user = StandInUser(email);
-            Assert.Equal(("Testova", "10000", "Tess"), (user.LastName, user.ZipCode, user.FirstName));
+            Assert.Equal(("Testova", "10000", "Bayview", "Tess"), (user.LastName, user.ZipCode, user.City, user.FirstName));
             _app.OnMain(() => _app.Phone.Back());
             Shows<MyAccountPage>();
             Assert.True(Reads("Tess Testova"));

@@ -331,6 +331,8 @@ namespace Elvinia.Tickets.ViewModels
         public override void ReverseInit(object returnedData)
         {
             base.ReverseInit(returnedData);
+            if (returnedData is CityItemViewModel city)
+                City = city.Nume;
         }
 
         #endregion

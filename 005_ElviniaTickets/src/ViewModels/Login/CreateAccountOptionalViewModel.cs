@@ -218,6 +218,8 @@ namespace Elvinia.Tickets.ViewModels.Login
     /// </summary>
     public ICommand NextCommand { get; }
 
+    public ICommand SelectLocalityCommand { get; }
+
     public CreateAccountOptionalViewModel(ISnackbarService snackbarService)
     {
       this.SnackbarService = snackbarService;
@@ -230,6 +232,7 @@ namespace Elvinia.Tickets.ViewModels.Login
 
       Country = StringResources.Kosovo;
       NextCommand = new ActionCommand(CreateAccountNextStep);
+      SelectLocalityCommand = new ActionCommand(() => CoreMethods.PushPageModel<LocalitySelectionViewModel>(true));
 
       IsCityVisible = true;
     }
@@ -241,6 +244,13 @@ namespace Elvinia.Tickets.ViewModels.Login
       // Init must receive a User; any other initData makes this cast throw, and a null value fails
       // later when the fields are copied in CreateAccountNextStep.
       User = (User)initData;
+    }
+
+    public override void ReverseInit(object returnedData)
+    {
+      base.ReverseInit(returnedData);
+      if (returnedData is CityItemViewModel city)
+        City = city.Nume;
     }
 
     /// <summary>
