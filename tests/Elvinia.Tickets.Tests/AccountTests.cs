@@ -247,6 +247,13 @@ namespace Elvinia.Tickets.Tests
             Assert.IsType<CreateAccountConfirmationPage>(_app.OnMain(() => _app.Phone.CurrentPage));
             lock (_app.State)
                 Assert.Single(_app.State.Users, u => u.Email == email);
+
+            // Once the address is free again, FINISH can be tapped again.
+            lock (_app.State)
+                _app.State.Users.RemoveAll(u => u.Email == email);
+            Tap("OK");
+            Tap("FINISH");
+            Shows<AccountCreatedPage>();
         }
 
         [Theory]

@@ -143,6 +143,7 @@ namespace Elvinia.Tickets.ViewModels.Login
             catch (Exception e)
             {
                 HandleApiException(e, ErrorViewType.Alert);
+                UpdateBusyState(false);
                 return;
             }
 
