@@ -56,7 +56,8 @@ namespace Elvinia.Tickets.Data.Tests
         [Fact]
         public async Task NetworkFailure_IsNoInternetConnection()
         {
-            Func<Task<string>> call = () => throw new HttpRequestException("Connection refused");
+            var request = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1/api/v1/users");
+            Func<Task<string>> call = () => throw new Refit.ApiRequestException(request, HttpMethod.Get, new RefitSettings(), new HttpRequestException("Connection refused"));
             var e = await Assert.ThrowsAsync<ApiException>(() => call.InvokeApiMethod(new RestServiceConfig()));
             Assert.Equal(ErrorKind.NoInternetConnection, e.ErrorKind);
         }

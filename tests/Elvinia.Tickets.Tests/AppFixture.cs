@@ -18,6 +18,7 @@ namespace Elvinia.Tickets.Tests
     {
         private readonly Thread _mainThread;
         private volatile bool _stopping;
+        private readonly DateTime _launched;
 
         public AppFixture()
         {
@@ -46,11 +47,33 @@ namespace Elvinia.Tickets.Tests
             }) { IsBackground = true, Name = "main" };
             _mainThread.Start();
             launched.Wait();
+            _launched = DateTime.UtcNow;
             if (launchError != null)
                 throw launchError;
         }
 
-        public WebApplication Server { get; }
+        public WebApplication Server { get; private set; }
+
+        /// <summary>
+        /// Stops the API stand-in, runs the step while nothing answers at its address, then starts
+        /// it again there, freshly seeded.
+        /// </summary>
+        public void WhileServerStopped(Action step)
+        {
+            // The Movies page sends the push token 15 s after the start, and nothing there catches a
+            // failure to reach the server; the server stops only once that has been sent.
+            Thread.Sleep(_launched.AddSeconds(16) - DateTime.UtcNow is var wait && wait > TimeSpan.Zero ? wait : TimeSpan.Zero);
+            var port = new Uri(ElviniaApi.ElviniaApiServer.AddressOf(Server)).Port;
+            Server.DisposeAsync().AsTask().Wait();
+            try
+            {
+                step();
+            }
+            finally
+            {
+                Server = ElviniaApi.ElviniaApiServer.Start(port);
+            }
+        }
 
         public ElviniaApi.State State => ElviniaApi.ElviniaApiServer.StateOf(Server);
 

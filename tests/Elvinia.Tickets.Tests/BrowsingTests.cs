@@ -472,6 +472,32 @@ namespace Elvinia.Tickets.Tests
         }
 
         [Fact]
+        public void StoppedServer_ShowsTheErrorView_AndTryAgainReloadsOnceItAnswers()
+        {
+            _app.Reset();
+            Tap("Now playing");
+            var tab = Model<MoviesViewModel>().TabItems[1];
+            try
+            {
+                _app.WhileServerStopped(() =>
+                {
+                    Pick("All locations", "Northbridge");
+                    WaitShown(Resources.StringResources.Common_NoInternetConnection, "Try again");
+                    Assert.Empty(_app.OnMain(() => tab.Items));
+                });
+
+                Tap("Try again");
+                var expected = TitlesOf(StandIn($"api/v2/movies?location=1&date={Day(_app.OnMain(() => tab.Owner.Filters.Dates.SelectedDate?.Date))}"));
+                WaitShown(expected.ToArray());
+            }
+            finally
+            {
+                _app.Reset();
+                Pick("Northbridge", "All locations");
+            }
+        }
+
+        [Fact]
         public void ShowTimes_ListTheCinemaTheMovieWasOpenedFrom_ThenFavourites_ThenTheRestByName()
         {
             _app.Reset();

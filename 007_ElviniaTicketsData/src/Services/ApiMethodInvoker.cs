@@ -35,6 +35,11 @@ namespace Elvinia.Tickets.Data.Services
             {
                 throw new ApiException(e.Message, ErrorKind.Unknown, e);
             }
+            catch (Refit.ApiRequestException e)
+            {
+                // Refit wraps a request that could not be sent: a network failure or a time-out.
+                throw new ApiException(e.Message, e.InnerException is TaskCanceledException ? ErrorKind.Cancelled : ErrorKind.NoInternetConnection, e);
+            }
             catch (HttpRequestException e)
             {
                 throw new ApiException(e.Message, ErrorKind.NoInternetConnection, e);
