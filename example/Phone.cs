@@ -231,6 +231,9 @@ namespace Elvinia.Tickets.Example
                     case Editor editor:
                         lines.Add($"<{editor.Placeholder}: {editor.Text}>");
                         break;
+                    case Xamarin.Forms.Maps.Map map:
+                        lines.AddRange(map.Pins.Select(pin => FormattableString.Invariant($"(pin {pin.Label} {pin.Position.Latitude}, {pin.Position.Longitude})")));
+                        break;
                     case View picture when TextOf(picture) != null && lines.Last() != $"[{TextOf(picture).Trim()}]":
                         lines.Add($"[{TextOf(picture).Trim()}]");
                         break;

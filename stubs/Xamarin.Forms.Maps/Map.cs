@@ -55,5 +55,26 @@ namespace Xamarin.Forms.Maps
             VisibleRegion = mapSpan;
             OnPropertyChanged(nameof(VisibleRegion));
         }
+
+        // Nothing lays views out here; the map takes the screen's width and its requested height once
+        // the page holding it appears, as its renderer would size it.
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Application.Current == null)
+                return;
+            Application.Current.PageAppearing -= OnPageAppearing;
+            if (Parent != null)
+                Application.Current.PageAppearing += OnPageAppearing;
+        }
+
+        private void OnPageAppearing(object sender, Page page)
+        {
+            Element element = this;
+            while (element != null && element != page)
+                element = element.Parent;
+            if (element != null && Width < 0)
+                Layout(new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, HeightRequest));
+        }
     }
 }

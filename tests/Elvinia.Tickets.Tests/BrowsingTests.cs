@@ -287,6 +287,7 @@ namespace Elvinia.Tickets.Tests
                 cinema["arrivalInfo"].ToString(), cinema["parkingInfo"].ToString(), cinema["description"].ToString());
             var pin = _app.OnMain(() => details.CinemaLocation);
             Assert.Equal(("Elvinia Southport Riverside", (double)cinema["geo"]["latitude"], (double)cinema["geo"]["longitude"]), (pin.Label, pin.Position.Latitude, pin.Position.Longitude));
+            Assert.True(_app.WaitFor(() => _app.Phone.Elements().OfType<Views.Controls.MapView>().FirstOrDefault()?.Pins.SingleOrDefault() == pin));
 
             List<string> Shown() => Sorted(details.Sessions.MovieSessions.OfType<MovieSessionItemViewModel>().SelectMany(m => m.Sessions.Select(s => SessionKey(m.MovieTitle, s.Model.ShowTime))));
             List<string> Expected(DateTime? date) => Sorted(StandIn($"api/v1/cinemas/1103/movies?date={Day(date)}").AsArray()
