@@ -390,6 +390,12 @@ namespace Elvinia.Tickets.Example
                     return true;
                 }
 
+                if (current is ImageButton imageButton)
+                {
+                    ((IButtonController)imageButton).SendClicked();
+                    return true;
+                }
+
                 if (current is View view)
                 {
                     view = view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? view : TappableBeneath(view) ?? view;

@@ -14,8 +14,9 @@ namespace Elvinia.Tickets.Example
             Environment.SetEnvironmentVariable("ELVINIA_API_ADDRESS",
                 args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("ELVINIA_API_ADDRESS") ?? "http://127.0.0.1:5080/");
 
-            // The phone has a mail app and a wallet app that opens passes.
+            // The phone has a mail app, a wallet app that opens passes and a maps app.
             AndroidDevice.InstalledActivities.Add(new Android.Content.PM.ResolveInfo(Android.Content.Intent.ActionSendto, "mailto"));
+            AndroidDevice.InstalledActivities.Add(new Android.Content.PM.ResolveInfo(Android.Content.Intent.ActionView, "geo"));
             AndroidDevice.InstalledActivities.Add(new Android.Content.PM.ResolveInfo(Android.Content.Intent.ActionView, mimeType: "application/vnd.apple.pkpass"));
             MainThread.Prepare();
             AndroidDevice.Launch<MainActivity>();

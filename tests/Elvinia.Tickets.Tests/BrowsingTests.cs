@@ -304,10 +304,24 @@ namespace Elvinia.Tickets.Tests
             Assert.True(_app.WaitFor(() => Started(before).Count == 1));
             Assert.Equal((Intent.ActionView, "https://www.cinema-hr.example/center/city-center-one-split/#pricing"), (Started(before)[0].Action, Started(before)[0].Data.ToString()));
 
+            // The directions button opens the maps app at the cinema's address.
+            var mapsApp = new Android.Content.PM.ResolveInfo(Intent.ActionView, "geo");
+            AndroidDevice.InstalledActivities.Add(mapsApp);
+            try
+            {
+                Tap("directions_white");
+                Assert.True(_app.WaitFor(() => Started(before).Count == 2));
+                Assert.Equal("geo:0,0?q=River Walk 21, Southport,Elvinia Southport Riverside", Uri.UnescapeDataString(Started(before)[1].Data.ToString()));
+            }
+            finally
+            {
+                AndroidDevice.InstalledActivities.Remove(mapsApp);
+            }
+
             var movie = _app.OnMain(() => details.Sessions.MovieSessions.OfType<MovieSessionItemViewModel>().First());
             _app.OnMain(() => _app.Phone.Tap(_app.Phone.Elements().First(e => Example.Phone.TextOf(e) == "share" && e.BindingContext == movie)));
-            Assert.True(_app.WaitFor(() => Started(before).Count == 2));
-            var message = Shared(Started(before)[1]);
+            Assert.True(_app.WaitFor(() => Started(before).Count == 3));
+            var message = Shared(Started(before)[2]);
             Assert.StartsWith(movie.MovieTitle + Environment.NewLine + "Elvinia Southport Riverside" + Environment.NewLine, message);
             Assert.Contains($"deeplinks/movie/{movie.Model.Id}?cinemaId=1103", message);
         }
