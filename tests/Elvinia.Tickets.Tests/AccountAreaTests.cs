@@ -445,7 +445,7 @@ namespace Elvinia.Tickets.Tests
             _app.Reset();
             _app.SignIn();
             OpenAccount(StringResources.MyAccount_Settings, StringResources.Settings_FavoriteCinemas_Title);
-            Assert.True(_app.WaitFor(FavouriteCinemasLoaded));
+            Assert.True(_app.WaitFor(_app.ListLoaded<ViewModels.FavoriteCinemasViewModel>));
 
             Tap("ELVINIA NORTHBRIDGE MALL");
             Tap(StringResources.Settings_Favorite_Apply.ToUpper());
@@ -463,19 +463,10 @@ namespace Elvinia.Tickets.Tests
                 DemoUser().FavoriteCinemas = new System.Collections.Generic.List<string> { "101" };
             _app.SignIn();
             OpenAccount(StringResources.MyAccount_Settings, StringResources.Settings_FavoriteCinemas_Title);
-            Assert.True(_app.WaitFor(FavouriteCinemasLoaded));
+            Assert.True(_app.WaitFor(_app.ListLoaded<ViewModels.FavoriteCinemasViewModel>));
 
             Tap("ELVINIA NORTHBRIDGE CENTRAL");
             Assert.True(_app.WaitFor(() => Shows(StringResources.Settings_Favorite_LastCinemaMessage.ToUpper()) && !Shows(StringResources.Settings_Favorite_Apply.ToUpper())));
-        }
-
-        /// <summary>
-        /// The list shows the server's choice, with no load running that would replace it.
-        /// </summary>
-        private bool FavouriteCinemasLoaded()
-        {
-            var status = (_app.Phone.CurrentPage.BindingContext as ViewModels.FavoriteCinemasViewModel)?.DataStatus;
-            return status != null && status.IsDataLoaded && !status.IsLoading;
         }
 
         private bool PushDeviceOfDemo()

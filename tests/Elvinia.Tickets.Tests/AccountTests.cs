@@ -162,17 +162,11 @@ namespace Elvinia.Tickets.Tests
         }
 
         /// <summary>
-        /// Taps a row of a chooser once its list is loaded and no load runs that would replace it,
-        /// then applies.
+        /// Taps a row of a TModel chooser once its list is loaded, then applies.
         /// </summary>
-        private void Choose(string row)
+        private void Choose<TModel>(string row)
         {
-            Assert.True(_app.WaitFor(() =>
-            {
-                var model = _app.Phone.CurrentPage.BindingContext;
-                dynamic status = model.GetType().GetProperty("DataStatus")?.GetValue(model);
-                return status != null && status.IsDataLoaded && !status.IsLoading;
-            }));
+            Assert.True(_app.WaitFor(_app.ListLoaded<TModel>));
             Tap(row);
             Assert.True(Reads("APPLY"));
             Tap("APPLY");
@@ -185,9 +179,9 @@ namespace Elvinia.Tickets.Tests
         {
             Tap("City");
             Shows<LocalitySelectionPage>();
-            Choose(locality);
+            Choose<LocalitySelectionViewModel>(locality);
             Shows<CitySelectionPage>();
-            Choose(city);
+            Choose<CitySelectionViewModel>(city);
             Shows<TPage>();
             Assert.True(Reads(city));
         }
@@ -201,7 +195,7 @@ namespace Elvinia.Tickets.Tests
             Type("Last name", "New");
             Tap("Favourite cinema");
             Shows<FavoriteCinemasPage>();
-            Choose("ELVINIA NORTHBRIDGE CENTRAL");
+            Choose<FavoriteCinemasViewModel>("ELVINIA NORTHBRIDGE CENTRAL");
             Shows<CreateAccountMandatoryPage>();
             Type("Email", email);
             Type("Password", "Nora1234");

@@ -62,7 +62,9 @@ namespace Elvinia.Tickets.Tests
         {
             // The Movies page sends the push token 15 s after the start, and nothing there catches a
             // failure to reach the server; the server stops only once that has been sent.
-            Thread.Sleep(_launched.AddSeconds(16) - DateTime.UtcNow is var wait && wait > TimeSpan.Zero ? wait : TimeSpan.Zero);
+            var wait = _launched.AddSeconds(16) - DateTime.UtcNow;
+            if (wait > TimeSpan.Zero)
+                Thread.Sleep(wait);
             var port = new Uri(ElviniaApi.ElviniaApiServer.AddressOf(Server)).Port;
             Server.DisposeAsync().AsTask().Wait();
             try
@@ -111,6 +113,18 @@ namespace Elvinia.Tickets.Tests
                 Thread.Sleep(50);
             }
             return false;
+        }
+
+        /// <summary>
+        /// The current page shows a TModel list that is loaded, with no load running that would
+        /// replace it. Read on the main thread, from inside OnMain or WaitFor.
+        /// </summary>
+        public bool ListLoaded<TModel>()
+        {
+            if (!(Phone.CurrentPage?.BindingContext is TModel model))
+                return false;
+            dynamic status = model.GetType().GetProperty("DataStatus").GetValue(model);
+            return status.IsDataLoaded && !status.IsLoading;
         }
 
         /// <summary>
