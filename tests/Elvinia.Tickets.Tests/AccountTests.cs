@@ -222,7 +222,7 @@ namespace Elvinia.Tickets.Tests
             Shows<AccountCreatedPage>();
             var user = StandInUser(email);
             Assert.NotNull(user);
-            Assert.Equal(("Nora", "New", "Nora1234", "+10 555 0142", "Millford", true), (user.FirstName, user.LastName, user.Password, user.MobilePhone, user.City, user.SendNewsletter));
+            Assert.Equal(("Nora", "New", "Nora1234", "+10 555 0142", "Millford", "Northbridge County", true), (user.FirstName, user.LastName, user.Password, user.MobilePhone, user.City, user.Suburb, user.SendNewsletter));
             Assert.Equal(new[] { "101" }, user.FavoriteCinemas);
             Tap("OK");
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is MoviesPage));
@@ -315,7 +315,7 @@ namespace Elvinia.Tickets.Tests
             Shows<PersonalDataPage>();
             Assert.True(Reads("Testova"));
             var user = StandInUser(email);
-            Assert.Equal(("Testova", "10000", "Bayview", "Tess"), (user.LastName, user.ZipCode, user.City, user.FirstName));
+            Assert.Equal(("Testova", "10000", "Bayview", "Southport County", "Tess"), (user.LastName, user.ZipCode, user.City, user.Suburb, user.FirstName));
             _app.OnMain(() => _app.Phone.Back());
             Shows<MyAccountPage>();
             Assert.True(Reads("Tess Testova"));

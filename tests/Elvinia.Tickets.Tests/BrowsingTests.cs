@@ -103,6 +103,14 @@ namespace Elvinia.Tickets.Tests
                 AssertTab(1, $"api/v2/movies?location=2&date={Day(DateTime.Today.AddDays(1))}");
                 Assert.DoesNotContain("Opera Night: La Traviata", movies.TabItems[1].Items.Select(i => i.Model.Title));
 
+                // A day picked on Top movies is Now playing's day too.
+                var opening = DateTime.Today.AddDays(_app.State.Seed.Movies.First(m => m.Id == "m09").OpeningDay);
+                Tap("Top movies");
+                Pick("Tomorrow", opening.Day.ToString());
+                AssertTab(0, $"api/v2/movies/top?location=2&date={Day(opening)}");
+                Tap("Now playing");
+                AssertTab(1, $"api/v2/movies?location=2&date={Day(opening)}");
+
                 Tap("Coming soon");
                 AssertTab(2, $"api/v1/movies/coming-soon?date={Day(DateTime.Today)}");
                 var nextMonth = _app.OnMain(() => filters.MovieMonthItems.OfType<Elvinia.Tickets.ViewModels.Common.MonthPickerItemViewModel>().Last(m => m.Date != null));
@@ -114,8 +122,8 @@ namespace Elvinia.Tickets.Tests
                 _app.Reset();
                 _app.OnMain(() => filters.SelectedMovieMonth = month);
                 Tap("Now playing");
-                if (_app.OnMain(() => _app.Phone.Find("Tomorrow")) != null)
-                    Pick("Tomorrow", "Today");
+                if (_app.OnMain(() => filters.Dates.SelectedDate.Date) != DateTime.Today)
+                    Pick(_app.OnMain(() => filters.Dates.SelectedDate.ToString()), "Today");
                 if (_app.OnMain(() => _app.Phone.Find("Southport")) != null)
                     Pick("Southport", "All locations");
             }
@@ -180,6 +188,18 @@ namespace Elvinia.Tickets.Tests
             Assert.NotEmpty(expected);
             Assert.True(_app.WaitFor(() => ShownSessions(details).SequenceEqual(expected)));
             WaitShown(expected.Select(k => k.Substring(0, k.Length - 17)).Distinct().ToArray());
+
+            // A coming-soon movie opens on its first show day, with that day's sessions.
+            _app.Reset();
+            Tap("Coming soon");
+            var starlight = _app.State.Seed.Movies.First(m => m.Id == "m09");
+            Tap(starlight.Title);
+            Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage.BindingContext is MovieDetailsViewModel d && d.HasData));
+            details = Model<MovieDetailsViewModel>();
+            var first = DateTime.Today.AddDays(starlight.OpeningDay);
+            expected = StandInSessions($"api/v2/movies/{starlight.CorporateFilmId}/sessions?date={Day(first)}");
+            Assert.NotEmpty(expected);
+            Assert.True(_app.WaitFor(() => details.Filters.Dates.SelectedDate?.Date == first && ShownSessions(details).SequenceEqual(expected)));
         }
 
         [Fact]
@@ -278,7 +298,7 @@ namespace Elvinia.Tickets.Tests
         {
             _app.Reset();
             Tap("cinemas");
-            Assert.True(_app.WaitFor(() => _app.Phone.Find("ELVINIA SOUTHPORT RIVERSIDE") != null));
+            Assert.True(_app.WaitFor(() => _app.Phone.Read().Contains("ELVINIA SOUTHPORT RIVERSIDE")));
             Tap("ELVINIA SOUTHPORT RIVERSIDE");
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage.BindingContext is ViewModels.CinemaDetails.CinemaDetailsViewModel));
             var details = Model<ViewModels.CinemaDetails.CinemaDetailsViewModel>();

@@ -32,6 +32,7 @@ namespace Elvinia.Tickets.Tests
             _app.SignIn();
             Buy(ShowSessions());
             var order = Checkout('A');
+            Assert.Contains(Locked(() => order.Session.Hall.Name), _app.OnMain(() => _app.Phone.Read()));
             Tap("RESERVE");
 
             Assert.True(On<OrderSuccessViewModel>());
@@ -114,6 +115,23 @@ namespace Elvinia.Tickets.Tests
             var booking = Locked(() => order.Booking);
             Assert.True(booking.IsPaid);
             Assert.Equal(booking.Code, Page<OrderSuccessViewModel>().Booking.Code);
+        }
+
+        [Fact]
+        public void DriveIn_OrdersTheCarsChosen()
+        {
+            _app.Reset();
+            Tap("cinemas");
+            Assert.True(_app.WaitFor(() => _app.Phone.Tap("ELVINIA DRIVE-IN NORTHBRIDGE")));
+            SessionItemViewModel session = null;
+            Assert.True(_app.WaitFor(() => (session = Shown<Elvinia.Tickets.ViewModels.CinemaDetails.CinemaDetailsViewModel>()?.Sessions.MovieSessions
+                .OfType<MovieSessionItemViewModel>().SelectMany(m => m.Sessions).FirstOrDefault(s => s.CanPurchaseTickets)) != null));
+            Buy(session);
+            Tap("+");
+            Tap("NEXT");
+
+            Assert.True(On<CheckoutViewModel>());
+            Assert.Single(Locked(() => _app.State.Orders[_app.OnMain(() => Orders.CurrentOrderId)].Tickets));
         }
 
         [Fact]
@@ -262,6 +280,10 @@ namespace Elvinia.Tickets.Tests
                     watch.Restart();
                 SelectSeat('E');
 
+                // Another app covers this one meanwhile: the warning waits until it is back.
+                var other = _app.OnMain(() => Android.StandIn.AndroidDevice.Launch<Android.App.Activity>());
+                Assert.False(_app.WaitFor(() => _app.Phone.Dialogs.OpenDialogs.Any(), 4));
+                _app.OnMain(() => other.Finish());
                 Assert.True(_app.WaitFor(() => _app.Phone.Dialogs.OpenDialogs.Any()));
                 Assert.InRange(watch.Elapsed.TotalSeconds, 2, 10);
                 Assert.Equal(StringResources.ResourceManager.GetString(messageKey), _app.OnMain(() => _app.Phone.Dialogs.OpenDialogs.Single().Message));

@@ -11,6 +11,7 @@ namespace Elvinia.Tickets.ViewModels
 
         public CityItem Model { get; }
         public string Nume => Model.Nume;
+        public string LocalityName { get; set; }
         public bool IsSelected
         {
             get { return _isSelected; }

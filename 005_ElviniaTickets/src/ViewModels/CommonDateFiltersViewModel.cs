@@ -320,6 +320,9 @@ namespace Elvinia.Tickets.ViewModels
         DateItems.Add(dateItem);
 
         ChangeSelectedDate(dateItem);
+        // The date is kept among the available ones, so that a refresh that fetches none (the
+        // location filter is off) still lists and selects it.
+        AvailableDates = (AvailableDates ?? new List<DateTime>()).Union(new[] { date }).OrderBy(d => d).ToList();
       }
       else //Дополнительно вставляем дату
       {

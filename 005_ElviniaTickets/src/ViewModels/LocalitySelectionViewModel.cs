@@ -11,7 +11,7 @@ namespace Elvinia.Tickets.ViewModels
 {
     /// <summary>
     /// Single-choice locality picker. Saving opens the cities of the chosen locality, and the city
-    /// chosen there is passed back to the caller.
+    /// chosen there is passed back to the caller with the locality's name.
     /// </summary>
     public class LocalitySelectionViewModel : Common.CollectionViewModel<LocalityItem, LocalityItemViewModel>
     {
@@ -64,6 +64,7 @@ namespace Elvinia.Tickets.ViewModels
 
             if (returnedData is CityItemViewModel city)
             {
+                city.LocalityName = Items.FirstOrDefault(i => i.IsSelected)?.Nume;
                 CoreMethods.PopPageModel(city);
             }
         }

@@ -196,7 +196,9 @@ namespace Elvinia.Tickets.ViewModels
             if (Owner.IsInAdvancedSearchMode)
                 return await AccountService.GetMovieSessions(options.Location, options.Date, MovieId, options.Technologies, options.Versions);
 
-            var selectedDate = Filters.Dates.SelectedDate?.Date;
+            // Waits for the filters, so that the request goes out with the day the picker settles on.
+            await Filters.WaitWhenInitialized();
+            var selectedDate = _selectedDate = Filters.Dates.SelectedDate?.Date;
             return await AccountService.GetMovieSessions(_selectedLocation, selectedDate, MovieId);
         }
 

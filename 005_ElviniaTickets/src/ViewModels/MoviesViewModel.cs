@@ -136,11 +136,18 @@ namespace Elvinia.Tickets.ViewModels
                 topMoviesViewModel.OnFiltersChanged();
                 nowPlayingViewModel.OnFiltersChanged();
             });
+            // The two date filters share their date, so a change in either reloads both tabs; a
+            // tab whose filters did not change skips the reload.
             TopDateFilterChangedCommand = new Command(() =>
             {
                 topMoviesViewModel.OnFiltersChanged();
+                nowPlayingViewModel.OnFiltersChanged();
             });
-            DateFilterChangedCommand = new Command(() => nowPlayingViewModel.OnFiltersChanged());
+            DateFilterChangedCommand = new Command(() =>
+            {
+                topMoviesViewModel.OnFiltersChanged();
+                nowPlayingViewModel.OnFiltersChanged();
+            });
             MonthFilterChangedCommand = new Command(upcomingMoviesViewModel.OnFiltersChanged);
             ShowBonusCardPopupCommand = new ActionCommand(async () =>
             {

@@ -46,6 +46,7 @@ namespace Elvinia.Tickets.ViewModels
 
         private string _zipCode;
         private string _city;
+        private string _localityName;
         /// <summary>
         /// Only the IsCityVisible property raises change notifications. Writing this field directly
         /// does not update the view.
@@ -332,7 +333,10 @@ namespace Elvinia.Tickets.ViewModels
         {
             base.ReverseInit(returnedData);
             if (returnedData is CityItemViewModel city)
+            {
                 City = city.Nume;
+                _localityName = city.LocalityName;
+            }
         }
 
         #endregion
@@ -349,6 +353,7 @@ namespace Elvinia.Tickets.ViewModels
             MobileNumber = User.MobilePhone;
             ZipCode = User.ZipCode;
             City = User.City;
+            _localityName = User.LocalityName;
             Address = User.Address1;
         }
 
@@ -434,6 +439,7 @@ namespace Elvinia.Tickets.ViewModels
                     MobilePhone = MobileNumber,
                     ZipCode = ZipCode,
                     City = City,
+                    LocalityName = _localityName,
                     Address1 = Address,
                     WorkZipCode = "RKS"
                 };

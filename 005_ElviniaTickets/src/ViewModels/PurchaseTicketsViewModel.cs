@@ -625,12 +625,12 @@ namespace Elvinia.Tickets.ViewModels
                     _isOrderInit = true;
                 }
                 	   
-                // Only adult and child counts are sent, with an empty seat list, because the
-                // server assigns the tickets itself.
+                // Adult and child counts are sent, cars, extra persons and berths counted as seats,
+                // with an empty seat list, because the server assigns the tickets itself.
                 var orderTicketsRequestData = new OrderTicketsRequestData
                 {
                     IsBonusCard = IsBonusCardUsed,
-                    NumberOfSeats = ResultAdultCounter,
+                    NumberOfSeats = ResultAdultCounter + ResultCarCounter + ResultCarAdditionalCounter + ResultCarBerthCounter,
                     NumberOfChildSeats = ResultChildCounter,
                     Seats = new List<SeatPosition>(),
                 };

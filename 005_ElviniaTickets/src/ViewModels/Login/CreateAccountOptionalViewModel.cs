@@ -250,7 +250,10 @@ namespace Elvinia.Tickets.ViewModels.Login
     {
       base.ReverseInit(returnedData);
       if (returnedData is CityItemViewModel city)
+      {
         City = city.Nume;
+        User.LocalityName = city.LocalityName;
+      }
     }
 
     /// <summary>

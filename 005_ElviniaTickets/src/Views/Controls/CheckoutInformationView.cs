@@ -65,7 +65,7 @@ namespace Elvinia.Tickets.Views.Controls
         {
             _lines.Children.Clear();
             if (!string.IsNullOrEmpty(Hall))
-                AddLine(StringResources.TicketDetails_HallLabel, string.IsNullOrEmpty(HallDescription) ? Hall : $"{Hall} {HallDescription}");
+                AddLine(StringResources.TicketDetails_HallLabel, string.IsNullOrEmpty(HallDescription) ? Hall : $"{HallDescription.Trim()} {Hall}");
             AddLine(StringResources.Seats_Row, Row);
             AddLine(new Pluralizator(StringResources.TicketDetails_SeatPlaceSingular, StringResources.TicketDetails_SeatPlacePlural).CreateStringFromValue(SeatsCount), SeatsRange);
             if (IsBonusCardUsed)
