@@ -1,5 +1,6 @@
 // The phone's part in the example: it reads the app's current screen as text and acts on it as a
-// person would (tap, type, answer a dialog, go back). It holds no logic of the app.
+// person would (tap, type, answer a dialog, open a notification, go back); another app opens links
+// and the push service delivers pushes. It holds no logic of the app.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using Acr.UserDialogs;
 using Android.StandIn;
+using Plugin.PushNotification;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -15,6 +17,8 @@ namespace Elvinia.Tickets.Example
 {
     public class Phone
     {
+        private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient();
+
         private int _startedShown;
 
         public UserDialogsImpl Dialogs => UserDialogs.Instance as UserDialogsImpl;
@@ -240,6 +244,10 @@ namespace Elvinia.Tickets.Example
                     case Switch toggle:
                         lines.Add($"({(toggle.IsToggled ? "on" : "off")})");
                         break;
+                    case ScrollView scroll when BaseTools.XamarinForms.UI.Extensions.ScrollViewExtension.GetScrolledToEndCommand(scroll) != null:
+                        // A list that shows more as it is scrolled to its end is scrolled on by a screen, as when it is read through.
+                        ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, scroll.ScrollY + Device.Info.ScaledScreenSize.Height);
+                        break;
                     case ListView list when !list.IsGroupingEnabled:
                         // The rows on the screen appear, as when the list is scrolled through.
                         foreach (var cell in list.TemplatedItems.Take(50).ToList())
@@ -280,6 +288,9 @@ namespace Elvinia.Tickets.Example
             {
                 lines.Add($"!! {dialog.Title} {dialog.Message} {string.Join(" ", dialog.Buttons.Select(b => $"[{b}]"))}".Trim());
             }
+
+            lock (AndroidDevice.Notifications)
+                lines.AddRange(AndroidDevice.Notifications.Select(n => $"** [{n.Title}] {n.Text}".Trim()));
             return lines;
         }
 
@@ -336,6 +347,18 @@ namespace Elvinia.Tickets.Example
             if (dialog != null && dialog.Buttons.Contains(text, StringComparer.OrdinalIgnoreCase))
             {
                 dialog.Press(dialog.Buttons.First(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase)));
+                return true;
+            }
+
+            (string Title, string Text, Action Open) notification;
+            lock (AndroidDevice.Notifications)
+            {
+                notification = AndroidDevice.Notifications.LastOrDefault(n => string.Equals(n.Title, text, StringComparison.OrdinalIgnoreCase));
+                AndroidDevice.Notifications.Remove(notification);
+            }
+            if (notification.Open != null)
+            {
+                notification.Open();
                 return true;
             }
 
@@ -479,6 +502,32 @@ namespace Elvinia.Tickets.Example
             return true;
         }
 
+        /// <summary>
+        /// Another app, such as the browser, opens the link; false when the app takes no such link.
+        /// </summary>
+        public bool OpenLink(string url)
+        {
+            return AndroidDevice.SendFromAnotherApp(new Android.Content.Intent(Android.Content.Intent.ActionView)
+                .SetData(Android.Net.Uri.Parse(url)).AddCategory(Android.Content.Intent.CategoryBrowsable));
+        }
+
+        /// <summary>
+        /// The backend sends a notification of the type about the subject to this phone's push token,
+        /// and the push service delivers the push; its title, or null when the backend knows no such
+        /// device.
+        /// </summary>
+        public string Push(string type, string subject)
+        {
+            var body = System.Text.Json.JsonSerializer.Serialize(new { token = CrossPushNotification.Current.Token, type, subject });
+            var address = Environment.GetEnvironmentVariable("ELVINIA_API_ADDRESS") + "pushes/send";
+            using var response = Http.PostAsync(address, new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json")).Result;
+            if (!response.IsSuccessStatusCode)
+                return null;
+            var push = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(response.Content.ReadAsStringAsync().Result);
+            CrossPushNotification.Current.ReceiveNotification(push.ToDictionary(p => p.Key, p => (object)p.Value));
+            return push["title"];
+        }
+
         public void Back()
         {
             var activity = TopActivity;
@@ -500,6 +549,8 @@ namespace Elvinia.Tickets.Example
                     page.Navigation.PopModalAsync();
                 else if (page.Navigation.NavigationStack.Count > 1)
                     page.Navigation.PopAsync();
+                else if (page.Parent is NavigationPage root && root.Navigation.ModalStack.Contains(root))
+                    root.Navigation.PopModalAsync();
             }
         }
     }

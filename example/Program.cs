@@ -7,7 +7,7 @@ namespace Elvinia.Tickets.Example
 {
     public static class Program
     {
-        private const string Help = "tap <text> | type <field> = <text> | swipe | back | show | quit";
+        private const string Help = "tap <text> | type <field> = <text> | swipe | back | link <url> | push <type> [<subject>] | show | quit";
 
         public static int Main(string[] args)
         {
@@ -53,6 +53,15 @@ namespace Elvinia.Tickets.Example
                         break;
                     case "back":
                         phone.Back();
+                        break;
+                    case "link":
+                        if (!phone.OpenLink(rest))
+                            Console.WriteLine($"the app takes no link \"{rest}\"");
+                        break;
+                    case "push":
+                        var push = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                        if (push.Length == 0 || phone.Push(push[0], push.Length > 1 ? push[1] : null) == null)
+                            Console.WriteLine("the backend sent no push to this phone");
                         break;
                     case "show":
                         break;

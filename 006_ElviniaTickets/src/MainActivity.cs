@@ -1,8 +1,7 @@
-// The app's start on Android: the launcher activity sets up Xamarin.Forms and the plugins, builds the Autofac
-// container from the modules, and loads the shared app.
 using Acr.UserDialogs;
 using AdvancedTimerPlugin;
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Autofac;
@@ -16,7 +15,8 @@ using Xamarin.Forms.Platform.Android;
 
 namespace Elvinia.Tickets
 {
-    [Activity(Label = "Elvinia Tickets", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [Activity(Label = "Elvinia Tickets", Theme = "@style/MainTheme", MainLauncher = true, LaunchMode = LaunchMode.SingleTop, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataScheme = "https", DataHost = "app.moviehall.example", DataPathPrefix = "/deeplinks")]
     public class MainActivity : FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)
@@ -24,7 +24,7 @@ namespace Elvinia.Tickets
             base.OnCreate(savedInstanceState);
 
             Forms.Init(this, savedInstanceState);
-            CrossCurrentActivity.Current.Activity = this;
+            CrossCurrentActivity.Current.Init(this, savedInstanceState);
             AdvancedTimerManagerPlatform.Init(this);
             Plugin.PushNotification.CrossPushNotification.Current.NotificationHandler = new Handlers.PushNotificationHandler();
 

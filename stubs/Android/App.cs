@@ -1,7 +1,8 @@
 // Stand-in for the Android device/SDK surface (Android.App): activities with their lifecycle (one launched on top
-// pauses and stops the one below, which resumes when the top one finishes) and their content view inflated from
-// the app's layout resources, the application context, and an AlarmManager whose alarms really fire their
-// PendingIntent's BroadcastReceiver after the delay.
+// pauses and stops the one below, which resumes when the top one finishes; pauses and resumes are reported to the
+// application's lifecycle callbacks) and their content view inflated from the app's layout resources, the
+// application context, and an AlarmManager whose alarms really fire their PendingIntent's BroadcastReceiver on the
+// main thread after the delay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,11 +75,31 @@ namespace Android.App
                 below = AndroidDevice.Activities.LastOrDefault();
                 AndroidDevice.Activities.Add(this);
             }
-            below?.OnPause();
+            below?.Pause();
             OnCreate(null);
             OnStart();
-            OnResume();
+            Resume();
             below?.OnStop();
+        }
+
+        // A new intent for the activity on top: it pauses, takes the intent and resumes.
+        internal void PerformNewIntent(Intent intent)
+        {
+            Pause();
+            OnNewIntent(intent);
+            Resume();
+        }
+
+        private void Pause()
+        {
+            OnPause();
+            ((Application)Application.Context).Report(this, false);
+        }
+
+        private void Resume()
+        {
+            OnResume();
+            ((Application)Application.Context).Report(this, true);
         }
 
         // Pauses, stops and destroys the activity and takes it off the device's activity stack; the activity
@@ -99,11 +120,11 @@ namespace Android.App
                 }
                 AndroidDevice.Activities.Remove(this);
             }
-            OnPause();
+            Pause();
             if (below != null)
             {
                 below.OnStart();
-                below.OnResume();
+                below.Resume();
             }
             OnStop();
             OnDestroy();
@@ -120,10 +141,47 @@ namespace Android.App
 
     public class Application : Context
     {
+        private readonly List<IActivityLifecycleCallbacks> _callbacks = new List<IActivityLifecycleCallbacks>();
+
         public static Context Context { get; } = new Application();
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
+        {
+            lock (_callbacks)
+            {
+                _callbacks.Add(callback);
+            }
+        }
+
+        internal void Report(Activity activity, bool resumed)
+        {
+            List<IActivityLifecycleCallbacks> callbacks;
+            lock (_callbacks)
+            {
+                callbacks = _callbacks.ToList();
+            }
+            foreach (var callback in callbacks)
+            {
+                if (resumed)
+                {
+                    callback.OnActivityResumed(activity);
+                }
+                else
+                {
+                    callback.OnActivityPaused(activity);
+                }
+            }
+        }
+
+        public interface IActivityLifecycleCallbacks
+        {
+            void OnActivityPaused(Activity activity);
+
+            void OnActivityResumed(Activity activity);
+        }
     }
 
-    // What the app's manifest says of an activity; the device stand-in reads none of it.
+    // What the app's manifest says of an activity; the device stand-in reads its launch mode.
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
@@ -134,8 +192,12 @@ namespace Android.App
         public bool MainLauncher { get; set; }
 
         public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+
+        public Content.PM.LaunchMode LaunchMode { get; set; }
     }
 
+    // An intent filter of the manifest: the device stand-in hands an activity the intents its filters match (a
+    // null data part accepts any).
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
@@ -145,6 +207,21 @@ namespace Android.App
         }
 
         public string[] Actions { get; }
+
+        public string[] Categories { get; set; }
+
+        public string DataScheme { get; set; }
+
+        public string DataHost { get; set; }
+
+        public string DataPathPrefix { get; set; }
+
+        internal bool Matches(Intent intent)
+        {
+            return Actions.Contains(intent.Action) && intent.Categories.All(c => Categories?.Contains(c) == true)
+                && (DataScheme == null || DataScheme == intent.Data?.Scheme) && (DataHost == null || DataHost == intent.Data?.Host)
+                && (DataPathPrefix == null || intent.Data?.Path?.StartsWith(DataPathPrefix) == true);
+        }
     }
 
     public enum AlarmType
@@ -219,7 +296,7 @@ namespace Android.App
                         _alarms.Remove(operation);
                     }
                     timer.Dispose();
-                    operation.Send();
+                    MainThread.Post(operation.Send);
                 });
                 _alarms[operation] = timer;
                 timer.Change(delay, Timeout.Infinite);

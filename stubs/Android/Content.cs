@@ -96,6 +96,7 @@ namespace Android.Content
         public const string ActionInsert = "android.intent.action.INSERT";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraText = "android.intent.extra.TEXT";
@@ -288,6 +289,12 @@ namespace Android.Content.PM
         Granted = 0
     }
 
+    public enum LaunchMode
+    {
+        Multiple = 0,
+        SingleTop = 1
+    }
+
     [Flags]
     public enum ConfigChanges
     {
@@ -398,6 +405,10 @@ namespace Android.Net
         }
 
         public string Scheme => _value.Contains(':') ? _value.Substring(0, _value.IndexOf(':')) : null;
+
+        public string Host => System.Uri.TryCreate(_value, System.UriKind.Absolute, out var uri) ? uri.Host : null;
+
+        public string Path => System.Uri.TryCreate(_value, System.UriKind.Absolute, out var uri) ? uri.AbsolutePath : null;
 
         public static Uri Parse(string uriString)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the app's own backend API server, which can't be had: accounts, tokens, personal
-// data, favourites, watchlist, bonus card balance and history, notifications and push devices.
+// data, favourites, watchlist, bonus card balance and history, notifications and push devices, and
+// the sending of a notification as a push to a device.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -241,6 +242,32 @@ namespace ElviniaApi
             {
                 c.OptionalUser();
                 return c.S.Devices.Remove(c.Route("id")) ? Results.NoContent() : throw Call.NotFound("Device");
+            });
+
+            // Sends a notification about its subject to the device of a push token: it is kept for the device's
+            // user, and the answer is the push that the push service delivers to the device.
+            app.On("POST", "/pushes/send", c =>
+            {
+                var devices = c.S.Devices.Values.Where(d => d.Token == c.Str("token")).ToList();
+                var (type, subject) = (c.Str("type") ?? "GENERAL", c.Str("subject"));
+                var (title, message) = type switch
+                {
+                    "MOVIE_DETAILS" => (c.MovieById(subject).Title, c.MovieById(subject).Description),
+                    "CINEMA_DETAILS" => (c.CinemaById(subject).Name, c.CinemaById(subject).Description),
+                    "EVENT_DETAILS" => (c.EventById(subject).Title, c.EventById(subject).ShortDescription),
+                    _ => ("News", null)
+                };
+                var push = new Dictionary<string, string> { ["type"] = type, ["title"] = title, ["body"] = message };
+                if (subject != null)
+                {
+                    push["subject"] = subject;
+                }
+                var user = devices.Count == 0 ? throw Call.NotFound("Device") : devices.Select(d => d.User).LastOrDefault(u => u != null);
+                if (user != null)
+                {
+                    push["id"] = c.S.Notify(user.Email, title, message, type, subject).Id.ToString();
+                }
+                return push;
             });
         }
 

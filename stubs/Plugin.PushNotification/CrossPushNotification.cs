@@ -1,8 +1,10 @@
 // Stand-in for the unserved package Plugin.PushNotification: there is no push service here, so
-// registering gives the device a new token of its own, and a device stand-in or a test delivers
-// notifications, token changes and errors through the public methods below.
+// registering gives the device a new token of its own, and the host playing the push service (the
+// example's phone) or a test delivers notifications, token changes and errors through the public
+// methods below. A received notification shows in the device's shade; tapping it opens it.
 using System;
 using System.Collections.Generic;
+using Android.StandIn;
 
 namespace Plugin.PushNotification
 {
@@ -21,8 +23,6 @@ namespace Plugin.PushNotification
         /// Builds the device notification of each received push; the app sets it at start.
         /// </summary>
         public DefaultPushNotificationHandler NotificationHandler { get; set; }
-
-        public List<AndroidX.Core.App.NotificationCompat.Builder> ShownNotifications { get; } = new List<AndroidX.Core.App.NotificationCompat.Builder>();
 
         public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
         public event EventHandler<PushNotificationErrorEventArgs> OnNotificationError;
@@ -65,8 +65,10 @@ namespace Plugin.PushNotification
             {
                 var builder = new AndroidX.Core.App.NotificationCompat.Builder(Android.App.Application.Context, "default");
                 NotificationHandler.OnBuildNotification(builder, data);
-                ShownNotifications.Add(builder);
             }
+            lock (AndroidDevice.Notifications)
+                AndroidDevice.Notifications.Add((data.TryGetValue("title", out var title) ? title?.ToString() : null,
+                    data.TryGetValue("body", out var body) ? body?.ToString() : null, () => OpenNotification(data)));
             OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for the Android platform of Xamarin.Forms (the package's Xamarin.Forms.Platform.Android assembly, which
 // only an Android build has): Forms.Init loads the app's assemblies, puts headless platform services into
 // Xamarin.Forms and registers their [assembly: ExportRenderer/ExportEffect/ResolutionGroupName/Dependency]
-// attributes through Xamarin.Forms' own registrar; LoadApplication makes the app current and starts it. Nothing is
+// attributes through Xamarin.Forms' own registrar; LoadApplication makes the app current and starts it, and the
+// link of the activity's launch intent or of a new intent goes to the app. Nothing is
 // rendered: pages and views live only as Xamarin.Forms elements (a WebView loads its page headlessly, WebViews.cs).
 using System;
 using System.Collections.Generic;
@@ -59,8 +60,11 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : AppCompatActivity
     {
+        private Application _application;
+
         protected void LoadApplication(Application application)
         {
+            _application = application;
             Application.Current = application;
             WebViews.Track(application);
             application.SendStart();
@@ -79,9 +83,20 @@ namespace Xamarin.Forms.Platform.Android
             };
             application.MainPage?.SendAppearing();
 
-            // An activity started to view a link hands the link to the app.
-            if (Intent?.Action == Intent.ActionView && Intent.Data != null)
-                application.SendOnAppLinkRequestReceived(new Uri(Intent.Data.ToString()));
+            CheckForAppLink(Intent);
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            CheckForAppLink(intent);
+        }
+
+        // An intent to view a link hands the link to the app.
+        private void CheckForAppLink(Intent intent)
+        {
+            if (intent?.Action == Intent.ActionView && intent.Data != null)
+                _application?.SendOnAppLinkRequestReceived(new Uri(intent.Data.ToString()));
         }
     }
 }

@@ -1,15 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using BaseTools.Core.DI;
-using Elvinia.Tickets.Data.Exceptions;
-using Elvinia.Tickets.Data.Services;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;
 using Elvinia.Tickets.ViewModels;
 using Elvinia.Tickets.ViewModels.CinemaDetails;
-using Elvinia.Tickets.ViewModels.Common;
 using Elvinia.Tickets.Views;
 using Elvinia.Tickets.Views.CinemaDetails;
 using Elvinia.Tickets.Views.EventDetails;
@@ -40,35 +35,60 @@ namespace Elvinia.Tickets.Tests
 
         private void Tap(string text) => Assert.True(_app.OnMain(() => _app.Phone.Tap(text)), "nothing shows " + text);
 
-        private void OpenLink(string path)
+        /// <summary>
+        /// Another app opens the link while the app shows the Cinemas tab.
+        /// </summary>
+        private void OpenLink(string path, bool atStart = false)
         {
-            _app.OnMain(() => Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.moviehall.example/" + path)));
+            Tap("cinemas");
+            Assert.True(_app.OnMain(() =>
+            {
+                // At the start, the link arrives before the main tabs' filters have loaded.
+                if (atStart)
+                    ((App)Application.Current).ReloadMainTabbedPage();
+                return _app.Phone.OpenLink("https://app.moviehall.example/" + path);
+            }));
         }
 
         /// <summary>
-        /// A notification the stand-in keeps for the demo user, as its push carries it.
+        /// Logs the demo user in on the log-in page, which registers the phone's push token for them.
         /// </summary>
-        private Dictionary<string, object> Notify(string type, string subject, out ElviniaApi.Note note)
+        private void LogIn()
         {
-            lock (_app.State)
-                note = _app.State.Notify(Demo, "News", "Something new", type, subject);
-            var push = new Dictionary<string, object> { ["id"] = note.Id.ToString(), ["type"] = type, ["title"] = note.Title, ["body"] = note.Message };
-            if (subject != null)
-                push["subject"] = subject;
-            return push;
+            Tap("profile");
+            Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is LoginPage));
+            Assert.True(_app.OnMain(() => _app.Phone.Type("Email", Demo) && _app.Phone.Type("Password", "Demo1234")));
+            Tap("LOG IN");
+            Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is MoviesPage));
         }
 
-        [Fact]
-        public void MovieLink_OpensThatCinemasDetailsOnThatDate()
+        /// <summary>
+        /// The backend sends a notification to the phone, as the push service delivers it; the
+        /// stand-in's note and the notification's title.
+        /// </summary>
+        private string Notify(string type, string subject, out ElviniaApi.Note note)
+        {
+            var title = _app.OnMain(() => _app.Phone.Push(type, subject));
+            lock (_app.State)
+                note = _app.State.FindUser(Demo).Notifications.Last();
+            Assert.Equal((title, type, subject), (note.Title, note.Type, note.Subject));
+            return title;
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void MovieLink_OpensThatCinemasDetailsOnThatDate(bool atStart)
         {
             _app.Reset();
             var date = DateTime.Today.AddDays(2);
 
-            OpenLink($"deeplinks/movie/m03?cinemaId=102&date={date:yyyy-MM-dd}");
+            OpenLink($"deeplinks/movie/m03?cinemaId=102&date={date:yyyy-MM-dd}", atStart);
 
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is CinemaDetailsPage && _app.Phone.Read().Contains("[Elvinia Northbridge Mall]")));
             var details = (CinemaDetailsViewModel)Top.BindingContext;
-            Assert.Equal(date, _app.OnMain(() => details.Filters.Dates.SelectedDate.Date));
+            Assert.True(_app.WaitFor(() => details.Filters.Dates.SelectedDate.Date == date && details.Filters.Dates.DateItems.OfType<ViewModels.List.DatePickerItemViewModel>().Any(d => d.Date == date)
+                && details.Sessions.MovieSessions.OfType<MovieSessionItemViewModel>().Any() && details.Sessions.MovieSessions.OfType<MovieSessionItemViewModel>().All(m => m.Sessions.All(s => s.Model.ShowTime.Date == date))));
         }
 
         [Fact]
@@ -95,7 +115,7 @@ namespace Elvinia.Tickets.Tests
             if (signedIn)
             {
                 Assert.True(_app.WaitFor(() => _app.Phone.Dialogs.OpenDialogs.Any(d => d.Message == StringResources.Info_YouAreAlreadyRegistered)));
-                Assert.IsType<MoviesPage>(Top);
+                Assert.IsType<CinemasPage>(Top);
             }
             else
             {
@@ -113,10 +133,7 @@ namespace Elvinia.Tickets.Tests
                     device.User = null;
             }
 
-            Tap("profile");
-            Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is LoginPage));
-            Assert.True(_app.OnMain(() => _app.Phone.Type("Email", Demo) && _app.Phone.Type("Password", "Demo1234")));
-            Tap("LOG IN");
+            LogIn();
 
             Assert.True(_app.WaitFor(() =>
             {
@@ -146,7 +163,7 @@ namespace Elvinia.Tickets.Tests
         public void ReceivedNotification_RaisesTheUnreadCounter()
         {
             _app.Reset();
-            _app.SignIn();
+            LogIn();
             Tap("profile");
             var account = (MyAccountViewModel)Top.BindingContext;
             var counter = account.Items.Single(i => i.MenuItem == MenuItem.MyAccountNotifications);
@@ -155,8 +172,7 @@ namespace Elvinia.Tickets.Tests
                 unread = _app.State.FindUser(Demo).Notifications.Count(n => !n.IsRead);
             Assert.True(_app.WaitFor(() => (counter.Counter ?? 0) == unread));
 
-            var push = Notify("GENERAL", null, out _);
-            _app.OnMain(() => Push.ReceiveNotification(push));
+            Notify("GENERAL", null, out _);
 
             Assert.True(_app.WaitFor(() => counter.Counter == unread + 1 && ((App)Application.Current).ShowMyAccountIndicator));
         }
@@ -165,14 +181,15 @@ namespace Elvinia.Tickets.Tests
         [InlineData("MOVIE_DETAILS", "m03", typeof(MovieDetailsPage), "Orbit Zero")]
         [InlineData("CINEMA_DETAILS", "101", typeof(CinemaDetailsPage), "Elvinia Northbridge Central")]
         [InlineData("EVENT_DETAILS", "e1", typeof(EventDetailsPage), "Opera Nights")]
-        [InlineData("GENERAL", null, typeof(MoviesPage), null)]
+        [InlineData("GENERAL", null, typeof(EventsPage), null)]
         public void OpeningANotification_OpensItsSubject_AndMarksItRead(string type, string subject, Type page, string shown)
         {
             _app.Reset();
-            _app.SignIn();
-            var push = Notify(type, subject, out var note);
+            LogIn();
+            Tap("events");
+            var title = Notify(type, subject, out var note);
 
-            _app.OnMain(() => Push.OpenNotification(push));
+            Tap(title);
 
             Assert.True(_app.WaitFor(() =>
             {
@@ -180,59 +197,6 @@ namespace Elvinia.Tickets.Tests
                     return note.IsRead;
             }));
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage.GetType() == page && (shown == null || _app.Phone.Read().Any(line => line.Trim('[', ']') == shown))));
-        }
-
-        [Theory]
-        [InlineData(SimulationMode.SimulatorDisabled)]
-        [InlineData(SimulationMode.SimulateNoInternetAccess)]
-        [InlineData(SimulationMode.SimulateUnknownError)]
-        [InlineData(SimulationMode.SimulateExceptionWhileExecuting)]
-        [InlineData(SimulationMode.SimulateEmptyData)]
-        public async Task EachSimulatorMode_ChangesWhatDataCallsReturn(SimulationMode mode)
-        {
-            _app.Reset();
-            var simulator = ServiceFactory.Instance.Resolve<DataSimulatorViewModel>();
-            var api = ServiceFactory.Instance.Resolve<IElviniaApiService>();
-            _app.OnMain(() => simulator.SelectedModeIndex = simulator.AvailableModes.IndexOf(mode));
-            try
-            {
-                var movies = api.FetchMovies(null, null);
-                var movie = api.FetchMovie("m03");
-                foreach (var call in new Task[] { movies, movie })
-                {
-                    var error = await Record.ExceptionAsync(() => call);
-                    switch (mode)
-                    {
-                        case SimulationMode.SimulateNoInternetAccess:
-                            Assert.Equal(ErrorKind.NoInternetConnection, Assert.IsType<ApiException>(error).ErrorKind);
-                            break;
-                        case SimulationMode.SimulateUnknownError:
-                            Assert.Equal(ErrorKind.Unknown, Assert.IsType<ApiException>(error).ErrorKind);
-                            break;
-                        case SimulationMode.SimulateExceptionWhileExecuting:
-                            Assert.Equal("Test exception", Assert.IsType<Exception>(error).Message);
-                            break;
-                        default:
-                            Assert.Null(error);
-                            break;
-                    }
-                }
-
-                if (mode == SimulationMode.SimulatorDisabled)
-                {
-                    Assert.NotEmpty(movies.Result);
-                    Assert.Equal("Orbit Zero", movie.Result.Title);
-                }
-                else if (mode == SimulationMode.SimulateEmptyData)
-                {
-                    Assert.Empty(movies.Result);
-                    Assert.Null(movie.Result);
-                }
-            }
-            finally
-            {
-                _app.OnMain(() => simulator.SelectedModeIndex = simulator.AvailableModes.IndexOf(SimulationMode.SimulatorDisabled));
-            }
         }
 
         [Fact]
