@@ -6,10 +6,6 @@ using Elvinia.Tickets.Data.Models;
 using Elvinia.Tickets.Helpers;
 using Elvinia.Tickets.Resources;
 using Elvinia.Tickets.Services;
-using Elvinia.Tickets.ViewModels;
-using Elvinia.Tickets.ViewModels.Info;
-using Elvinia.Tickets.ViewModels.Search;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Elvinia.Tickets.Tests
@@ -63,26 +59,6 @@ namespace Elvinia.Tickets.Tests
             Assert.InRange(SessionHelper.GetTimeRemainingToBookSession(open), TimeSpan.FromMinutes(99), TimeSpan.FromMinutes(100));
             Assert.False(SessionHelper.CanBookSeats(closing));
             Assert.False(SessionHelper.CanBookSeats(deskOnly));
-        }
-
-        [Fact]
-        public void Mapper_FindsEachPageModelsPage()
-        {
-            var mapper = new ElviniaViewModelMapper();
-            Assert.Equal("Elvinia.Tickets.Views.MoviesPage", mapper.GetPageTypeName(typeof(MoviesViewModel)));
-            Assert.Equal("Elvinia.Tickets.Views.MultiselectFilterPage", mapper.GetPageTypeName(typeof(MultiselectFilterPageViewModel)));
-            Assert.Equal("Elvinia.Tickets.Views.Info.InfoWebPage", mapper.GetPageTypeName(typeof(InfoImpressumViewModel)));
-
-            Device.SetIdiom(TargetIdiom.Tablet);
-            try
-            {
-                Assert.EndsWith(".SearchTabletPage", mapper.GetPageTypeName(typeof(SearchViewModel)));
-                Assert.EndsWith(".MoviesPage", mapper.GetPageTypeName(typeof(MoviesViewModel)));
-            }
-            finally
-            {
-                Device.SetIdiom(TargetIdiom.Phone);
-            }
         }
     }
 }

@@ -1,4 +1,3 @@
-// Autofac module with the app's Android implementations of the services the shared app declares.
 using Acr.UserDialogs;
 using Autofac;
 using Elvinia.Tickets.Services;

@@ -1,4 +1,3 @@
-// The Android typeface of a label's font family and bold/italic attributes.
 using Android.Graphics;
 using Xamarin.Forms;
 

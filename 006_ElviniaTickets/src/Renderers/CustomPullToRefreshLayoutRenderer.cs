@@ -1,5 +1,3 @@
-// The pull-to-refresh layout of a RefreshView that CustomScrollViewRenderer pauses while a nested scroll view is
-// touched: a swipe-refresh layout that takes its enabled state back from its RefreshView.
 using Android.Content;
 using AndroidX.SwipeRefreshLayout.Widget;
 using Xamarin.Forms;

@@ -1,5 +1,3 @@
-// Turns the list tags HtmlLabelRenderer renames (ulc, olc, lic) into list lines: each item on its own line,
-// indented by its list depth, after "• " in a bulleted list or its number in a numbered one.
 using System.Collections.Generic;
 using Android.Text;
 using Org.Xml.Sax;

@@ -1,4 +1,3 @@
-// The app's own facts from its installed package (name, version, build number), its store page and closing it.
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;

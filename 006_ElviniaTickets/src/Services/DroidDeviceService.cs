@@ -1,4 +1,3 @@
-// The device facts the app asks for, read from the Android device.
 using System;
 using System.Globalization;
 using Android.OS;

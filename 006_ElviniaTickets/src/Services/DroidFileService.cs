@@ -1,5 +1,3 @@
-// Opens a file in the app that views its type: a view intent with the file's content URI from the app's file
-// provider, readable by that app.
 using Android.App;
 using Android.Content;
 using Android.Webkit;

@@ -1,4 +1,3 @@
-// Tells the app whether the user allows its notifications, as Android's notification settings say.
 using AndroidX.Core.App;
 using Elvinia.Tickets.Services;
 using Xamarin.Forms;

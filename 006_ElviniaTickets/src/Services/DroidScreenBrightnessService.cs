@@ -1,5 +1,3 @@
-// The screen brightness of the app's window (0 to 1), set on the current activity's window on the main thread;
-// the default leaves it to the system.
 using System.Threading.Tasks;
 using Android.Views;
 using Plugin.CurrentActivity;

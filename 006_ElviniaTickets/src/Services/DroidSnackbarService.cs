@@ -1,6 +1,3 @@
-// The app's snackbar on Android: a message at the bottom of the screen for its duration. The device draws
-// nothing, so the message on screen stays readable in CurrentText (until its time is up) and every message
-// shown in ShownTexts, for the host or a test.
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

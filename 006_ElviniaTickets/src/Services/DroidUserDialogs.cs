@@ -1,4 +1,3 @@
-// The app's dialogs on Android: Acr.UserDialogs' dialogs plus the three-button confirm (ok, cancel, neutral).
 using System;
 using System.Threading;
 using System.Threading.Tasks;

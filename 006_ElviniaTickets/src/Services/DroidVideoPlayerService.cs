@@ -1,5 +1,3 @@
-// Plays a video in the app's VideoPlayerActivity, started with the video's URL, and reports its end or failure
-// from the activity's local broadcasts. Silent mode concerns iOS only; Android plays with sound either way.
 using System;
 using Android.App;
 using Android.Content;

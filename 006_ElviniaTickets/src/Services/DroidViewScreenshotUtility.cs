@@ -1,7 +1,3 @@
-// The platform's picture of a view that need not be on screen (the image a reservation is shared as), drawn
-// with SkiaSharp at the view's width and the device's density, as high as its content: the view's tree top to
-// bottom, labels' text wrapped to the width and images (barcodes among them) at their requested size, indented
-// and spaced by margins, paddings and stack spacing, on the view's background colour.
 using System;
 using System.Collections.Generic;
 using System.IO;
