@@ -14,7 +14,7 @@ namespace ElviniaApi
         private const int PingTimeoutSecs = 5;
         private const int PingTimes = 60;
 
-        public static void Map(WebApplication app)
+        public static void Map(WebApplication app, bool testRoutes)
         {
             app.On("GET", "/api/v1/seat-plan/{cinemaId}/{sessionId}", c =>
             {
@@ -168,8 +168,10 @@ namespace ElviniaApi
                 payment.Failed |= !payment.Paid;
                 return Results.Redirect("/purchase/payment/" + (payment.Paid ? "success" : "error") + "?orderId=" + payment.Id);
             });
-            app.On("GET", "/payment/success/{id}", c => MediaEndpoints.Html("Card payment", "Nothing to pay for order " + c.Route("id") + "."));
-            app.On("POST", "/test/orders/{id}/paid", c => c.S.MarkPaid(c.Route("id")) ? new { result = true } : throw Call.Bad("No pending payment " + c.Route("id") + " can be completed."));
+            if (testRoutes)
+            {
+                app.On("POST", "/test/orders/{id}/paid", c => c.S.MarkPaid(c.Route("id")) ? new { result = true } : throw Call.Bad("No pending payment " + c.Route("id") + " can be completed."));
+            }
         }
 
         public static Session LocalSession(Call c, string cinemaId, string localId) =>
@@ -177,13 +179,9 @@ namespace ElviniaApi
 
         public static object PaymentInit(Call c, Payment payment)
         {
-            if (payment.AmountCents <= 0)
-            {
-                c.S.MarkPaid(payment.Id);
-            }
             return new
             {
-                paymentPageUrl = c.Base + (payment.Paid ? "payment/success/" : "payment/page/") + payment.Id,
+                paymentPageUrl = c.Base + "payment/page/" + payment.Id,
                 orderId = payment.Id,
                 restrictions = c.RestrictionsJson(),
                 pingTimeoutSecs = PingTimeoutSecs,

@@ -27,6 +27,7 @@ namespace ElviniaApi
         {
             var port = 5080;
             string dataFile = null;
+            var testRoutes = false;
             for (var i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length)
@@ -37,12 +38,16 @@ namespace ElviniaApi
                 {
                     dataFile = args[++i];
                 }
+                else if (args[i] == "--test-routes")
+                {
+                    testRoutes = true;
+                }
                 else if (int.TryParse(args[i], NumberStyles.None, CultureInfo.InvariantCulture, out var p))
                 {
                     port = p;
                 }
             }
-            var app = Build(port, dataFile);
+            var app = Build(port, dataFile, testRoutes);
             app.Start();
             Console.WriteLine("Elvinia API stand-in listening on " + AddressOf(app));
             app.WaitForShutdown();
@@ -51,11 +56,11 @@ namespace ElviniaApi
 
         /// <summary>
         /// Starts the server in-process; dispose or StopAsync the returned application to stop it.
-        /// Port 0 picks a free port (read it back with AddressOf).
+        /// Port 0 picks a free port (read it back with AddressOf); testRoutes serves the routes only tests call.
         /// </summary>
-        public static WebApplication Start(int port, string dataFile = null)
+        public static WebApplication Start(int port, string dataFile = null, bool testRoutes = false)
         {
-            var app = Build(port, dataFile);
+            var app = Build(port, dataFile, testRoutes);
             app.StartAsync().GetAwaiter().GetResult();
             return app;
         }
@@ -65,7 +70,7 @@ namespace ElviniaApi
         /// <summary>The base address with its trailing slash, e.g. http://127.0.0.1:5080/.</summary>
         public static string AddressOf(WebApplication app) => app.Urls.First().TrimEnd('/') + "/";
 
-        private static WebApplication Build(int port, string dataFile)
+        private static WebApplication Build(int port, string dataFile, bool testRoutes)
         {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -77,7 +82,7 @@ namespace ElviniaApi
             var app = builder.Build();
             AccountEndpoints.Map(app);
             CatalogueEndpoints.Map(app);
-            OrderEndpoints.Map(app);
+            OrderEndpoints.Map(app, testRoutes);
             MediaEndpoints.Map(app);
             return app;
         }

@@ -566,7 +566,7 @@ namespace ElviniaApi
 
         /// <summary>
         /// What the payment provider would report once the card payment went through. Only tests
-        /// call this (directly or through POST /test/orders/{id}/paid). False if there is no such
+        /// call this, through POST /test/orders/{id}/paid. False if there is no such
         /// pending payment or its order has run out of time.
         /// </summary>
         public bool MarkPaid(string paymentId)

@@ -188,8 +188,8 @@ namespace Elvinia.Tickets.Tests
                 {
                     Assert.True(reservation.RedemptionInProgress);
                     Assert.False(reservation.IsPaid);
-                    Assert.True(_app.State.MarkPaid(reservation.Order.Id));
                 }
+                Assert.True(_app.MarkPaid(reservation.Order.Id));
                 Tap("Pay");
             }
 
@@ -240,8 +240,10 @@ namespace Elvinia.Tickets.Tests
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.BonusCard.BonusCardRechargePage));
             Tap(StringResources.BonusCard_Recharge.ToUpper());
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Payment.PaymentPage));
+            string recharge;
             lock (_app.State)
-                Assert.True(_app.State.MarkPaid(_app.State.Payments.Values.Last(p => p.Kind == "recharge" && p.User == user).Id));
+                recharge = _app.State.Payments.Values.Last(p => p.Kind == "recharge" && p.User == user).Id;
+            Assert.True(_app.MarkPaid(recharge));
             Tap("Pay");
 
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Payment.OrderSuccessPage && Shows(StringResources.Success_BonusCardRecharged)));

@@ -16,13 +16,14 @@ namespace Elvinia.Tickets.Tests
     /// </summary>
     public sealed class AppFixture : IDisposable
     {
+        private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient();
         private readonly Thread _mainThread;
         private volatile bool _stopping;
         private readonly DateTime _launched;
 
         public AppFixture()
         {
-            Server = ElviniaApi.ElviniaApiServer.Start(0);
+            Server = ElviniaApi.ElviniaApiServer.Start(0, testRoutes: true);
             Environment.SetEnvironmentVariable("ELVINIA_API_ADDRESS", ElviniaApi.ElviniaApiServer.AddressOf(Server));
 
             Exception launchError = null;
@@ -73,11 +74,17 @@ namespace Elvinia.Tickets.Tests
             }
             finally
             {
-                Server = ElviniaApi.ElviniaApiServer.Start(port);
+                Server = ElviniaApi.ElviniaApiServer.Start(port, testRoutes: true);
             }
         }
 
         public ElviniaApi.State State => ElviniaApi.ElviniaApiServer.StateOf(Server);
+
+        /// <summary>
+        /// Marks a card payment paid, as the payment provider would, through the stand-in's test route.
+        /// </summary>
+        public bool MarkPaid(string paymentId) =>
+            Http.PostAsync(ElviniaApi.ElviniaApiServer.AddressOf(Server) + "test/orders/" + paymentId + "/paid", null).Result.IsSuccessStatusCode;
 
         public Phone Phone { get; } = new Phone();
 

@@ -107,7 +107,7 @@ namespace Elvinia.Tickets.Tests
             Assert.True(On<PaymentViewModel>());
             Assert.True(_app.WaitFor(() => _app.Phone.Read().Contains("[Pay]")));
 
-            Assert.True(Locked(() => _app.State.MarkPaid(order.Id)));
+            Assert.True(_app.MarkPaid(order.Id));
             Tap("Pay");
 
             Assert.True(On<OrderSuccessViewModel>());
