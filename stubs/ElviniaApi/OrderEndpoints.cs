@@ -166,6 +166,10 @@ namespace ElviniaApi
             {
                 var payment = c.S.Payments.GetValueOrDefault(c.Route("id")) ?? throw Call.NotFound("Payment");
                 payment.Failed |= !payment.Paid;
+                if (payment.Failed && payment.Booking != null)
+                {
+                    payment.Booking.RedemptionInProgress = false;
+                }
                 return Results.Redirect("/purchase/payment/" + (payment.Paid ? "success" : "error") + "?orderId=" + payment.Id);
             });
             if (testRoutes)

@@ -178,6 +178,18 @@ namespace Elvinia.Tickets.Tests
             _app.SignIn();
 
             OpenTicket(reservation);
+            if (!bonusCard)
+            {
+                // A declined card payment leaves the reservation to be paid or deleted again.
+                Tap(StringResources.TicketDetails_BuyTickets);
+                Tap(StringResources.CheckOut_Buy.ToUpper());
+                Tap("Pay");
+                Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Payment.OrderFailedPage));
+                _app.Reset();
+                _app.SignIn();
+                OpenTicket(reservation);
+                Assert.True(_app.WaitFor(() => Shows(StringResources.TicketDetails_DeleteReservation)));
+            }
             Tap(StringResources.TicketDetails_BuyTickets);
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Order.CheckoutPage && Shows("40,00")));
             Tap(StringResources.CheckOut_Buy.ToUpper());
