@@ -199,7 +199,12 @@ namespace ElviniaApi
         public string CardNumber { get; set; }
         public float CardBalance { get; set; }
         public int BonusPoints { get; set; }
-        public DateTime CardExpiry { get; set; } = DateTime.Today.AddYears(2);
+        public int BonusPointsToExpire { get; set; }
+        public int FreeTickets { get; set; }
+        public int BlackStatus { get; set; }
+        public int BlackStatusTotal { get; set; }
+        public int BlackStatusToExpire { get; set; }
+        public DateTime CardExpiry { get; set; }
         public List<string> FavoriteCinemas { get; set; } = new List<string>();
         public List<string> FavoriteGenres { get; set; } = new List<string>();
         public List<WatchItem> Watchlist { get; } = new List<WatchItem>();

@@ -242,7 +242,11 @@ namespace Elvinia.Tickets.Tests
             OpenAccount(StringResources.BonusCard_BonusCard);
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.BonusCard.BonusCardPage && Shows(user.CardNumber.Substring(12))));
             Assert.True(_app.OnMain(() => Shows(string.Format(new System.Globalization.CultureInfo("sq-AL"), "{0:0.00} €", balance))
-                && Shows(user.BonusPoints.ToString()) && _app.State.Seed.Rewards.All(r => Shows(r.NameAlt.ToUpper()))));
+                && Shows(user.BonusPoints.ToString()) && _app.State.Seed.Rewards.All(r => Shows(r.NameAlt.ToUpper()))
+                && Shows(string.Format(StringResources.BonusCard_PointsPlural, user.BonusPointsToExpire))
+                && Shows(string.Format(StringResources.BonusCard_BlackstatusCount, user.BlackStatus, user.BlackStatusTotal))));
+            var lines = _app.OnMain(() => _app.Phone.Read());
+            Assert.Equal(user.FreeTickets.ToString(), lines[lines.IndexOf(StringResources.BonusCard_FreeTickets.ToUpper()) + 1]);
 
             Tap(StringResources.BonusCard_ExportToWallet.ToUpper());
             Assert.True(_app.WaitFor(() => Started().LastOrDefault()?.Type == "application/vnd.apple.pkpass"));
