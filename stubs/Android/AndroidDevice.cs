@@ -15,10 +15,8 @@ namespace Android.StandIn
         // Activities of other apps that PackageManager.QueryIntentActivities finds; none by default.
         public static List<ResolveInfo> InstalledActivities { get; } = new List<ResolveInfo>();
 
-        // Permissions the user has granted; Activity.RequestPermissions records a request and grants nothing.
+        // Permissions the user has granted; Activity.RequestPermissions grants them, as a user tapping Allow would.
         public static HashSet<string> GrantedPermissions { get; } = new HashSet<string>();
-
-        public static List<string> RequestedPermissions { get; } = new List<string>();
 
         // The user's setting for the app's notifications; on by default, as on Android 12.
         public static bool NotificationsEnabled { get; set; } = true;

@@ -111,9 +111,9 @@ namespace Android.App
 
         public void RequestPermissions(string[] permissions, int requestCode)
         {
-            lock (AndroidDevice.RequestedPermissions)
+            lock (AndroidDevice.GrantedPermissions)
             {
-                AndroidDevice.RequestedPermissions.AddRange(permissions);
+                AndroidDevice.GrantedPermissions.UnionWith(permissions);
             }
         }
     }

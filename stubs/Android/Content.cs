@@ -225,11 +225,6 @@ namespace Android.Content
             return _extras.TryGetValue(name, out var value) && value is bool b ? b : defaultValue;
         }
 
-        public long GetLongExtra(string name, long defaultValue)
-        {
-            return _extras.TryGetValue(name, out var value) && value is long l ? l : defaultValue;
-        }
-
         public Java.Lang.Object GetParcelableExtra(string name)
         {
             return _extras.TryGetValue(name, out var value) ? value as Java.Lang.Object : null;

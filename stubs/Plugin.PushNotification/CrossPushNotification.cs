@@ -1,6 +1,6 @@
 // Stand-in for the unserved package Plugin.PushNotification: there is no push service here, so
 // registering gives the device a new token of its own, and a device stand-in or a test delivers
-// notifications, token changes and errors through the public methods below.
+// notifications and token changes through the public methods below.
 using System;
 using System.Collections.Generic;
 
@@ -21,8 +21,6 @@ namespace Plugin.PushNotification
         /// Builds the device notification of each received push; the app sets it at start.
         /// </summary>
         public DefaultPushNotificationHandler NotificationHandler { get; set; }
-
-        public List<AndroidX.Core.App.NotificationCompat.Builder> ShownNotifications { get; } = new List<AndroidX.Core.App.NotificationCompat.Builder>();
 
         public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
         public event EventHandler<PushNotificationErrorEventArgs> OnNotificationError;
@@ -48,11 +46,6 @@ namespace Plugin.PushNotification
             OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(token));
         }
 
-        public void ReportError(PushNotificationErrorType type, string message)
-        {
-            OnNotificationError?.Invoke(this, new PushNotificationErrorEventArgs(type, message));
-        }
-
         /// <summary>
         /// A notification arriving while the app runs; ignored while unregistered.
         /// </summary>
@@ -65,7 +58,6 @@ namespace Plugin.PushNotification
             {
                 var builder = new AndroidX.Core.App.NotificationCompat.Builder(Android.App.Application.Context, "default");
                 NotificationHandler.OnBuildNotification(builder, data);
-                ShownNotifications.Add(builder);
             }
             OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
         }

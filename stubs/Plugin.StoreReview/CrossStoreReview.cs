@@ -1,6 +1,6 @@
 // Stand-in for the unserved package Plugin.StoreReview: opens the app's store page through the
-// platform's URI opener (Xamarin.Forms Device.OpenUri, served by the device stand-in) and counts the
-// in-app review prompts asked for, as no store is reachable here.
+// platform's URI opener (Xamarin.Forms Device.OpenUri, served by the device stand-in); an in-app review
+// prompt shows nothing, as no store is reachable here.
 using System;
 using Xamarin.Forms;
 
@@ -15,8 +15,6 @@ namespace Plugin.StoreReview
 
     public class StoreReviewImplementation
     {
-        public int ReviewRequestCount { get; private set; }
-
         public void OpenStoreReviewPage(string appId)
         {
             Device.OpenUri(new Uri("market://details?id=" + appId));
@@ -24,7 +22,6 @@ namespace Plugin.StoreReview
 
         public void RequestReview()
         {
-            ReviewRequestCount++;
         }
     }
 }

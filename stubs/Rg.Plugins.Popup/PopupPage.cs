@@ -1,5 +1,4 @@
 // Stand-in for the unserved package Rg.Plugins.Popup: a page shown over the app by PopupNavigation.
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -28,14 +27,5 @@ namespace Rg.Plugins.Popup.Pages
         /// Insets of system bars; a headless screen has none.
         /// </summary>
         public Thickness SystemPadding => default(Thickness);
-
-        /// <summary>
-        /// A tap outside the popup's content: closes it when CloseWhenBackgroundIsClicked is set.
-        /// </summary>
-        public void SendBackgroundClick()
-        {
-            if (CloseWhenBackgroundIsClicked)
-                PopupNavigation.Instance.RemovePageAsync(this);
-        }
     }
 }

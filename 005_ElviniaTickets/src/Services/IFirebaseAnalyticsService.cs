@@ -8,12 +8,6 @@ namespace Elvinia.Tickets.Services
 	/// </summary>
 	public interface IFirebaseAnalyticsService
 	{
-		/// <summary>
-		/// Toggles analytics collection at runtime.
-		/// </summary>
-		void SetAnalyticsCollectionEnabled(bool enabled);
-		void SetCurrentScreen(string screenName);
-
 		void LogEvent(string eventId);
 		void LogEvent(string eventId, string paramName, string value);
 		void LogEvent(string eventId, IDictionary<string, string> parameters);

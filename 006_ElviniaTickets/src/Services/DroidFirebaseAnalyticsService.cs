@@ -1,5 +1,5 @@
-// Stand-in for Firebase Analytics, an outside service that can't be had here: the screens and events the app
-// reports are kept in memory (none while collection is off) for a test to read.
+// Stand-in for Firebase Analytics, an outside service that can't be had here: the events the app reports
+// (the screens among them) are kept in memory for a test to read.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,10 +9,6 @@ namespace Elvinia.Tickets.Services
     {
         private readonly List<(string Name, IDictionary<string, string> Parameters)> _events = new List<(string, IDictionary<string, string>)>();
 
-        public bool IsCollectionEnabled { get; private set; } = true;
-
-        public string CurrentScreen { get; private set; }
-
         public IReadOnlyList<(string Name, IDictionary<string, string> Parameters)> Events
         {
             get
@@ -20,17 +16,6 @@ namespace Elvinia.Tickets.Services
                 lock (_events)
                     return _events.ToArray();
             }
-        }
-
-        public void SetAnalyticsCollectionEnabled(bool enabled)
-        {
-            IsCollectionEnabled = enabled;
-        }
-
-        public void SetCurrentScreen(string screenName)
-        {
-            if (IsCollectionEnabled)
-                CurrentScreen = screenName;
         }
 
         public void LogEvent(string eventId)
@@ -45,8 +30,6 @@ namespace Elvinia.Tickets.Services
 
         public void LogEvent(string eventId, IDictionary<string, string> parameters)
         {
-            if (!IsCollectionEnabled)
-                return;
             lock (_events)
                 _events.Add((eventId, parameters?.ToDictionary(p => p.Key, p => p.Value) ?? new Dictionary<string, string>()));
         }
