@@ -494,9 +494,7 @@ namespace Elvinia.Tickets.Example
 
             if (!page.SendBackButtonPressed())
             {
-                if (page is Rg.Plugins.Popup.Pages.PopupPage popup)
-                    PopupNavigation.Instance.RemovePageAsync(popup);
-                else if (page.Navigation.ModalStack.Contains(page))
+                if (page.Navigation.ModalStack.Contains(page))
                     page.Navigation.PopModalAsync();
                 else if (page.Navigation.NavigationStack.Count > 1)
                     page.Navigation.PopAsync();

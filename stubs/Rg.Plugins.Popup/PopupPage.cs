@@ -1,4 +1,6 @@
-// Stand-in for the unserved package Rg.Plugins.Popup: a page shown over the app by PopupNavigation.
+// Stand-in for the unserved package Rg.Plugins.Popup: a page shown over the app by PopupNavigation, which
+// the back button closes.
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -27,5 +29,14 @@ namespace Rg.Plugins.Popup.Pages
         /// Insets of system bars; a headless screen has none.
         /// </summary>
         public Thickness SystemPadding => default(Thickness);
+
+        /// <summary>
+        /// The back button closes the popup, as the plugin does on Android.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            PopupNavigation.Instance.RemovePageAsync(this);
+            return true;
+        }
     }
 }

@@ -137,6 +137,8 @@ namespace Elvinia.Tickets.Tests
 
             Tap("bonuscard");
             WaitShown(cardNumber, "Dana Demo");
+            _app.OnMain(() => _app.Phone.Back());
+            Assert.True(_app.OnMain(() => _app.Phone.CurrentPage.BindingContext is MoviesViewModel));
         }
 
         /// <summary>Opens a movie the Now playing tab lists (all locations, today) and waits for its details.</summary>
