@@ -1,6 +1,6 @@
 // Stand-in for the unserved package Plugin.PushNotification: there is no push service here, so
 // registering gives the device a new token of its own, and the host playing the push service (the
-// example's phone) or a test delivers notifications, token changes and errors through the public
+// example's phone) or a test delivers notifications and token changes through the public
 // methods below. A received notification shows in the device's shade; tapping it opens it.
 using System;
 using System.Collections.Generic;
@@ -46,11 +46,6 @@ namespace Plugin.PushNotification
         {
             Token = token;
             OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(token));
-        }
-
-        public void ReportError(PushNotificationErrorType type, string message)
-        {
-            OnNotificationError?.Invoke(this, new PushNotificationErrorEventArgs(type, message));
         }
 
         /// <summary>

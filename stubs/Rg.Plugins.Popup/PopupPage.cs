@@ -1,4 +1,5 @@
-// Stand-in for the unserved package Rg.Plugins.Popup: a page shown over the app by PopupNavigation.
+// Stand-in for the unserved package Rg.Plugins.Popup: a page shown over the app by PopupNavigation, which
+// the back button closes.
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -30,12 +31,12 @@ namespace Rg.Plugins.Popup.Pages
         public Thickness SystemPadding => default(Thickness);
 
         /// <summary>
-        /// A tap outside the popup's content: closes it when CloseWhenBackgroundIsClicked is set.
+        /// The back button closes the popup, as the plugin does on Android.
         /// </summary>
-        public void SendBackgroundClick()
+        protected override bool OnBackButtonPressed()
         {
-            if (CloseWhenBackgroundIsClicked)
-                PopupNavigation.Instance.RemovePageAsync(this);
+            PopupNavigation.Instance.RemovePageAsync(this);
+            return true;
         }
     }
 }

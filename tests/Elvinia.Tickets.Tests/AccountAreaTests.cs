@@ -178,6 +178,18 @@ namespace Elvinia.Tickets.Tests
             _app.SignIn();
 
             OpenTicket(reservation);
+            if (!bonusCard)
+            {
+                // A declined card payment leaves the reservation to be paid or deleted again.
+                Tap(StringResources.TicketDetails_BuyTickets);
+                Tap(StringResources.CheckOut_Buy.ToUpper());
+                Tap("Pay");
+                Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Payment.OrderFailedPage));
+                _app.Reset();
+                _app.SignIn();
+                OpenTicket(reservation);
+                Assert.True(_app.WaitFor(() => Shows(StringResources.TicketDetails_DeleteReservation)));
+            }
             Tap(StringResources.TicketDetails_BuyTickets);
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Order.CheckoutPage && Shows("40,00")));
             Tap(StringResources.CheckOut_Buy.ToUpper());
@@ -188,8 +200,8 @@ namespace Elvinia.Tickets.Tests
                 {
                     Assert.True(reservation.RedemptionInProgress);
                     Assert.False(reservation.IsPaid);
-                    Assert.True(_app.State.MarkPaid(reservation.Order.Id));
                 }
+                Assert.True(_app.MarkPaid(reservation.Order.Id));
                 Tap("Pay");
             }
 
@@ -230,7 +242,11 @@ namespace Elvinia.Tickets.Tests
             OpenAccount(StringResources.BonusCard_BonusCard);
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.BonusCard.BonusCardPage && Shows(user.CardNumber.Substring(12))));
             Assert.True(_app.OnMain(() => Shows(string.Format(new System.Globalization.CultureInfo("sq-AL"), "{0:0.00} €", balance))
-                && Shows(user.BonusPoints.ToString()) && _app.State.Seed.Rewards.All(r => Shows(r.NameAlt.ToUpper()))));
+                && Shows(user.BonusPoints.ToString()) && _app.State.Seed.Rewards.All(r => Shows(r.NameAlt.ToUpper()))
+                && Shows(string.Format(StringResources.BonusCard_PointsPlural, user.BonusPointsToExpire))
+                && Shows(string.Format(StringResources.BonusCard_BlackstatusCount, user.BlackStatus, user.BlackStatusTotal))));
+            var lines = _app.OnMain(() => _app.Phone.Read());
+            Assert.Equal(user.FreeTickets.ToString(), lines[lines.IndexOf(StringResources.BonusCard_FreeTickets.ToUpper()) + 1]);
 
             Tap(StringResources.BonusCard_ExportToWallet.ToUpper());
             Assert.True(_app.WaitFor(() => Started().LastOrDefault()?.Type == "application/vnd.apple.pkpass"));
@@ -240,8 +256,10 @@ namespace Elvinia.Tickets.Tests
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.BonusCard.BonusCardRechargePage));
             Tap(StringResources.BonusCard_Recharge.ToUpper());
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Payment.PaymentPage));
+            string recharge;
             lock (_app.State)
-                Assert.True(_app.State.MarkPaid(_app.State.Payments.Values.Last(p => p.Kind == "recharge" && p.User == user).Id));
+                recharge = _app.State.Payments.Values.Last(p => p.Kind == "recharge" && p.User == user).Id;
+            Assert.True(_app.MarkPaid(recharge));
             Tap("Pay");
 
             Assert.True(_app.WaitFor(() => _app.Phone.CurrentPage is Views.Payment.OrderSuccessPage && Shows(StringResources.Success_BonusCardRecharged)));
