@@ -252,9 +252,9 @@ namespace ElviniaApi
                 var (type, subject) = (c.Str("type") ?? "GENERAL", c.Str("subject"));
                 var (title, message) = type switch
                 {
-                    "MOVIE_DETAILS" => (c.MovieById(subject).Title, c.MovieById(subject).Description),
-                    "CINEMA_DETAILS" => (c.CinemaById(subject).Name, c.CinemaById(subject).Description),
-                    "EVENT_DETAILS" => (c.EventById(subject).Title, c.EventById(subject).ShortDescription),
+                    "MOVIE_DETAILS" when c.MovieById(subject) is var movie => (movie.Title, movie.Description),
+                    "CINEMA_DETAILS" when c.CinemaById(subject) is var cinema => (cinema.Name, cinema.Description),
+                    "EVENT_DETAILS" when c.EventById(subject) is var e => (e.Title, e.ShortDescription),
                     _ => ("News", null)
                 };
                 var push = new Dictionary<string, string> { ["type"] = type, ["title"] = title, ["body"] = message };

@@ -143,11 +143,7 @@ namespace Elvinia.Tickets.ViewModels
                 topMoviesViewModel.OnFiltersChanged();
                 nowPlayingViewModel.OnFiltersChanged();
             });
-            DateFilterChangedCommand = new Command(() =>
-            {
-                topMoviesViewModel.OnFiltersChanged();
-                nowPlayingViewModel.OnFiltersChanged();
-            });
+            DateFilterChangedCommand = TopDateFilterChangedCommand;
             MonthFilterChangedCommand = new Command(upcomingMoviesViewModel.OnFiltersChanged);
             ShowBonusCardPopupCommand = new ActionCommand(async () =>
             {
