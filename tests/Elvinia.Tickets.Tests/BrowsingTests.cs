@@ -49,6 +49,29 @@ namespace Elvinia.Tickets.Tests
             Assert.True(_app.WaitFor(() => !_app.Phone.CurrentPage.GetType().Name.StartsWith("Picker")));
         }
 
+        /// <summary>The day a date picker shows once its days have loaded: the first that still has sessions, unless another was chosen.</summary>
+        private ViewModels.List.DatePickerItemViewModel ShownDay(SimpleFiltersViewModel filters, bool top = false)
+        {
+            Assert.True(_app.WaitFor(() => filters.InitializationTask?.IsCompleted == true));
+            return _app.OnMain(() => (top ? filters.TopMovieDates : filters.Dates).SelectedDate);
+        }
+
+        /// <summary>Picks the day the picker lists after the one it shows, and returns it.</summary>
+        private DateTime PickNextDay(CommonDateFiltersViewModel dates)
+        {
+            var (shown, next) = _app.OnMain(() => (dates.SelectedDate, dates.DateItems.OfType<ViewModels.List.DatePickerItemViewModel>().First(d => d.Date > dates.SelectedDate.Date)));
+            Pick(shown.ToString(), next.Text);
+            return next.Date;
+        }
+
+        /// <summary>Picks a location from whichever one the filters show.</summary>
+        private void PickLocation(SimpleFiltersViewModel filters, string choice)
+        {
+            var shown = _app.OnMain(() => filters.SelectedLocation.Text);
+            if (shown != choice)
+                Pick(shown, choice);
+        }
+
         private JsonNode StandIn(string pathAndQuery, string body = null)
         {
             var url = ElviniaApi.ElviniaApiServer.AddressOf(_app.Server) + pathAndQuery;
@@ -83,6 +106,7 @@ namespace Elvinia.Tickets.Tests
             var movies = Model<MoviesViewModel>();
             var filters = movies.Filters;
             var month = _app.OnMain(() => filters.SelectedMovieMonth);
+            var start = ShownDay(filters);
 
             void AssertTab(int index, string query)
             {
@@ -94,19 +118,19 @@ namespace Elvinia.Tickets.Tests
             try
             {
                 Tap("Top movies");
-                AssertTab(0, $"api/v2/movies/top?date={Day(_app.OnMain(() => filters.TopMovieDates.SelectedDate?.Date))}");
+                AssertTab(0, $"api/v2/movies/top?date={Day(ShownDay(filters, true).Date)}");
                 Tap("Now playing");
-                AssertTab(1, $"api/v2/movies?date={Day(_app.OnMain(() => filters.Dates.SelectedDate?.Date))}");
+                AssertTab(1, $"api/v2/movies?date={Day(start.Date)}");
 
                 Pick("All locations", "Southport");
-                Pick("Today", "Tomorrow");
-                AssertTab(1, $"api/v2/movies?location=2&date={Day(DateTime.Today.AddDays(1))}");
+                var next = PickNextDay(filters.Dates);
+                AssertTab(1, $"api/v2/movies?location=2&date={Day(next)}");
                 Assert.DoesNotContain("Opera Night: La Traviata", movies.TabItems[1].Items.Select(i => i.Model.Title));
 
                 // A day picked on Top movies is Now playing's day too.
                 var opening = DateTime.Today.AddDays(_app.State.Seed.Movies.First(m => m.Id == "m09").OpeningDay);
                 Tap("Top movies");
-                Pick("Tomorrow", opening.Day.ToString());
+                Pick(_app.OnMain(() => filters.TopMovieDates.SelectedDate.ToString()), opening.Day.ToString());
                 AssertTab(0, $"api/v2/movies/top?location=2&date={Day(opening)}");
                 Tap("Now playing");
                 AssertTab(1, $"api/v2/movies?location=2&date={Day(opening)}");
@@ -122,10 +146,9 @@ namespace Elvinia.Tickets.Tests
                 _app.Reset();
                 _app.OnMain(() => filters.SelectedMovieMonth = month);
                 Tap("Now playing");
-                if (_app.OnMain(() => filters.Dates.SelectedDate.Date) != DateTime.Today)
-                    Pick(_app.OnMain(() => filters.Dates.SelectedDate.ToString()), "Today");
-                if (_app.OnMain(() => _app.Phone.Find("Southport")) != null)
-                    Pick("Southport", "All locations");
+                if (_app.OnMain(() => filters.Dates.SelectedDate.Date) != start.Date)
+                    Pick(_app.OnMain(() => filters.Dates.SelectedDate.ToString()), start.Text);
+                PickLocation(filters, "All locations");
             }
         }
 
@@ -180,13 +203,13 @@ namespace Elvinia.Tickets.Tests
             WaitShown(movie["descriptionCalculated"].ToString(), string.Join(", ", movie["actors"].AsArray()), movie["ratingDescription"].ToString());
 
             Tap("Show times");
-            var expected = StandInSessions($"{path}?date={Day(_app.OnMain(() => details.Filters.Dates.SelectedDate?.Date))}");
+            var expected = StandInSessions($"{path}?date={Day(ShownDay(details.Filters).Date)}");
             Assert.True(_app.WaitFor(() => ShownSessions(details).SequenceEqual(expected)));
-            Pick("Today", "Tomorrow");
-            expected = StandInSessions($"{path}?date={Day(DateTime.Today.AddDays(1))}");
+            var next = PickNextDay(details.Filters.Dates);
+            expected = StandInSessions($"{path}?date={Day(next)}");
             Assert.True(_app.WaitFor(() => ShownSessions(details).SequenceEqual(expected)));
             Pick("All locations", "Southport");
-            expected = StandInSessions($"{path}?location=2&date={Day(DateTime.Today.AddDays(1))}");
+            expected = StandInSessions($"{path}?location=2&date={Day(next)}");
             Assert.NotEmpty(expected);
             Assert.True(_app.WaitFor(() => ShownSessions(details).SequenceEqual(expected)));
             WaitShown(expected.Select(k => k.Substring(0, k.Length - 17)).Distinct().ToArray());
@@ -273,7 +296,7 @@ namespace Elvinia.Tickets.Tests
             _app.SignIn();
             Tap("cinemas");
             var cinemas = Model<CinemasViewModel>();
-            var expected = Sorted(StandIn($"api/v1/cinemas/with-movies?date={Day(_app.OnMain(() => cinemas.Filters.Dates.SelectedDate?.Date))}").AsArray()
+            var expected = Sorted(StandIn($"api/v1/cinemas/with-movies?date={Day(ShownDay(cinemas.Filters).Date)}").AsArray()
                 .Select(c => c["cinema"]["name"] + ": " + string.Join(", ", TitlesOf(c["movies"]))));
             Assert.True(_app.WaitFor(() => Sorted(cinemas.Items.Select(i => i.Name + ": " + string.Join(", ", Sorted(i.Model.Movies.Select(m => m.Title))))).SequenceEqual(expected)));
             WaitShown(_app.OnMain(() => cinemas.Items.SelectMany(i => i.Model.Movies.Select(m => "[" + m.Title + "]").Prepend(i.Name.ToUpperInvariant())).ToArray()));
@@ -314,11 +337,10 @@ namespace Elvinia.Tickets.Tests
             List<string> Shown() => Sorted(details.Sessions.MovieSessions.OfType<MovieSessionItemViewModel>().SelectMany(m => m.Sessions.Select(s => SessionKey(m.MovieTitle, s.Model.ShowTime))));
             List<string> Expected(DateTime? date) => Sorted(StandIn($"api/v1/cinemas/1103/movies?date={Day(date)}").AsArray()
                 .SelectMany(m => m["sessions"].AsArray().Select(s => SessionKey(m["titleCalculated"].ToString(), DateTimeOffset.Parse(s["showtime"].ToString())))));
-            var today = Expected(_app.OnMain(() => details.Filters.Dates.SelectedDate?.Date));
-            Assert.True(_app.WaitFor(() => Shown().SequenceEqual(today)));
-            Pick("Today", "Tomorrow");
-            var tomorrow = Expected(DateTime.Today.AddDays(1));
-            Assert.True(_app.WaitFor(() => Shown().SequenceEqual(tomorrow)));
+            var first = Expected(ShownDay(details.Filters).Date);
+            Assert.True(_app.WaitFor(() => Shown().SequenceEqual(first)));
+            var next = Expected(PickNextDay(details.Filters.Dates));
+            Assert.True(_app.WaitFor(() => Shown().SequenceEqual(next)));
             WaitShown(_app.OnMain(() => details.Sessions.MovieSessions.OfType<MovieSessionItemViewModel>().Select(m => m.MovieTitle).ToArray()));
 
             var before = StartedCount();
@@ -486,7 +508,7 @@ namespace Elvinia.Tickets.Tests
             try
             {
                 _app.OnMain(() => simulator.SelectedModeIndex = simulator.AvailableModes.IndexOf(mode));
-                Pick("All locations", "Northbridge");
+                PickLocation(tab.Owner.Filters, "Northbridge");
                 WaitShown(Resources.StringResources.ResourceManager.GetString(messageKey));
                 Assert.Equal(isError, Shows("Try again"));
                 Assert.Empty(_app.OnMain(() => tab.Items));
@@ -504,7 +526,7 @@ namespace Elvinia.Tickets.Tests
             {
                 _app.OnMain(() => simulator.SelectedModeIndex = simulator.AvailableModes.IndexOf(Data.Services.SimulationMode.SimulatorDisabled));
                 _app.Reset();
-                Pick("Northbridge", "All locations");
+                PickLocation(tab.Owner.Filters, "All locations");
             }
         }
 
@@ -518,7 +540,7 @@ namespace Elvinia.Tickets.Tests
             {
                 _app.WhileServerStopped(() =>
                 {
-                    Pick("All locations", "Northbridge");
+                    PickLocation(tab.Owner.Filters, "Northbridge");
                     WaitShown(Resources.StringResources.Common_NoInternetConnection, "Try again");
                     Assert.Empty(_app.OnMain(() => tab.Items));
                 });
@@ -530,7 +552,7 @@ namespace Elvinia.Tickets.Tests
             finally
             {
                 _app.Reset();
-                Pick("Northbridge", "All locations");
+                PickLocation(tab.Owner.Filters, "All locations");
             }
         }
 
