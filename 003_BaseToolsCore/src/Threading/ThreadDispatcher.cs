@@ -34,9 +34,16 @@ namespace BaseTools.Core.Threading
 
             ThreadService.BeginPostToMainThread(async () =>
             {
-                await asyncAction();
+                try
+                {
+                    await asyncAction();
 
-                taskSource.SetResult(true);
+                    taskSource.SetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    taskSource.SetException(ex);
+                }
             });
 
             return taskSource.Task;
