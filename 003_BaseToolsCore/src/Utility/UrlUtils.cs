@@ -29,7 +29,7 @@ namespace BaseTools.Core.Utility
             // whole query.
             query[paramName] = paramValue;
             uriBuilder.Query = query.ToString();
-            return uriBuilder.Uri.GetComponents(UriComponents.Fragment | UriComponents.Host | UriComponents.Path | UriComponents.Query | UriComponents.Scheme | UriComponents.UserInfo, UriFormat.UriEscaped);
+            return uriBuilder.Uri.GetComponents(UriComponents.Fragment | UriComponents.Host | UriComponents.Port | UriComponents.Path | UriComponents.Query | UriComponents.Scheme | UriComponents.UserInfo, UriFormat.UriEscaped);
         }
 
     }
