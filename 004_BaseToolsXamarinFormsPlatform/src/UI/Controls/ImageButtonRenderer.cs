@@ -157,7 +157,7 @@ namespace BaseTools.XamarinForms.Platform.UI.Controls
                 // instead, so that image has no pressed variant.
                 if (defaultImage == null)
                 {
-                    if (Element.Source is FileImageSource fileImageSource)
+                    if (Element?.Source is FileImageSource fileImageSource)
                     {
                         Control.SetImageResource(ResourceManager.GetDrawableByName(fileImageSource.File));
                     }
