@@ -161,17 +161,17 @@ namespace BaseTools.XamarinForms.Platform.UI.Controls
 
                         foreach (var drawable in drawables)
                         {
-                            if (drawable != null)
+                            if (drawable != null && drawable.IntrinsicHeight > 0)
                             {
                                 var height = drawable.IntrinsicHeight - (int)Context.ToPixels(topDp);
-                                // Integer division: a 48x32 image gives 1, not 1.5.
-                                var aspectRation = drawable.IntrinsicWidth / drawable.IntrinsicHeight;
-                                var width = height * aspectRation;
+                                // Floating-point division: a 48x32 image gives 1.5.
+                                var aspectRation = (float)drawable.IntrinsicWidth / drawable.IntrinsicHeight;
+                                var width = (int)(height * aspectRation);
 
                                 drawable.SetBounds(
                                     left: drawable.IntrinsicWidth - width,
                                     top: (int)Context.ToPixels(topDp),
-                                    right: height * aspectRation,
+                                    right: width,
                                     bottom: height);
                             }
                         }
