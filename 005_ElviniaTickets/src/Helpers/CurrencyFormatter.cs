@@ -56,7 +56,7 @@ namespace Elvinia.Tickets.Helpers
 		private async Task LoadCurrencyInfo()
 		{
 			// Refetches at most every three minutes (1000 * 60 * 3 = 180,000 ms).
-			if (_apiService != null && (Environment.TickCount - _lastCurrencyInfoUpdateTickCount) > 1000 * 60 * 3)
+			if (_apiService != null && unchecked((uint)(Environment.TickCount - (int)_lastCurrencyInfoUpdateTickCount)) > 1000 * 60 * 3)
 			{
 				try
 				{
