@@ -124,9 +124,8 @@ namespace Elvinia.Tickets.Services
 
         public void StartPaymentTimer(TimeSpan timeSpan)
         {
-            // Keeps any running payment timer alive here, yet the map is cleared, so that timer
-            // can no longer be cancelled through this service.
-            StopOrderTimers(stopPaymentTimer: false);
+            // Cancels any running payment timer before the new one replaces it in the map.
+            StopOrderTimers(stopPaymentTimer: true);
             _orderTimers[TimerType.PaymentSessionIsOver] = StartTimer(TimerType.PaymentSessionIsOver, timeSpan);
         }
 
@@ -137,6 +136,7 @@ namespace Elvinia.Tickets.Services
         public void StopOrderTimers(bool stopPaymentTimer = false)
         {
             TimerEventsHandlingEnabled = true;
+            _orderTimers.TryGetValue(TimerType.PaymentSessionIsOver, out var paymentTimer);
             foreach (var timer in _orderTimers.Values)
             {
                 // Looks up the key by value because the loop walks only the timers; the payment
@@ -146,6 +146,8 @@ namespace Elvinia.Tickets.Services
             }
 
             _orderTimers.Clear();
+            if (!stopPaymentTimer && paymentTimer != null)
+                _orderTimers[TimerType.PaymentSessionIsOver] = paymentTimer;
             _cancellationTokenSources.Clear();
         }
 
