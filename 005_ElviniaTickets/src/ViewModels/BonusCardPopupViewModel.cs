@@ -87,19 +87,26 @@ namespace Elvinia.Tickets.ViewModels
 
         private async void Init()
         {
-            var user = await _accountService.GetUser(Data.Services.CacheFetchingMode.Cache);
-
-            if (user == null)
+            try
             {
-                // With no cached user the popup keeps its empty defaults and shows no card data.
-                return;
-            }
+                var user = await _accountService.GetUser(Data.Services.CacheFetchingMode.Cache);
 
-            CardType = user.BonusCardType;
-            // The property name contains a non-Latin "С" and must be typed exactly as it stands to
-            // compile.
-            CardNumber = user.BonusСardNumber;
-            UserName = user.FullName;
+                if (user == null)
+                {
+                    // With no cached user the popup keeps its empty defaults and shows no card data.
+                    return;
+                }
+
+                CardType = user.BonusCardType;
+                // The property name contains a non-Latin "С" and must be typed exactly as it stands to
+                // compile.
+                CardNumber = user.BonusСardNumber;
+                UserName = user.FullName;
+            }
+            catch (Exception)
+            {
+                // When the user cannot be fetched the popup keeps its empty defaults.
+            }
         }
 
         private async Task Close()
