@@ -113,7 +113,7 @@ namespace Elvinia.Tickets.ViewModels
             try
             {
                 // Throws a NullReferenceException when nothing is selected; only ApiException is
-                // caught below, so any other exception escapes and leaves the busy state set.
+                // handled below, so any other exception clears the busy state and escapes.
                 var bonusCardRechargeItem = SelectedBonusCardRechargeItem.BonusCardRechargeItem;
 
                 var paymentInitData = await AccountService.RechargeBonusCard(bonusCardRechargeItem.Id);
@@ -140,6 +140,14 @@ namespace Elvinia.Tickets.ViewModels
                 DialogsService.HideLoading();
 
                 HandleApiException(ex);
+            }
+            catch (System.Exception)
+            {
+                DialogsService.HideLoading();
+
+                UpdateBusyState(false);
+
+                throw;
             }
 
             // Reached after success or an ApiException, so the command becomes usable again when
