@@ -290,6 +290,8 @@ namespace Elvinia.Tickets.ViewModels
             }
             catch (ApiException apiEx)
             {
+                DialogsService.HideLoading();
+
                 // Errors are shown only while this page is active, so a result arriving after
                 // navigating away raises no dialog.
                 if (IsViewModelActive)
