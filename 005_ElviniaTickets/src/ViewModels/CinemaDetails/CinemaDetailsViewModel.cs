@@ -325,10 +325,7 @@ namespace Elvinia.Tickets.ViewModels.CinemaDetails
                 };
             }
 
-            // Image is cleared before it is read, so the check below never adds it: the media list
-            // holds only Gallery entries. The line also dereferences cinema before the null checks
-            // that follow.
-            cinema.Image = null;
+            // The main Image, when present, comes first, followed by the Gallery entries.
             var cinemaImages = new List<IMediaItemViewModel>();
             if (!string.IsNullOrEmpty(cinema?.Image))
             {
@@ -370,7 +367,7 @@ namespace Elvinia.Tickets.ViewModels.CinemaDetails
                     CorporateFilmId = movie.Model.CorporateFilmId,
                 },
                 SelectedDate = Filters.Dates.SelectedDate?.Date,
-                TopCinemaId = Cinema.Id,
+                TopCinemaId = Cinema?.Id ?? _cinemaId,
             };
 
             await CoreMethods.PushPageModel<MovieDetailsViewModel>(parameters);
