@@ -115,7 +115,7 @@ namespace Elvinia.Tickets.ViewModels.CinemaDetails
                 // If the server returns a different day, for example because the chosen date has
                 // no showtimes, the filter is moved to the first returned session's day. Only the
                 // day of the month is compared.
-                if (selectedDate?.Day != fd?.Day)
+                if (fd.HasValue && selectedDate?.Day != fd.Value.Day)
                 {
                     selectedDate = fd?.Date;
                     Filters.Dates.ForceSetDate(selectedDate.Value);
