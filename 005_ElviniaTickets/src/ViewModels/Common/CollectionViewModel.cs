@@ -395,10 +395,10 @@ namespace Elvinia.Tickets.ViewModels.Common
                 totalCountNew = result.TotalItemsCount;
                 data = ConvertToProxyCollection(result.Items, token);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException) when (!token.IsRequestActual)
             {
-                // A cancelled request is invalidated so ApplyResults ignores it and no error is
-                // shown.
+                // A request cancelled by a newer one is invalidated so ApplyResults ignores it and
+                // no error is shown.
                 token.Invalidate();
             }
             catch (Exception ex)
@@ -476,7 +476,7 @@ namespace Elvinia.Tickets.ViewModels.Common
             {
                 response = await PerformRequestWithTotalDataCount(requestData);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException) when (!token.IsRequestActual)
             {
                 token.Invalidate();
             }
@@ -726,11 +726,6 @@ namespace Elvinia.Tickets.ViewModels.Common
                 var response = await PerformRequestWithTotalDataCount(requestData);
                 totalCount = response.TotalItemsCount;
                 data = response.Items;
-            }
-            catch (TaskCanceledException)
-            {
-                // On cancellation IsLoadingMore stays true; it is reset only when Data changes.
-                return;
             }
             catch (Exception ex)
             {
