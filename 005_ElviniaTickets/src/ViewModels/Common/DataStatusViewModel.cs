@@ -157,7 +157,7 @@ namespace Elvinia.Tickets.ViewModels.Common
         public bool IsInitiallyLoading
         {
             get { return _isLoading; }
-            set { SetProperty(ref _isLoading, value); }
+            set { SetProperty(ref _isLoading, value); OnPropertyChanged(nameof(IsLoading)); }
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace Elvinia.Tickets.ViewModels.Common
         public bool IsRefresingSilently
         {
             get { return _isRefresingSilently; }
-            set { SetProperty(ref _isRefresingSilently, value); }
+            set { SetProperty(ref _isRefresingSilently, value); OnPropertyChanged(nameof(IsLoading)); }
         }
 
         /// <summary>
@@ -181,6 +181,7 @@ namespace Elvinia.Tickets.ViewModels.Common
                 // Always raises the change, even when the value is the same, so the
                 // pull-to-refresh view is reset.
                 OnPropertyChanged();
+                OnPropertyChanged(nameof(IsLoading));
             }
         }
 
