@@ -293,7 +293,7 @@ namespace Elvinia.Tickets.ViewModels.Common
             {
                 dataResult = await PerformRequest(requestData);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException) when (!requestToken.IsRequestActual)
             {
                 requestToken.Invalidate();  //CancellationToken cannot be used, it is cancelled in this case
             }
@@ -353,7 +353,7 @@ namespace Elvinia.Tickets.ViewModels.Common
             {
                 dataResult = await PerformRequest(key);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException) when (!requestToken.IsRequestActual)
             {
                 requestToken.Invalidate();
             }
