@@ -420,7 +420,10 @@ namespace Elvinia.Tickets.ViewModels.Common
         {
             // In edit mode a click only toggles the flag, and the external command is not run.
             if (IsInEditMode)
-                item.IsSelected = !item.IsSelected;
+            {
+                if (item.IsSelectionSupported)
+                    item.IsSelected = !item.IsSelected;
+            }
             else
                 CommandHelper.InvokeSafe(ItemClickedExternalCommand, item.Data);
         }
