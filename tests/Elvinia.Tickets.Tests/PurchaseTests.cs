@@ -86,7 +86,8 @@ namespace Elvinia.Tickets.Tests
             Type("Enter your email again", "other@mail.example");
             Tap("SUBMIT");
             Assert.Equal(StringResources.ConfirmEmail_EmailsDoNotMatch, Page<ConfirmEmailViewModel>().EmailConfirmError);
-            Type("Enter your email again", Email);
+            // The same address in capitals matches it.
+            Type("Enter your email again", Email.ToUpperInvariant());
             Tap("SUBMIT");
 
             Assert.True(On<PaymentViewModel>());

@@ -154,13 +154,13 @@ namespace Elvinia.Tickets.ViewModels
             OrderService = orderService;
             ClearEmailCommand = new ActionCommand(ClearEmail);
             ClearEmailConfirmCommand = new ActionCommand(ClearEmailConfirm);
-            // The command compares case-sensitively, so addresses that differ only in case keep
-            // Submit disabled even though IsFormValid would accept them.
+            // The command compares ignoring case, as IsFormValid does, so addresses that differ
+            // only in case enable Submit.
             SubmitEmailCommand = new ActionCommand(
                 SubmitEmail,
                 () => IsEmailNotEmpty && 
                     IsEmailConfirmNotEmpty && 
-                    Email.Equals(EmailConfirm)
+                    Email.Equals(EmailConfirm, StringComparison.OrdinalIgnoreCase)
                 );
         }
 
