@@ -21,6 +21,7 @@ namespace Elvinia.Tickets.ViewModels
     {
         protected readonly IElviniaApiService ApiService;
         private List<object> _cinemaSessions = new List<object>();
+        private bool? _builtAllDayMode;
 
         public EventSessionsViewModel(IElviniaApiService apiService, MovieDetailsViewModel owner)
         {
@@ -183,9 +184,10 @@ namespace Elvinia.Tickets.ViewModels
         {
             base.OnDataChanged(oldData, newData);
 
-            if (SessionsAreSame(oldData, newData))
+            if (SessionsAreSame(oldData, newData) && _builtAllDayMode == IsAllDayMode)
                 return;
 
+            _builtAllDayMode = IsAllDayMode;
             CinemaSessions = new List<object>();
 
             try
