@@ -237,7 +237,7 @@ namespace Elvinia.Tickets.ViewModels
 
             private void InternalCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
             {
-                CollectionChanged?.Invoke(sender, e);
+                CollectionChanged?.Invoke(this, e);
             }
 
             public event NotifyCollectionChangedEventHandler CollectionChanged;
