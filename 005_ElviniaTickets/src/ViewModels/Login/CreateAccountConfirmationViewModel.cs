@@ -28,6 +28,7 @@ namespace Elvinia.Tickets.ViewModels.Login
 
         private List<Document> _legalInfoDocumentsCollection;
         private bool _isForAppleSignIn;
+        private bool _isAppleLoginCompleted;
 
         protected User User { get; set; }
 
@@ -167,9 +168,12 @@ namespace Elvinia.Tickets.ViewModels.Login
                 {
                     await AccountService.SignIn(response);
                     DialogsService.HideLoading();
+                    _isAppleLoginCompleted = true;
                     await CompleteLogin(User.Email);
                     return;
                 }
+                DialogsService.HideLoading();
+                UpdateBusyState(false);
             }
             else
             {
@@ -227,6 +231,8 @@ namespace Elvinia.Tickets.ViewModels.Login
 
                             User = user;
                             await CreateAccount();
+                            if (_isAppleLoginCompleted)
+                                return;
 
                             response = await ApiService.SignInWithApple(account.UserId, account.Email);
                             if (response?.Token != null)
