@@ -403,6 +403,15 @@ namespace Elvinia.Tickets.Tests
                 Tap(StringResources.InfoServices_PushNotifications);
                 Assert.True(_app.WaitFor(() => PushDeviceOfDemo() == on && !_app.Phone.Dialogs.OpenDialogs.Any()));
             }
+
+            // Pushes switched off stay off when the tabs are built anew (as after a change of language).
+            if (push)
+                Tap(StringResources.InfoServices_PushNotifications);
+            Assert.True(_app.WaitFor(() => !PushDeviceOfDemo()));
+            _app.OnMain(() => ((App)Application.Current).ReloadMainTabbedPage());
+            Assert.False(_app.WaitFor(() => PushDeviceOfDemo(), 3));
+            if (push)
+                _app.OnMainAsync(() => BaseTools.Core.DI.ServiceFactory.Instance.Resolve<Services.IPushNotificationService>().ChangeIsEnabled(true));
         }
 
         [Theory]

@@ -153,9 +153,9 @@ namespace Elvinia.Tickets.ViewModels
             ChildrenViewModels.AddRange(TabItems);
         }
         async void CheckNotification() {
-            // The setting is forced on first; the real registration state is read after a 15
-            // second wait and then sent to the push service.
-            Settings.IsPushNotificationsEnabled = true;
+            // The user's stored setting is respected; when it is on, the real registration state
+            // is read after a 15 second wait and then sent to the push service.
+            if (!Settings.IsPushNotificationsEnabled) return;
             await Task.Delay(15000);
             isPushEnabled = DependencyService.Get<INotificationsInterface>().registeredForNotifications();
             await PushNotificationService.ChangeIsEnabled(isPushEnabled);
