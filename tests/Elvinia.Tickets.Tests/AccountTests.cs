@@ -339,6 +339,8 @@ namespace Elvinia.Tickets.Tests
             Assert.True(_app.WaitFor(() => Model<PersonalDataEditViewModel>() is PersonalDataEditViewModel m && (m.IsEmailOccupied || !m.IsFormValid)));
             if (field == "ZIP code")
                 Assert.True(Reads(string.Format(StringResources.PersonalData_ZipCodeInvalid, 5)));
+            if (value == "demo@tickets.example")
+                Assert.True(Reads(StringResources.CreateAccount_EmailOccupied));
             Assert.IsType<PersonalDataEditPage>(_app.OnMain(() => _app.Phone.CurrentPage));
             Assert.Equal("Tester", StandInUser(email).LastName);
         }

@@ -136,6 +136,7 @@ namespace Elvinia.Tickets.ViewModels
                 if (SetProperty(ref _isEmailOccupied, value))
                 {
                     ValidateEmail();
+                    OnPropertyChanged(nameof(IsEmailValid));
                 }
             }
         }
@@ -267,9 +268,9 @@ namespace Elvinia.Tickets.ViewModels
 
         /// <summary>
         /// Unlike the other checks, this one ignores IsAlreadyValidated, so an empty or malformed
-        /// email keeps IsFormValid false from the start.
+        /// email keeps IsFormValid false from the start, and a taken one once the server has said so.
         /// </summary>
-        public bool IsEmailValid => !string.IsNullOrEmpty(Email) && ValidationHelper.IsEmailValid(Email);
+        public bool IsEmailValid => !string.IsNullOrEmpty(Email) && ValidationHelper.IsEmailValid(Email) && !IsEmailOccupied;
 
         /// <summary>
         /// An empty zip code is accepted. Otherwise it must be exactly 5 characters long, and the
@@ -410,6 +411,10 @@ namespace Elvinia.Tickets.ViewModels
             // never submitted.
             if (!emailIsChecked || IsEmailOccupied)
             {
+                if (IsEmailOccupied)
+                {
+                    EmailError = StringResources.CreateAccount_EmailOccupied;
+                }
                 return;
             }
 
@@ -425,8 +430,7 @@ namespace Elvinia.Tickets.ViewModels
 
             UpdateBusyState(true);
             UserDialogs.Instance.ShowLoading();
-            // The loading dialog and busy state are only reset after a caught ApiException. Any
-            // other exception leaves both set.
+            // The loading dialog and busy state are always reset once the request finishes.
             try
             {
                 var req = new UpdatePersonalDataRequestData
@@ -465,9 +469,11 @@ namespace Elvinia.Tickets.ViewModels
             {
                 HandleApiException(e);
             }
-
-            UserDialogs.Instance.HideLoading();
-            UpdateBusyState(false);
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+                UpdateBusyState(false);
+            }
         }
 
         private async Task<bool> CheckIfEmailOccupied()
@@ -500,9 +506,11 @@ namespace Elvinia.Tickets.ViewModels
             {
                 HandleApiException(e);
             }
-
-            UserDialogs.Instance.HideLoading();
-            UpdateBusyState(false);
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+                UpdateBusyState(false);
+            }
 
             return result;
         }
