@@ -64,11 +64,16 @@ namespace Elvinia.Tickets.ViewModels.Search
 			}
 			catch
 			{
+				// A load through PerformRequest reports the error instead of a partial list.
+				if (request != null)
+				{
+					throw;
+				}
 				return result;
 			}
 
 			// Match on Type and Id because the fetched objects are new instances.
-			var locationToSelect = oldSelectedLocation != null ? result.FirstOrDefault(i => i.Type == oldSelectedLocation.Type && i.Id == oldSelectedLocation.Id) : AllLocationsPickerItemViewModel.GetDefault();
+			var locationToSelect = (oldSelectedLocation != null ? result.FirstOrDefault(i => i.Type == oldSelectedLocation.Type && i.Id == oldSelectedLocation.Id) : null) ?? AllLocationsPickerItemViewModel.GetDefault();
 			SelectedItem = new LocationPickerItemViewModel(locationToSelect);
 
 			Exception exception = null;
@@ -111,8 +116,8 @@ namespace Elvinia.Tickets.ViewModels.Search
 								break;
 						}
 
-						// If nothing matches, newSelectedItem stays null and SelectedItem becomes
-						// null.
+						// If nothing matches, newSelectedItem stays null and SelectedItem falls
+						// back to DefaultItem.
 						if (i.Type == oldSelectedItem?.Type && i.Id == oldSelectedItem?.Id)
 						{
 							newSelectedItem = viewModel;
@@ -129,7 +134,7 @@ namespace Elvinia.Tickets.ViewModels.Search
 						return viewModel;
 					}));
 				Items = items;
-				SelectedItem = newSelectedItem;
+				SelectedItem = newSelectedItem ?? DefaultItem;
 			}
 			else
 			{
