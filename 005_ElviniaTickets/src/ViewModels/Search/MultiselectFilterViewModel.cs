@@ -160,9 +160,8 @@ namespace Elvinia.Tickets.ViewModels.Search
                 {
                     Selector.SelectedItems.Add(item);
                 }
-                // If no items end up selected, OnAllItemSelectionChanged sets the "all" entry back
-                // on.
-                _itemAllSelectable.IsSelected = false;
+                // The "all" entry is on only when no items end up selected.
+                _itemAllSelectable.IsSelected = Selector.SelectedItems.Count == 0;
             }
             finally
             {
