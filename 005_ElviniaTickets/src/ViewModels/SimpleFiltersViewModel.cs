@@ -315,8 +315,8 @@ namespace Elvinia.Tickets.ViewModels
                             ParentFilter.LocationItems.Select(
                                 p => p.Model.Type == LocationCinemaType.AllCinemas
                                 ? (LocationPickerItemViewModel)new AllCinemasPickerItemViewModel()
-                                : (p.Model.Type == LocationCinemaType.AllCinemas
-                                        ? new AllCinemasPickerItemViewModel()
+                                : (p.Model.Type == LocationCinemaType.AllLocations
+                                        ? AllLocationsPicker
                                         : new LocationPickerItemViewModel(p.Model))));
                     }
                     else
@@ -568,7 +568,9 @@ namespace Elvinia.Tickets.ViewModels
                 // The previous month is kept when it is still on the first page. Otherwise the
                 // first item whose month number equals the current UTC month is chosen, and then
                 // the default.
-                SelectedMovieMonth = items.FirstOrDefault(i => (oldSelectedDate.Date.HasValue && i.Date == oldSelectedDate.Date) || i.Date.GetValueOrDefault().Month == DateTime.UtcNow.Month) ?? DefaultMovieMonth;
+                SelectedMovieMonth = items.FirstOrDefault(i => oldSelectedDate.Date.HasValue && i.Date == oldSelectedDate.Date)
+                    ?? items.FirstOrDefault(i => i.Date.HasValue && i.Date.Value.Month == DateTime.UtcNow.Month)
+                    ?? DefaultMovieMonth;
             }
         }
 
