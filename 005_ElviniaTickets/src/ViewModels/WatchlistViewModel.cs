@@ -124,7 +124,8 @@ namespace Elvinia.Tickets.ViewModels
         protected override void OnNavigatedToView()
         {
             base.OnNavigatedToView();
-            // Subscribes each time the view is navigated to.
+            // Subscribed once, however often the view is navigated to.
+            ApiService.WatchlistUpdated -= OnWatchlistUpdated;
             ApiService.WatchlistUpdated += OnWatchlistUpdated;
         }
 
