@@ -87,10 +87,10 @@ namespace Elvinia.Tickets.Views.CinemaDetails
                         foreach (MovieSessionItemViewCell itemView in CinemaSessionsList.Children)
                         {
                             // Assumes every child of CinemaSessionsList is a
-                            // MovieSessionItemViewCell bound to a MovieSessionItemViewModel whose
-                            // Model is a Movie; any other child or model type throws an
-                            // InvalidCastException here.
-                            if (((Movie)((MovieSessionItemViewModel)itemView.BindingContext).Model).Id == focusedMovieId)
+                            // MovieSessionItemViewCell bound to a MovieSessionItemViewModel; items
+                            // whose Model is not a Movie are skipped, and any other child or view
+                            // model type throws an InvalidCastException here.
+                            if ((((MovieSessionItemViewModel)itemView.BindingContext).Model as Movie)?.Id == focusedMovieId)
                             {
                                 sessionView = itemView;
                                 break;
@@ -124,6 +124,8 @@ namespace Elvinia.Tickets.Views.CinemaDetails
 
         void OpenMapsApp()
         {
+            if (ViewModel?.CinemaLocation == null)
+                return;
             if (Device.RuntimePlatform.Equals("iOS"))
             {
                 var encoded = HttpUtility.UrlEncode(ViewModel?.CinemaLocation.Address + "," + ViewModel?.CinemaLocation.Label);
