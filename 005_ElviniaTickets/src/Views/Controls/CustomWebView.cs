@@ -104,7 +104,14 @@ namespace Elvinia.Tickets.Views.Controls
             {
                 // Script results can come back escaped, so escape sequences are turned back into
                 // plain characters.
-                content = System.Text.RegularExpressions.Regex.Unescape(content);
+                try
+                {
+                    content = System.Text.RegularExpressions.Regex.Unescape(content);
+                }
+                catch (ArgumentException)
+                {
+                    // Sequences that cannot be turned back are left as they came.
+                }
             }
             return content;
         }
