@@ -5,6 +5,7 @@ using BaseTools.XamarinForms.UI.Extensions;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using Xamarin.Forms.Internals;
 
 namespace Elvinia.Tickets.Views.Controls
 {
@@ -316,6 +317,9 @@ namespace Elvinia.Tickets.Views.Controls
                 }
 
                 ((INotifyCollectionChanged)_externalLayout.Children).CollectionChanged += OnChildrenChangedInExternalLayout;
+
+                InvalidatePreviousArrangement();
+                TryArrangeOnExternalLayout();
             }
         }
 
@@ -480,6 +484,7 @@ namespace Elvinia.Tickets.Views.Controls
 
                 _externalView.ExactHeight = size.Height;
                 _externalView.ExactWidth = size.Width;
+                ((IVisualElementController)_externalView).InvalidateMeasure(InvalidationTrigger.MeasureChanged);
 
                 // Only a Grid gets a position. Spanning all rows and columns makes the margin an
                 // offset from the grid's top-left corner. Other layouts get the size alone.
