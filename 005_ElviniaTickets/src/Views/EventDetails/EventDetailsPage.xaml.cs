@@ -53,7 +53,7 @@ namespace Elvinia.Tickets.Views.EventDetails
                 DetailsSmallLabel.Opacity = 1;
             };
 
-            // Before the first layout Height is -1, which passes the short-text check; this reruns
+            // Before the first layout Height is -1 and the short-text check is skipped; this reruns
             // it with the measured height.
             DetailsLargeLabel.SizeChanged += (object sender, EventArgs args) =>
             {
@@ -107,6 +107,8 @@ namespace Elvinia.Tickets.Views.EventDetails
         private void HideShowMoreForShortDetails()
         {
             double heightOfDetails = DetailsLargeLabel.Height;
+            if (heightOfDetails < 0)
+                return;
             // Text that fits the collapsed height needs no expander; the view shrinks to the text
             // height.
             if (heightOfDetails <= DetailsViewMaxHeight)
