@@ -191,7 +191,7 @@ namespace Elvinia.Tickets.Views
                     case GestureStatus.Running:
                         if (IsSwiping)
                         {
-                            SwipeX += e.TotalX;
+                            SwipeX = e.TotalX;
                             if (IsSwiped)
                             {
                                 var count = CarouselView.ItemsSource.GetCount();
