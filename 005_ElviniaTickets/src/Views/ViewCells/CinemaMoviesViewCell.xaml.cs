@@ -45,6 +45,8 @@ namespace Elvinia.Tickets.Views.ViewCells
 			// Clears first because a new binding context rebuilds the strip.
 			MoviesList.Children.Clear();
 			MoviesList.ColumnDefinitions.Clear();
+			MoviesScrollView.Scrolled -= OnMoviesScrollViewDisplayed;
+			MoviesScrollView.Scrolled += OnMoviesScrollViewDisplayed;
 
 			var movies = viewModel?.Model.Movies;
 			var hasMovies = movies != null && movies.Count > 0;
@@ -119,8 +121,8 @@ namespace Elvinia.Tickets.Views.ViewCells
 
 		void OnMoviesScrollViewDisplayed(object sender, ScrolledEventArgs e)
 		{
-			// Unsubscribes so the first scroll loads every remaining poster once; later scrolls do
-			// nothing.
+			// Unsubscribes so the first scroll loads every remaining poster once; later scrolls of
+			// the same strip do nothing.
 			MoviesScrollView.Scrolled -= OnMoviesScrollViewDisplayed;
 
 			foreach (var child in MoviesList.Children)
