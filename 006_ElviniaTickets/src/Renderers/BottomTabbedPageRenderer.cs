@@ -78,9 +78,11 @@ namespace Elvinia.Tickets.Renderers
                 return;
 
             var tabLayout = GetTabLayout();
-            // Index 4 is assumed to be the account tab. This throws if the layout has no tab bar
-            // or fewer than five tabs.
-            var tab = tabLayout.GetTabAt(4);
+            // Index 4 is assumed to be the account tab. Nothing is done if the layout has no tab
+            // bar or fewer than five tabs.
+            var tab = tabLayout?.GetTabAt(4);
+            if (tab == null)
+                return;
             // The badge is hidden while the account page is selected, even when the indicator flag
             // is set.
             var indicator = MyAccountIndicator && !(((TabbedPage)Element).CurrentPage is MyAccountPage);
