@@ -308,6 +308,8 @@ namespace Android.Webkit
     {
         Android.Net.Uri Url { get; }
 
+        string Method { get; }
+
         IDictionary<string, string> RequestHeaders { get; }
     }
 

@@ -97,6 +97,12 @@ namespace Elvinia.Tickets.Renderers
 
         public override WebResourceResponse ShouldInterceptRequest (Android.Webkit.WebView view, IWebResourceRequest request)
         {
+            // The request body is not available here, so only GET requests are loaded through OkHttp.
+            if (!string.Equals (request.Method, "GET", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+
             var headers = (_renderer?.Element as CustomWebView)?.Headers;
 
             if (headers != null && headers.Count > 0)
