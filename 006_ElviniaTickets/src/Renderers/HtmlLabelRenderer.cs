@@ -67,6 +67,7 @@ namespace Elvinia.Tickets.Renderers
                 e.PropertyName == Xamarin.Forms.Label.TextColorProperty.PropertyName)
             {
                 UpdateText();
+                UpdateDetectLinks();
             }
             else if (e.PropertyName == HtmlLabel.LinkColorProperty.PropertyName)
             {
@@ -205,9 +206,9 @@ namespace Elvinia.Tickets.Renderers
             ISpanned text = Build.VERSION.SdkInt >= BuildVersionCodes.N ? Html.FromHtml(html, FromHtmlOptions.ModeCompact, null, new ListTagHandler()) : Html.FromHtml(html, null, new ListTagHandler());
             var length = text.Length();
             var spannableStringBuilder = new SpannableStringBuilder(text);
-            if (length > 0)
+            if (length > 0 && text.CharAt(length - 1) == '\n')
             {
-                // Removes the final character, e.g. "<p>Hi</p>" gives "Hi\n" and becomes "Hi".
+                // Removes a final line break, e.g. "<p>Hi</p>" gives "Hi\n" and becomes "Hi".
                 // Empty results are left as they are.
                 spannableStringBuilder.Delete(length - 1, length);
             }
