@@ -196,15 +196,15 @@ namespace Elvinia.Tickets.Renderers
                     var compoundDrawables = Control.GetCompoundDrawables();
                     foreach (var drawable in compoundDrawables)
                     {
-                        if (drawable != null)
+                        if (drawable != null && drawable.IntrinsicHeight > 0)
                         {
                             // Example: a 48 px icon with a 6 px top margin gives a size of 42.
                             var iconSize = drawable.IntrinsicHeight - (int)Context.ToPixels(imageMargin.Top);
-                            // This is integer division, so an icon 48 wide and 24 high gives 2,
-                            // and one 24 wide and 48 high gives 0.
-                            var aspectRatio = drawable.IntrinsicWidth / drawable.IntrinsicHeight;
-                            var adjustedWidth = iconSize * aspectRatio;
-                            drawable.SetBounds(drawable.IntrinsicWidth - adjustedWidth, (int)Context.ToPixels(imageMargin.Top), iconSize * aspectRatio, iconSize);
+                            // This is floating-point division, so an icon 48 wide and 24 high gives 2,
+                            // and one 24 wide and 48 high gives 0.5.
+                            var aspectRatio = (float)drawable.IntrinsicWidth / drawable.IntrinsicHeight;
+                            var adjustedWidth = (int)(iconSize * aspectRatio);
+                            drawable.SetBounds(drawable.IntrinsicWidth - adjustedWidth, (int)Context.ToPixels(imageMargin.Top), adjustedWidth, iconSize);
                         }
                     }
 
