@@ -26,6 +26,12 @@ namespace Elvinia.Tickets.Data.JsonConverters
                 return base.ReadJson(reader, objectType, existingValue, serializer);
             }
 
+            // A value already read as a local DateTime has a known instant; shift it into the zone.
+            if(reader.Value is DateTime localValue && localValue.Kind == DateTimeKind.Local)
+            {
+                return TimeZoneInfo.ConvertTime(new DateTimeOffset(localValue), _timeZone);
+            }
+
             var serializedValue = reader.Value?.ToString();
             // Null or empty text gives null for nullable targets. For non-nullable targets it is
             // still parsed, and that throws.
