@@ -40,7 +40,7 @@ namespace Elvinia.Tickets.Data.Services
         };
 
         /// <summary>
-        /// The setter pushes the new address into the service config and every HttpClient already
+        /// The setter pushes the new address into the service config and drops the clients already
         /// created. Clients created later read BaseAddress in CreateApi, so both paths stay in
         /// step.
         /// </summary>
@@ -51,10 +51,10 @@ namespace Elvinia.Tickets.Data.Services
             {
                 _baseAddress = value;
                 _serviceConfig.BaseAddress = value;
-                foreach (var client in _httpClientsCollection)
-                {
-                    client.BaseAddress = value;
-                }
+                // An HttpClient cannot change its address after its first request, so the clients
+                // are rebuilt lazily with the new address.
+                _httpClientsCollection.Clear();
+                _recreateApis?.Invoke();
             }
         }
         public string AcceptLanguage { get; set; }
@@ -62,8 +62,9 @@ namespace Elvinia.Tickets.Data.Services
         private readonly List<HttpClient> _httpClientsCollection = new List<HttpClient>();
 
         private readonly RestServiceConfig _serviceConfig;
-        private readonly Lazy<IElviniaApi> _backgroundApi;
-        private readonly Lazy<IElviniaApi> _userInitiatedApi;
+        private Lazy<IElviniaApi> _backgroundApi;
+        private Lazy<IElviniaApi> _userInitiatedApi;
+        private Action _recreateApis;
 
         /// <summary>
         /// Both clients are created lazily on first use. The HttpClient list therefore holds 0 to 2
@@ -105,15 +106,21 @@ namespace Elvinia.Tickets.Data.Services
             // The token and language are passed as delegates. Each request therefore reads the
             // current values, so a refreshed token or a changed AcceptLanguage applies without
             // rebuilding the clients.
-            _backgroundApi = new Lazy<IElviniaApi>(() => CreateApi(new PriorityHttpMessageHandler(
-                new AuthenticatedHttpClientHandler(() => Elvinia.Tickets.Data.SharedPreferences.SecureSettings.AuthToken, () => AcceptLanguage),
-                RequestPriority.Background))
-            );
+            void CreateApis()
+            {
+                _backgroundApi = new Lazy<IElviniaApi>(() => CreateApi(new PriorityHttpMessageHandler(
+                    new AuthenticatedHttpClientHandler(() => Elvinia.Tickets.Data.SharedPreferences.SecureSettings.AuthToken, () => AcceptLanguage),
+                    RequestPriority.Background))
+                );
 
-            _userInitiatedApi = new Lazy<IElviniaApi>(() => CreateApi(new PriorityHttpMessageHandler(
-                new AuthenticatedHttpClientHandler(() => Elvinia.Tickets.Data.SharedPreferences.SecureSettings.AuthToken, () => AcceptLanguage),
-                RequestPriority.UserInitiated))
-            );
+                _userInitiatedApi = new Lazy<IElviniaApi>(() => CreateApi(new PriorityHttpMessageHandler(
+                    new AuthenticatedHttpClientHandler(() => Elvinia.Tickets.Data.SharedPreferences.SecureSettings.AuthToken, () => AcceptLanguage),
+                    RequestPriority.UserInitiated))
+                );
+            }
+
+            CreateApis();
+            _recreateApis = CreateApis;
         }
 
         private IElviniaApi BackgroundApi => _backgroundApi.Value;
