@@ -97,10 +97,9 @@ namespace Elvinia.Tickets.Data.Services
 					{
 						//invalid record delete it
 						_recordsStorage.Delete(cacheRecord);
+						return data;
 					}
 
-				// If loading failed, the record is deleted but data is still marked as existing,
-				// holding whatever was in memory cast to T.
 				data.Data = (T)cacheRecord.InMemoryStoredData;
 				data.IsExist = true;
 				// A record is expired once its UTC expiry time is in the past.
