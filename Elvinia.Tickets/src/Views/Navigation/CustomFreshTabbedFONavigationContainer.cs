@@ -54,7 +54,7 @@ namespace Elvinia.Tickets.Views.Navigation
             var customFreshTabbedFONavContainer = new TabBarModalContainerPage<T>(this);
             (TabbedPages as List<Page>)?.Add(customFreshTabbedFONavContainer);
 
-            //If these are set before the page is added to the list, then it can also load the page in, badly breaking bindings, for the first root page (#32)
+            //If these are set before the page is added to the list, then it can also load the page in, badly breaking bindings, for the first root page
             customFreshTabbedFONavContainer.Title = title;
             if (!string.IsNullOrWhiteSpace(icon))
                 customFreshTabbedFONavContainer.IconImageSource = icon;
@@ -72,7 +72,7 @@ namespace Elvinia.Tickets.Views.Navigation
             var customFreshTabbedFONavContainer = new TabBarModalContainerPage<T>(this);
             (TabbedPages as List<Page>)?.Insert(index, customFreshTabbedFONavContainer);
 
-            //If these are set before the page is added to the list, then it can also load the page in, badly breaking bindings, for the first root page (#32)
+            //If these are set before the page is added to the list, then it can also load the page in, badly breaking bindings, for the first root page
             customFreshTabbedFONavContainer.Title = title;
             if (!string.IsNullOrWhiteSpace(icon))
                 customFreshTabbedFONavContainer.IconImageSource = icon;
