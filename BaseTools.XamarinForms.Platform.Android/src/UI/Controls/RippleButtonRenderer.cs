@@ -165,8 +165,8 @@ namespace BaseTools.XamarinForms.Platform.UI.Controls
                             {
                                 var height = drawable.IntrinsicHeight - (int)Context.ToPixels(topDp);
                                 // Floating-point division: a 48x32 image gives 1.5.
-                                var aspectRation = (float)drawable.IntrinsicWidth / drawable.IntrinsicHeight;
-                                var width = (int)(height * aspectRation);
+                                var aspectRatio = (float)drawable.IntrinsicWidth / drawable.IntrinsicHeight;
+                                var width = (int)(height * aspectRatio);
 
                                 drawable.SetBounds(
                                     left: drawable.IntrinsicWidth - width,
