@@ -72,10 +72,10 @@ namespace AdvancedTimerPlugin
             // ElapsedRealtime keeps counting during deep sleep, matching ElapsedRealtimeWakeup so
             // the alarm wakes the device. Example: now at 50000 ms with a 2 s interval gives a
             // trigger at 52000.
-            var newCounterInterval = SystemClock.ElapsedRealtime() + (long)interval.TotalMilliseconds;
+            var triggerAtMillis = SystemClock.ElapsedRealtime() + (long)interval.TotalMilliseconds;
             AlarmManager?.Set(
                     AlarmType.ElapsedRealtimeWakeup,
-                    newCounterInterval,
+                    triggerAtMillis,
                     alarmPendingIntent);
 
             var timer = new AdvancedTimer(now, callback, isForegroundOnly);

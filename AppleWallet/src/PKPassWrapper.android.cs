@@ -30,9 +30,7 @@ namespace AppleWallet
         {
             get
             {
-                string filesDirPath = CurrentActivity.CacheDir.AbsolutePath;
-                string tempFilePath = Path.Combine(filesDirPath, BundleTempFilePath);
-                return tempFilePath;
+                return Path.Combine(CurrentActivity.CacheDir.AbsolutePath, BundleTempFilePath);
             }
         }
 

@@ -91,9 +91,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Controls
 
                     // True when the horizontal move is at least the vertical one, for example dx
                     // 10 and dy 10; the parent list is then kept from taking over the gesture.
-                    var verticalMove = System.Math.Abs(_touchX - moveX) >= System.Math.Abs(_touchY - moveY);
+                    var isHorizontalMove = System.Math.Abs(_touchX - moveX) >= System.Math.Abs(_touchY - moveY);
 
-                    _parentListView?.RequestDisallowInterceptTouchEvent(verticalMove);
+                    _parentListView?.RequestDisallowInterceptTouchEvent(isHorizontalMove);
                     break;
             }
 

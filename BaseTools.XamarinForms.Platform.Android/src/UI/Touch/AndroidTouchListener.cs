@@ -229,9 +229,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnDoubleTap(e);
+            var handled = base.OnDoubleTap(e);
             EventHelper.CallEvent(DoubleTap, this, e);
-            return nextEvent;
+            return handled;
         }
 
         public override bool OnDoubleTapEvent(MotionEvent e)
@@ -241,9 +241,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnDoubleTapEvent(e);
+            var handled = base.OnDoubleTapEvent(e);
             EventHelper.CallEvent(DoubleTapEvent, this, e);
-            return nextEvent;
+            return handled;
         }
 
         public override bool OnSingleTapUp(MotionEvent e)
@@ -253,9 +253,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnSingleTapUp(e);
+            var handled = base.OnSingleTapUp(e);
             EventHelper.CallEvent(SingleTapUp, this, e);
-            return nextEvent;
+            return handled;
         }
 
         public override bool OnDown(MotionEvent e)
@@ -265,9 +265,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnDown(e);
+            var handled = base.OnDown(e);
             EventHelper.CallEvent(Down, this, e);
-            return nextEvent;
+            return handled;
         }
 
         public override bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY)
@@ -277,9 +277,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnFling(e1, e2, velocityX, velocityY);
+            var handled = base.OnFling(e1, e2, velocityX, velocityY);
             EventHelper.CallEvent(Fling, this, EventArgs.Empty);
-            return nextEvent;
+            return handled;
         }
 
         public override bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY)
@@ -289,9 +289,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnScroll(e1, e2, distanceX, distanceY);
+            var handled = base.OnScroll(e1, e2, distanceX, distanceY);
             EventHelper.CallEvent(Scroll, this, EventArgs.Empty);
-            return nextEvent;
+            return handled;
         }
 
         public override void OnShowPress(MotionEvent e)
@@ -312,9 +312,9 @@ namespace BaseTools.XamarinForms.Platform.UI.Touch
                 return false;
             }
 
-            var nextEvent = base.OnSingleTapConfirmed(e);
+            var handled = base.OnSingleTapConfirmed(e);
             EventHelper.CallEvent(SingleTapConfirmed, this, e);
-            return nextEvent;
+            return handled;
         }
 
         protected override void Dispose(bool disposing)
