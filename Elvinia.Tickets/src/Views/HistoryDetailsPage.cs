@@ -142,7 +142,7 @@ namespace Elvinia.Tickets.Views
         private static string Translate(string resourceKey)
         {
             var extension = new StringResourceExtension { ResourceKey = resourceKey };
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
+            return (string)extension.ProvideValue(null);
         }
 
         /// <summary>
