@@ -38,7 +38,7 @@ namespace Elvinia.Tickets.Data.Models
         public BonusCardType BonusCardType { get; set; }
 
         [JsonProperty("cardNumber")]
-        public string BonusСardNumber { get; set; }
+        public string BonusCardNumber { get; set; }
 
         [JsonProperty("appleUserId")]
         public string AppleUserId { get; set; }

@@ -98,9 +98,7 @@ namespace Elvinia.Tickets.ViewModels
                 }
 
                 CardType = user.BonusCardType;
-                // The property name contains a non-Latin "С" and must be typed exactly as it stands to
-                // compile.
-                CardNumber = user.BonusСardNumber;
+                CardNumber = user.BonusCardNumber;
                 UserName = user.FullName;
             }
             catch (Exception)
