@@ -76,16 +76,14 @@ namespace Elvinia.Tickets.Data.Models
         /// </summary>
         public static bool AreEquals(Session x, Session y)
         {
-            var areEquals = x.Id == y.Id &&
-                            x.SessionId == y.SessionId &&
-                            x.Status == y.Status &&
-                            x.ShowTime == y.ShowTime &&
-                            x.CinemaName == y.CinemaName &&
-                            x.Restrictions?.RedSessionTTL == y.Restrictions?.RedSessionTTL &&
-                            x.Restrictions?.YellowSessionTTL == y.Restrictions?.YellowSessionTTL
+            return x.Id == y.Id &&
+                   x.SessionId == y.SessionId &&
+                   x.Status == y.Status &&
+                   x.ShowTime == y.ShowTime &&
+                   x.CinemaName == y.CinemaName &&
+                   x.Restrictions?.RedSessionTTL == y.Restrictions?.RedSessionTTL &&
+                   x.Restrictions?.YellowSessionTTL == y.Restrictions?.YellowSessionTTL
                 ;
-
-            return areEquals;
         }
     }
 }

@@ -351,10 +351,10 @@ namespace Elvinia.Tickets.Data.Services
             {
                 // We need the data comparing and updating, so the FetchOrUpdate extension is not suitable here
 
-                var cacheExpiryTime = await _blobCache.GetCreatedAt(cacheKey);
+                var createdAt = await _blobCache.GetCreatedAt(cacheKey);
                 // Any existing entry counts as loaded, so a stored pass is never downloaded again
                 // until it expires or is invalidated.
-                if (cacheExpiryTime.HasValue)
+                if (createdAt.HasValue)
                 {
                     return true; // No connection needed to check if the data has been registered in the cache
                 }

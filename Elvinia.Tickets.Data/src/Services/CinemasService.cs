@@ -346,23 +346,17 @@ namespace Elvinia.Tickets.Data.Services
 
 		public async Task<List<FavoriteCinema>> FetchFavoriteCinemas()
 		{
-			var response = await ApiService.FetchFavoriteCinemas();
-
-			return response;
+			return await ApiService.FetchFavoriteCinemas();
 		}
 
 		public async Task<Locality> FetchLocality()
 		{
-			var response = await ApiService.FetchLocality();
-
-			return response;
+			return await ApiService.FetchLocality();
 		}
 		
 		public async Task<City> FetchCity(string localityCode)
 		{
-			var response = await ApiService.FetchCity(localityCode);
-
-			return response;
+			return await ApiService.FetchCity(localityCode);
 		}
 	}
 }

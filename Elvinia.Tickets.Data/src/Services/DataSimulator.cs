@@ -47,9 +47,9 @@ namespace Elvinia.Tickets.Data.Services
 
                         // Only types implementing IEnumerable get an empty instance; any other T
                         // returns default, which is null for classes.
-                        var genericInterfaces = type.GetInterface("IEnumerable");
+                        var enumerableInterface = type.GetInterface("IEnumerable");
 
-                        if (genericInterfaces != null)
+                        if (enumerableInterface != null)
                         {
                             // An interface cannot be instantiated, so an empty List of its generic
                             // arguments is built; a non-generic interface throws here.
