@@ -85,7 +85,7 @@ namespace Elvinia.Tickets.Renderers
                 return;
             // The badge is hidden while the account page is selected, even when the indicator flag
             // is set.
-            var indicator = MyAccountIndicator && !(((TabbedPage)Element).CurrentPage is MyAccountPage);
+            var indicator = MyAccountIndicator && !(Element.CurrentPage is MyAccountPage);
             SetTabIndicatorVisibility(tab, indicator);
         }
 
@@ -109,7 +109,7 @@ namespace Elvinia.Tickets.Renderers
 
                 // The page is stored in the view's Tag because Tag only accepts Java objects. The
                 // handler is removed in the other branch so a reused view does not open a modal.
-                if (((TabbedPage)Element).Children[tab.Position] is ITabBarModalContainerPage page)
+                if (Element.Children[tab.Position] is ITabBarModalContainerPage page)
                 {
                     //workaround
                     tabView.Tag = new JavaObjectWrapper<ITabBarModalContainerPage>

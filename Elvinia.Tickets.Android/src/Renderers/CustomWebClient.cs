@@ -147,9 +147,9 @@ namespace Elvinia.Tickets.Renderers
 
                 // The url's extension wins over the server content type, so scripts, fonts and SVG
                 // get a type the WebView accepts even when the server sends a generic one.
-                string fileExtension = GetMimeType (url);
+                string mimeType = GetMimeType (url);
 
-                if (string.IsNullOrEmpty (fileExtension))
+                if (string.IsNullOrEmpty (mimeType))
                 {
                     var mediaType = response?.Body ()?.ContentType ();
 
@@ -162,13 +162,13 @@ namespace Elvinia.Tickets.Renderers
                         {
                             // For example "text" and "html" give "text/html"; parameters such as
                             // the charset are dropped.
-                            fileExtension = string.IsNullOrEmpty (mediaTypeSubtype) ? mediaTypeType : $"{mediaTypeType}/{mediaTypeSubtype}";
+                            mimeType = string.IsNullOrEmpty (mediaTypeSubtype) ? mediaTypeType : $"{mediaTypeType}/{mediaTypeSubtype}";
                         }
                     }
                 }
 
                 // Encoding is always given as UTF-8, whatever the server declared.
-                return new WebResourceResponse (fileExtension, "UTF-8", response.Body ().ByteStream ());
+                return new WebResourceResponse (mimeType, "UTF-8", response.Body ().ByteStream ());
             }
             catch
             {

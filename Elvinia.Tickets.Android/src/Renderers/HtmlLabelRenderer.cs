@@ -119,7 +119,7 @@ namespace Elvinia.Tickets.Renderers
         {
             // Each pattern only proposes candidates. DateParser.AcceptMatch keeps a match only if
             // it parses as a date and stands alone, e.g. "12.05.2024", "5/2024" or "12 May".
-            var datePatterns = new List<Java.Util.Regex.Pattern>
+            _datePatterns = new List<Java.Util.Regex.Pattern>
             {
                 Java.Util.Regex.Pattern.Compile(@"\d{1,2}\.\d{1,2}\.\d{4}"),
                 Java.Util.Regex.Pattern.Compile(@"\d{1,2}\/\d{1,2}\/\d{4}"),
@@ -129,13 +129,11 @@ namespace Elvinia.Tickets.Renderers
                 Java.Util.Regex.Pattern.Compile(@"\d{1,2}[\.\/]\d{4}"),
                 Java.Util.Regex.Pattern.Compile(@"\d{1,2}[\s\.]*\w+")
             };
-
-            _datePatterns = datePatterns;
         }
 
         private void UpdateDetectLinks()
         {
-            var detectLinks = (bool)((Xamarin.Forms.BindableObject)Element).GetValue(HtmlLabel.DetectLinksProperty);
+            var detectLinks = (bool)Element.GetValue(HtmlLabel.DetectLinksProperty);
 
             try
             {
@@ -190,7 +188,7 @@ namespace Elvinia.Tickets.Renderers
 
         private void UpdateLinkColor()
         {
-            var color = (Xamarin.Forms.Color)((Xamarin.Forms.BindableObject)Element).GetValue(HtmlLabel.LinkColorProperty);
+            var color = (Xamarin.Forms.Color)Element.GetValue(HtmlLabel.LinkColorProperty);
    
             // Default keeps the platform link colour.
             if (color == Xamarin.Forms.Color.Default)

@@ -132,8 +132,8 @@ namespace Elvinia.Tickets.Renderers
                 rippleButton.NormalColor.ToAndroid()
             };
 
-            // Despite the name, these are stroke colours, ordered the same way as ColorStates.
-            int[] strokeWidths =
+            // Ordered the same way as ColorStates.
+            int[] strokeColors =
             {
                 rippleButton.NormalColor.ToAndroid(),
                 rippleButton.DisabledColor.ToAndroid(),
@@ -148,7 +148,7 @@ namespace Elvinia.Tickets.Renderers
                 gradientDrawable.SetColor(colorStateList);
                 gradientDrawable.SetCornerRadius(Context.ToPixels(Element.CornerRadius));
 
-                var strokeColorStateList = new ColorStateList(ColorStates, strokeWidths);
+                var strokeColorStateList = new ColorStateList(ColorStates, strokeColors);
                 gradientDrawable.SetStroke((int)Context.ToPixels(rippleButton.BackgroundBorderWidth), strokeColorStateList);
             }
 
