@@ -1,5 +1,6 @@
 using Elvinia.Tickets.ViewModels;
 using Elvinia.Tickets.ViewModels.Common;
+using Elvinia.Tickets.Views.ViewCells;
 using System;
 using System.Linq;
 using Xamarin.Forms;
@@ -17,7 +18,7 @@ namespace Elvinia.Tickets.Views
             // Weight counts an item's movies plus 6, so a cinema with no movies still weighs 6;
             // e.g. 10 movies weigh 16, so MaxChunkWeight 64 fits four of them per chunk.
             cinemasList.WeightMeasuringFunc = obj => (((CinemasItemViewModel)obj).Model?.Movies?.Count ?? 0) + 6;
-            cinemasList.ScrollableSizeMeasuringFunc = obj => (((CinemasItemViewModel)obj).Model?.Movies?.Count ?? 0) == 0 ? 87 : 210;
+            cinemasList.ScrollableSizeMeasuringFunc = obj => (((CinemasItemViewModel)obj).Model?.Movies?.Count ?? 0) == 0 ? CinemaMoviesViewCell.EmptyItemHeight : CinemaMoviesViewCell.ItemWithMoviesHeight;
 
             collectionPanel.SizeChanged += OnSizeChanged;
         }
@@ -29,9 +30,7 @@ namespace Elvinia.Tickets.Views
             {
                 // A chunk must be at least 420 taller than the visible panel, so scrolling can
                 // reach the end and load the next chunk.
-                var minScrollableChunkSize = collectionPanel.Height + 420;
-
-                cinemasList.MinChunkScrollableSize = minScrollableChunkSize;
+                cinemasList.MinChunkScrollableSize = collectionPanel.Height + 420;
             }
         }
 

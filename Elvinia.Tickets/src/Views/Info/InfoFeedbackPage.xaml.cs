@@ -11,9 +11,8 @@ namespace Elvinia.Tickets.Views.Info
         {
             InitializeComponent();
             
-            // LinkSpan exists only after InitializeComponent, so this must follow it; 250 is
-            // passed through to LinkHelper.
-            LinkHelper.SetLinkAnimation(LinkSpan, 250);
+            // LinkSpan exists only after InitializeComponent, so this must follow it.
+            LinkHelper.SetLinkAnimation(LinkSpan, LinkHelper.DefaultAnimation);
         }
     }
 }

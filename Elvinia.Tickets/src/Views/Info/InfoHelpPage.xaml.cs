@@ -12,7 +12,7 @@ namespace Elvinia.Tickets.Views.Info
             InitializeComponent();
 
             // LinkSpan exists only after InitializeComponent, so this call must follow it.
-            LinkHelper.SetLinkAnimation(LinkSpan, 250);
+            LinkHelper.SetLinkAnimation(LinkSpan, LinkHelper.DefaultAnimation);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Elvinia.Tickets.Views.ViewCells
 				var startPadding = Device.Idiom == TargetIdiom.Tablet ? 9 : 0;
 				// Poster width comes from row height and a fixed height-to-width ratio: 128 →
 				// ≈88.1.
-				var width = height / 1.4527027027027026;
+				var width = height / App.PosterAspectRatio;
 
 				// Empty edge columns before and after the posters, so poster i sits in column i+1.
 				MoviesList.ColumnDefinitions.Add(new ColumnDefinition { Width = startPadding });
@@ -106,7 +106,7 @@ namespace Elvinia.Tickets.Views.ViewCells
 				return;
 			}
 
-			var width = MoviesList.RowDefinitions[0].Height.Value / 1.4527027027027026;
+			var width = MoviesList.RowDefinitions[0].Height.Value / App.PosterAspectRatio;
 			// Counts how many posters fit, including 16 column spacing, plus one partly shown.
 			// E.g. phone row 128 gives poster ≈88.1; card width 360 → ceil(360/104.1)=4, +1 = 5
 			// posters.
