@@ -144,8 +144,7 @@ namespace Elvinia.Tickets
 			// ForceFiltersReload depends on that having happened.
 			if (isFirstRun && localizationService.CanSelectLanguage)
 			{
-				var page = FreshPageModelResolver.ResolvePageModel<LanguageSelectorViewModel>(true);
-				MainPage = page;
+				MainPage = FreshPageModelResolver.ResolvePageModel<LanguageSelectorViewModel>(true);
 			}
 			else
 			{
@@ -276,17 +275,17 @@ namespace Elvinia.Tickets
 		{
 			if (MainPage is CustomFreshTabbedFONavigationContainer tabbedNavigation)
 			{
-				FreshMvvm.FreshBasePageModel currentPage;
-				var currentD = ((NavigationPage)tabbedNavigation).CurrentPage;
+				FreshMvvm.FreshBasePageModel currentPageModel;
+				var topPage = tabbedNavigation.CurrentPage;
 				// When the tabbed root is on top, the selected tab's model does the navigation.
 				// Otherwise the pushed page's model does it.
-				if (currentD is TabbedPage tabbed)
+				if (topPage is TabbedPage tabbed)
 				{
-					currentPage = tabbed.CurrentPage.GetModel();
+					currentPageModel = tabbed.CurrentPage.GetModel();
 				}
 				else
 				{
-					currentPage = currentD.GetModel();
+					currentPageModel = topPage.GetModel();
 				}
 
 				// Without a "subject" entry, navigation still happens with null data.
@@ -309,15 +308,15 @@ namespace Elvinia.Tickets
 				switch (type)
 				{
 					case PushNotificationType.MovieDetails:
-						await currentPage.CoreMethods.PushPageModelWithNewNavigation<MovieDetailsViewModel>(data, false);
+						await currentPageModel.CoreMethods.PushPageModelWithNewNavigation<MovieDetailsViewModel>(data, false);
 						break;
 
 					case PushNotificationType.CinemaDetails:
-						await currentPage.CoreMethods.PushPageModelWithNewNavigation<CinemaDetailsViewModel>(data, false);
+						await currentPageModel.CoreMethods.PushPageModelWithNewNavigation<CinemaDetailsViewModel>(data, false);
 						break;
 
 					case PushNotificationType.EventDetails:
-						await currentPage.CoreMethods.PushPageModelWithNewNavigation<EventDetailsViewModel>(data, false);
+						await currentPageModel.CoreMethods.PushPageModelWithNewNavigation<EventDetailsViewModel>(data, false);
 						break;
 				}
 			}
@@ -359,8 +358,8 @@ namespace Elvinia.Tickets
 			{
 				// Union drops pages that appear in both sets, so each view model is flagged only
 				// once.
-				var allModals = tabbedNavigation.TabbedPages.Union(((NavigationPage)tabbedNavigation).Pages);
-				SetPagesNeedsReload(allModals.Select(i => i.BindingContext).OfType<INeedsReloadViewModel>());
+				var pages = tabbedNavigation.TabbedPages.Union(tabbedNavigation.Pages);
+				SetPagesNeedsReload(pages.Select(i => i.BindingContext).OfType<INeedsReloadViewModel>());
 				ForceFiltersReload();
 
 				// Auto-update is stopped while the old account tab is still present, because after
@@ -372,7 +371,7 @@ namespace Elvinia.Tickets
 
 				// Auto-update resumes, and the movies tab is selected, only when the tabbed root
 				// is on top.
-				if (((NavigationPage)tabbedNavigation).CurrentPage == tabbedNavigation.FirstTabbedPage)
+				if (tabbedNavigation.CurrentPage == tabbedNavigation.FirstTabbedPage)
 				{
 					if (isLoggedIn)
 					{

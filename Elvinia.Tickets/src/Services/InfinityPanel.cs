@@ -15,7 +15,7 @@ namespace Elvinia.Tickets.Services
         {
             for (int i = 0; i < Children.Count; i++)
             {
-                View child = Children[i] as View;
+                View child = Children[i];
 
                 if (child != null)
                 {

@@ -81,8 +81,7 @@ namespace Elvinia.Tickets.Services
 
         private void SetDefaultLanguage()
         {
-            var language = DetectDefaultLanguage();
-            SetCurrentLanguage(language);
+            SetCurrentLanguage(DetectDefaultLanguage());
         }
 
         /// <summary>

@@ -48,10 +48,10 @@ namespace Elvinia.Tickets.Views
 
         private void OnItemAppearing(object sender, Xamarin.Forms.ItemVisibilityEventArgs e)
         {
-            var item = ViewModel.Items.IndexOf((CityItemViewModel)e.Item);
+            var index = ViewModel.Items.IndexOf((CityItemViewModel)e.Item);
             var count = ViewModel.Items.Count;
             Console.WriteLine($"{count}");
-            if (item >= ViewModel.Items.Count - 1)
+            if (index >= ViewModel.Items.Count - 1)
             {
                 _needScrollToLastItem = true;
             }

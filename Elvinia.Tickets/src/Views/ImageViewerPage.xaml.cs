@@ -73,13 +73,11 @@ namespace Elvinia.Tickets.Views
                 Point point = new Point(0.5, 0.5);
                 // Started is sent first so StartScale and the anchors are set before the animated
                 // Running updates.
-                var e1 = new PinchGestureUpdatedEventArgs(GestureStatus.Started, CurrentScale, point);
-                OnPinchUpdated(null, e1);
+                OnPinchUpdated(null, new PinchGestureUpdatedEventArgs(GestureStatus.Started, CurrentScale, point));
                 ImageContent.Animate("ZoomAnimation",
                     i =>
                     {
-                        var ie = new PinchGestureUpdatedEventArgs(GestureStatus.Running, i, point);
-                        OnPinchUpdated(null, ie);
+                        OnPinchUpdated(null, new PinchGestureUpdatedEventArgs(GestureStatus.Running, i, point));
                     },
                     CurrentScale,
                     2.5,
@@ -88,8 +86,7 @@ namespace Elvinia.Tickets.Views
                     Easing.CubicInOut,
                     (i, j) =>
                     {
-                        var ie = new PinchGestureUpdatedEventArgs(GestureStatus.Completed, i, point);
-                        OnPinchUpdated(null, ie);
+                        OnPinchUpdated(null, new PinchGestureUpdatedEventArgs(GestureStatus.Completed, i, point));
                     });
             }
         }

@@ -34,31 +34,31 @@ namespace Elvinia.Tickets.Views
 					// The popup scrolls to the last item after every change to the list, so newly
 					// added entries come into view; this is the list's last item, not the picker's
 					// selection.
-					var selectedItem = viewModel.Filters.Dates.DateItems.LastOrDefault();
+					var lastItem = viewModel.Filters.Dates.DateItems.LastOrDefault();
 
-					if (selectedItem != null)
+					if (lastItem != null)
 					{
-						DatePicker.PopupListView.ScrollTo(selectedItem, ScrollToPosition.MakeVisible, true);
+						DatePicker.PopupListView.ScrollTo(lastItem, ScrollToPosition.MakeVisible, true);
 					}
 				};
 				
 				viewModel.Filters.TopMovieDates.DateItems.CollectionChanged += (sender, args) =>
 				{
-					var selectedItem = viewModel.Filters.TopMovieDates.DateItems.LastOrDefault();
+					var lastItem = viewModel.Filters.TopMovieDates.DateItems.LastOrDefault();
 
-					if (selectedItem != null)
+					if (lastItem != null)
 					{
-						TopMoviesDatePicker.PopupListView.ScrollTo(selectedItem, ScrollToPosition.MakeVisible, true);
+						TopMoviesDatePicker.PopupListView.ScrollTo(lastItem, ScrollToPosition.MakeVisible, true);
 					}
 				};
 
 				viewModel.Filters.MovieMonthItems.CollectionChanged += (sender, args) =>
 				{
-					var selectedItem = viewModel.Filters.MovieMonthItems.LastOrDefault();
+					var lastItem = viewModel.Filters.MovieMonthItems.LastOrDefault();
 
-					if (selectedItem != null)
+					if (lastItem != null)
 					{
-						MonthPicker.PopupListView.ScrollTo(selectedItem, ScrollToPosition.MakeVisible, true);
+						MonthPicker.PopupListView.ScrollTo(lastItem, ScrollToPosition.MakeVisible, true);
 					}
 				};
 

@@ -7,7 +7,6 @@ using Elvinia.Tickets.ViewModels.CinemaDetails;
 using Elvinia.Tickets.Views.ViewCells;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using TapGest = Xamarin.Forms.TapGestureRecognizer;
 
 namespace Elvinia.Tickets.Views.CinemaDetails
 {
@@ -21,7 +20,7 @@ namespace Elvinia.Tickets.Views.CinemaDetails
             
             // The expander checkbox is input transparent, so a tap anywhere on the header row
             // toggles it and fires the expand or collapse trigger.
-            CinemaDetailsContentView.GestureRecognizers.Add(new TapGest { Command = new Command(() => CinemaDetailsExpander.IsChecked = !CinemaDetailsExpander.IsChecked) });
+            CinemaDetailsContentView.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => CinemaDetailsExpander.IsChecked = !CinemaDetailsExpander.IsChecked) });
             MapView.SizeChanged += (sender, args) =>
             {
                 // The map only takes a location after it has been sized; until then

@@ -45,8 +45,7 @@ namespace Elvinia.Tickets.Views.Controls
             }
             else
             {
-                var collapsed = args.ScrollY > mainOffset;
-                IsHeaderCollapsed = collapsed;
+                IsHeaderCollapsed = args.ScrollY > mainOffset;
             }
 
             // Pushes the small header down by the distance still to scroll. This is 0 once ScrollY

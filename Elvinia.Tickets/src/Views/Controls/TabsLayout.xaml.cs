@@ -50,8 +50,7 @@ namespace Elvinia.Tickets.Views.Controls
                 int index = SelectedTabIndex;
                 if (index > -1 && index < TabsGrid.Children.Count)
                 {
-                    var item = TabsGrid.Children[index];
-                    SetSliderBoxPosition(item);
+                    SetSliderBoxPosition(TabsGrid.Children[index]);
                 }
             }
         }
@@ -190,8 +189,8 @@ namespace Elvinia.Tickets.Views.Controls
                 var x = TabsGrid.Children[index].X + TabsGrid.X;
                 var width = TabsGrid.Children[index].Width;
                 // Top edge of the slider so it sits on the grid's bottom, for example 48 - 4 = 44.
-                var height = TabsGrid.Height - SliderHeightRequest;
-                Rectangle rectangle = new Rectangle(x, height, width, SliderHeightRequest);
+                var top = TabsGrid.Height - SliderHeightRequest;
+                Rectangle rectangle = new Rectangle(x, top, width, SliderHeightRequest);
                 // Animates over 250 ms but leaves the layout bounds as they were.
                 SliderBox.LayoutTo(rectangle, 250, Easing.SinInOut);
             }
@@ -201,8 +200,8 @@ namespace Elvinia.Tickets.Views.Controls
         {
             var x = view.X + TabsGrid.X;
             var width = view.Width;
-            var height = TabsGrid.Height - SliderHeightRequest;
-            Rectangle rectangle = new Rectangle(x, height, width, SliderHeightRequest);
+            var top = TabsGrid.Height - SliderHeightRequest;
+            Rectangle rectangle = new Rectangle(x, top, width, SliderHeightRequest);
             // Flags are cleared so the bounds are read as absolute units, not proportions. The
             // slider moves at once, with no animation.
             AbsoluteLayout.SetLayoutFlags(SliderBox, AbsoluteLayoutFlags.None);

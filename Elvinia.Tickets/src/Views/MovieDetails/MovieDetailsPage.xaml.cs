@@ -46,15 +46,15 @@ namespace Elvinia.Tickets.Views.MovieDetails
 
         private void TryLoadMoreSessions(ScrolledEventArgs args)
         {
-            var pixelsToBottom = MainScrollView.ContentSize.Height - MainScrollView.Height;
+            var maxScrollY = MainScrollView.ContentSize.Height - MainScrollView.Height;
 
-            const int minDifferenceForCancellation = 25;
+            const int loadMoreThreshold = 25;
 
             // Loads the next chunk once the scroll offset is within 25 px of the bottom, and only
             // while the showtimes tab is visible. With content 2000 px tall and a 600 px viewport,
             // that is at ScrollY >= 1375.
             if (showTimesView.IsVisible &&
-                pixelsToBottom - minDifferenceForCancellation <= args.ScrollY)
+                maxScrollY - loadMoreThreshold <= args.ScrollY)
             {
                 showTimesView.ItemsControl.TryDisplayNewChunk();
             }

@@ -23,7 +23,7 @@ namespace Elvinia.Tickets.Views.ViewCells {
 		public static BindableProperty CommandProperty = BindableProperty.Create("Command",
 			typeof(ICommand),
 			typeof(ActionListItem),
-			(object)null,
+			null,
 			BindingMode.OneWay,
 			propertyChanged: OnCommandPropertyChanged);
 
@@ -35,7 +35,7 @@ namespace Elvinia.Tickets.Views.ViewCells {
 		public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter",
 			typeof(object),
 			typeof(ActionListItem),
-			(object)null,
+			null,
 			BindingMode.OneWay);
 
 		public object CommandParameter {
@@ -69,15 +69,15 @@ namespace Elvinia.Tickets.Views.ViewCells {
 		/// </summary>
 		private static void OnCommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			if (bindable is ActionListItem tip)
+			if (bindable is ActionListItem item)
 			{
 				if (newValue == null)
 				{
-					tip.GestureRecognizers.Remove(tip.TapGestureRecognizer);
+					item.GestureRecognizers.Remove(item.TapGestureRecognizer);
 				}
-				else if (!tip.GestureRecognizers.Contains(tip.TapGestureRecognizer))
+				else if (!item.GestureRecognizers.Contains(item.TapGestureRecognizer))
 				{
-					tip.GestureRecognizers.Add(tip.TapGestureRecognizer);
+					item.GestureRecognizers.Add(item.TapGestureRecognizer);
 				}
 
 			}
