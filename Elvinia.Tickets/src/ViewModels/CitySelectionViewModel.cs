@@ -88,8 +88,8 @@ namespace Elvinia.Tickets.ViewModels
                 return;
             }
 
-            var anySelected = Items.Count(i => i.IsSelected);
-            if (anySelected == 0)
+            var selectedCount = Items.Count(i => i.IsSelected);
+            if (selectedCount == 0)
             {
                 CanSaveChanges = false;
                 return;

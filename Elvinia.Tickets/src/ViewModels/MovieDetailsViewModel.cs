@@ -27,7 +27,7 @@ namespace Elvinia.Tickets.ViewModels
         protected internal readonly CinemaFavoriteStatusTracker CinemaFavoritesTracker;
 
         private List<IMediaItemViewModel> _movieMediaItems;
-        private int _currentMovieMediaItem;
+        private int _currentMovieMediaItemIndex;
         private List<ImageMediaItemViewModel> _movieGalleryItems;
         private int _selectedTabIndex;
         private bool _isInAdvancedSearchMode;
@@ -54,8 +54,8 @@ namespace Elvinia.Tickets.ViewModels
 
         public int CurrentMovieMediaItemIndex
         {
-            get => _currentMovieMediaItem;
-            set => SetProperty(ref _currentMovieMediaItem, value);
+            get => _currentMovieMediaItemIndex;
+            set => SetProperty(ref _currentMovieMediaItemIndex, value);
         }
 
         public IMediaItemViewModel CurrentMediaItem
@@ -64,9 +64,9 @@ namespace Elvinia.Tickets.ViewModels
             {
                 // Returns null when the index falls outside the current list, for example after a
                 // shorter list has replaced it.
-                if (MovieMediaItems != null && _currentMovieMediaItem >= 0 && _currentMovieMediaItem < MovieMediaItems.Count)
+                if (MovieMediaItems != null && _currentMovieMediaItemIndex >= 0 && _currentMovieMediaItemIndex < MovieMediaItems.Count)
                 {
-                    return MovieMediaItems[_currentMovieMediaItem];
+                    return MovieMediaItems[_currentMovieMediaItemIndex];
                 }
 
                 return null;
@@ -93,18 +93,18 @@ namespace Elvinia.Tickets.ViewModels
             // index.
             set
             {
-                int prevServiceIndex = _selectedTabIndex;
-                int newServiceIndex = value;
+                int previousIndex = _selectedTabIndex;
+                int newIndex = value;
 
                 SetProperty(ref _selectedTabIndex, value);
-                if (prevServiceIndex > -1 && prevServiceIndex < TabItems.Count)
+                if (previousIndex > -1 && previousIndex < TabItems.Count)
                 {
-                    TabItems[prevServiceIndex].IsSelected = false;
+                    TabItems[previousIndex].IsSelected = false;
                 }
 
-                if (newServiceIndex > -1 && newServiceIndex < TabItems.Count)
+                if (newIndex > -1 && newIndex < TabItems.Count)
                 {
-                    TabItems[newServiceIndex].IsSelected = true;
+                    TabItems[newIndex].IsSelected = true;
                 }
             }
         }
@@ -538,11 +538,11 @@ namespace Elvinia.Tickets.ViewModels
         /// </summary>
         protected override async Task LoadData(TimeSpan minRequestDuration, bool isRefreshForced)
         {
-            var movieDetails = base.LoadData(minRequestDuration, isRefreshForced);
+            var loadTask = base.LoadData(minRequestDuration, isRefreshForced);
 
             Sessions?.LoadIfEmpty();
 
-            await movieDetails;
+            await loadTask;
         }
 
         /// <summary>

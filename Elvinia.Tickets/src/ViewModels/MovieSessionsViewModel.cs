@@ -9,7 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Elvinia.Tickets.Helpers;
 using Elvinia.Tickets.Services;
-using CC = Elvinia.Tickets.Resources.StringResources;
+using StringResources = Elvinia.Tickets.Resources.StringResources;
 
 namespace Elvinia.Tickets.ViewModels
 {
@@ -35,7 +35,7 @@ namespace Elvinia.Tickets.ViewModels
             Settings.AutoLoading.MinRefreshInterval = TimeSpan.FromMinutes(1);
             Settings.CanShowRefresingErrorInSnackbar = true;
 
-            DataStatus.EmptyPlacehodler.Message = CC.MovieDetails_NoSessions;
+            DataStatus.EmptyPlacehodler.Message = StringResources.MovieDetails_NoSessions;
             DataStatus.EmptyPlacehodler.Icon = "ic_search_movies.png";
             
             AccountService = accountService;

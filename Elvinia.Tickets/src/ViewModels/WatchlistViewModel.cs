@@ -20,7 +20,7 @@ namespace Elvinia.Tickets.ViewModels
     {
         private readonly ObservableCollection<object> DefaultCollection = new ObservableCollection<object>();
 
-        private readonly IAccountService ApiService;
+        private readonly IAccountService AccountService;
 
         private bool _isInEditMode;
         private bool _areAllItemsSelected;
@@ -29,7 +29,7 @@ namespace Elvinia.Tickets.ViewModels
         private readonly WatchlistGroupHeaderViewModel _eventsGroup;
 
 
-        public WatchlistViewModel(IAccountService apiService)
+        public WatchlistViewModel(IAccountService accountService)
         {
             Settings.UseCache = true;
             Settings.CanShowRefresingErrorInSnackbar = true;
@@ -39,7 +39,7 @@ namespace Elvinia.Tickets.ViewModels
             _moviesGroup = new WatchlistGroupHeaderViewModel(StringResources.Watchlist_MoviesGroupHeader.ToUpper());
             _eventsGroup = new WatchlistGroupHeaderViewModel(StringResources.Watchlist_EventsGroupHeader.ToUpper());
 
-            ApiService = apiService;
+            AccountService = accountService;
 
             DeleteCommand = new ActionCommand<WatchlistItemViewModel>(Delete);
             DeleteSelectedItemsCommand = new ActionCommand(DeleteSelectedItems);
@@ -125,8 +125,8 @@ namespace Elvinia.Tickets.ViewModels
         {
             base.OnNavigatedToView();
             // Subscribed once, however often the view is navigated to.
-            ApiService.WatchlistUpdated -= OnWatchlistUpdated;
-            ApiService.WatchlistUpdated += OnWatchlistUpdated;
+            AccountService.WatchlistUpdated -= OnWatchlistUpdated;
+            AccountService.WatchlistUpdated += OnWatchlistUpdated;
         }
 
         private void OnWatchlistUpdated(object sender, EventArgs e)
@@ -140,7 +140,7 @@ namespace Elvinia.Tickets.ViewModels
         {
             try
             {
-                return await ApiService.FetchWatchlist(request.CacheMode);
+                return await AccountService.FetchWatchlist(request.CacheMode);
             }
             catch (Exception ex)
             {
@@ -333,7 +333,7 @@ namespace Elvinia.Tickets.ViewModels
             try
             {
                 var stringIds = removedItems.Select(i => i.Id).ToList();
-                await ApiService.RemoveItemsFromWatchlist(stringIds);
+                await AccountService.RemoveItemsFromWatchlist(stringIds);
                 // Analytics are logged only after the removal call returns. If it throws, nothing
                 // is logged and the catch handles the error.
                 var items = removedItems.Select(it => it.Model).ToList();

@@ -63,9 +63,7 @@ namespace Elvinia.Tickets.ViewModels.Bookings
         public override async Task<ICollection<BookingGroup>> PerformRequest(CollectionRequestSettings request)
         {
       
-            var caсhePolicy = request.CacheMode;
-
-            var bookings = await this._bookingService.FetchBookings(caсhePolicy);
+            var bookings = await this._bookingService.FetchBookings(request.CacheMode);
             // Groups keep the order in which each cinema name first appears in the fetched
             // bookings; bookings with the same cinema name always land in one group.
             var groupedBookings = bookings.GroupBy(it => it.CinemaName).Select(it => new BookingGroup(it.Select(b => new BookingViewModel(b)),

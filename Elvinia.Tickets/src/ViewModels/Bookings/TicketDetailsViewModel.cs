@@ -24,7 +24,7 @@ namespace Elvinia.Tickets.ViewModels.Bookings
     /// </summary>
     public class TicketDetailsViewModel : ViewModelBase
     {
-        private readonly IBookingsService _apiService;
+        private readonly IBookingsService _bookingsService;
         private readonly ISharingService SharingService;
 
         private Booking _booking;
@@ -39,9 +39,9 @@ namespace Elvinia.Tickets.ViewModels.Bookings
         private readonly ObservableCollection<TicketAction> _processedReservationActions;
 
 
-        public TicketDetailsViewModel(IBookingsService apiService, ISharingService sharingService)
+        public TicketDetailsViewModel(IBookingsService bookingsService, ISharingService sharingService)
         {
-            this._apiService = apiService;
+            this._bookingsService = bookingsService;
             this.SharingService = sharingService;
             Description = new TicketDescriptionViewModel();
 
@@ -214,7 +214,7 @@ namespace Elvinia.Tickets.ViewModels.Bookings
             try
             {
                 DialogsService.ShowLoading();
-                await this._apiService.CancelReservation(this.Booking);
+                await this._bookingsService.CancelReservation(this.Booking);
                 AnalyticsService.FirebaseAnalytics.LogManualCancellationOfReservationEvent();
 
                 // After the awaited call the page may already be gone, so navigation and error
@@ -267,10 +267,10 @@ namespace Elvinia.Tickets.ViewModels.Bookings
                 // Falls back to 120 minutes when the film's run time is unknown; for example a
                 // 19:00 show then ends at 21:00.
                 int minutes = _booking.Session.ScheduledFilm?.Film?.RunTime ?? 120;
-                var duration = showTime.AddMinutes(minutes);
+                var endTime = showTime.AddMinutes(minutes);
 
                 if(await CalendarPlugin.CalendarManager.Current.AddAppointment(_booking.MovieName,
-                    _booking.CinemaName, showTime, duration))
+                    _booking.CinemaName, showTime, endTime))
                 {
                     DialogsService.Toast(StringResources.Success_CalendarExportSuccess);
                     // The calendar action is removed after a successful export so the same event
@@ -300,8 +300,8 @@ namespace Elvinia.Tickets.ViewModels.Bookings
             {
                 DateTime showTime = _booking.Session.ShowTime.DateTime;
                 int minutes = _booking.Session.ScheduledFilm?.Film?.RunTime ?? 120;
-                var duration = showTime.AddMinutes(minutes);
-                return await CalendarPlugin.CalendarManager.Current.AppointmentExists(_booking.MovieName, showTime, duration);
+                var endTime = showTime.AddMinutes(minutes);
+                return await CalendarPlugin.CalendarManager.Current.AppointmentExists(_booking.MovieName, showTime, endTime);
             }
             catch (Exception)
             {
@@ -314,7 +314,7 @@ namespace Elvinia.Tickets.ViewModels.Bookings
         {
             try
             {
-                var passkit = await _apiService.LoadWalletPackage(Booking);
+                var passkit = await _bookingsService.LoadWalletPackage(Booking);
 
                 // On iOS an existing pass is replaced and the user is told, instead of adding a
                 // duplicate.

@@ -111,13 +111,13 @@ namespace Elvinia.Tickets.ViewModels.CinemaDetails
             }
             else
             {
-                var fd = result.First().Sessions.FirstOrDefault()?.ShowTime;
+                var firstShowTime = result.First().Sessions.FirstOrDefault()?.ShowTime;
                 // If the server returns a different day, for example because the chosen date has
                 // no showtimes, the filter is moved to the first returned session's day. Only the
                 // day of the month is compared.
-                if (fd.HasValue && selectedDate?.Day != fd.Value.Day)
+                if (firstShowTime.HasValue && selectedDate?.Day != firstShowTime.Value.Day)
                 {
-                    selectedDate = fd?.Date;
+                    selectedDate = firstShowTime?.Date;
                     Filters.Dates.ForceSetDate(selectedDate.Value);
                 }
             }

@@ -521,7 +521,7 @@ namespace Elvinia.Tickets.ViewModels.Common
                 this._isUpdationEnqueued = false;
             }
 
-            var setTotalCount = false;
+            var keepTotalCount = false;
 
             // After a failed refresh the new total is not trusted, so the previous TotalCount is
             // kept.
@@ -529,10 +529,10 @@ namespace Elvinia.Tickets.ViewModels.Common
             {
                 // We don't have to show this number because refreshing is failed
                 // So we hope this number is unactual
-                setTotalCount = true;
+                keepTotalCount = true;
             }
 
-            if (!setTotalCount)
+            if (!keepTotalCount)
                 this.TotalCount = totalCountNew;
 
             LoadMoreCommand.NotifyCanExecuteChanged();

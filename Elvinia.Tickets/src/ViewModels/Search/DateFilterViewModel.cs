@@ -119,16 +119,16 @@ namespace Elvinia.Tickets.ViewModels.Search
 			{
 				var dates = Data;
 
-				var show_more_dates_per_page = ShowMoreDatesPerPage;
+				var visibleDatesCount = ShowMoreDatesPerPage;
 				var previousSelectedDate = (SelectedItem as DatePickerItemViewModel)?.Date ?? default;
 				// Count the dates up to the previous selection and round up to a multiple of 7 so
 				// that selection stays visible. Example: selection is the 10th date, ceil(10 / 7)
 				// * 7 = 14 dates shown. This relies on dates being in ascending order.
-				show_more_dates_per_page = (int)Math.Ceiling((dates.TakeWhile(i => i <= previousSelectedDate).Count()) / (double)ShowMoreDatesPerPage) * ShowMoreDatesPerPage;  // round up to numbers divisible by 7
+				visibleDatesCount = (int)Math.Ceiling((dates.TakeWhile(i => i <= previousSelectedDate).Count()) / (double)ShowMoreDatesPerPage) * ShowMoreDatesPerPage;  // round up to numbers divisible by 7
 				// With no previous date the count is 0, so the first page still shows 7.
-				show_more_dates_per_page = Math.Max(show_more_dates_per_page, ShowMoreDatesPerPage);	// at least 7
+				visibleDatesCount = Math.Max(visibleDatesCount, ShowMoreDatesPerPage);	// at least 7
 
-				var subitems = dates.Take(show_more_dates_per_page).Select(i => new DatePickerItemViewModel(i)).ToList();
+				var subitems = dates.Take(visibleDatesCount).Select(i => new DatePickerItemViewModel(i)).ToList();
 				var items = new ObservableCollection<IPickerItemViewModel>(subitems);
 
 				items.Insert(0, DefaultItem);
