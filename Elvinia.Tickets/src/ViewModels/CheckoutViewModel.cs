@@ -159,7 +159,7 @@ namespace Elvinia.Tickets.ViewModels
         /// TotalPrice is in cents while the balance is in currency units; for example 1250 cents
         /// needs a balance of at least 12.50.
         /// </summary>
-        public bool HasEnoughBonusBalance => (BonusCardBalance - (decimal) (TotalPrice / 100M)) >= 0M;
+        public bool HasEnoughBonusBalance => (BonusCardBalance - TotalPrice / 100M) >= 0M;
 
         // Passed Data
 

@@ -77,8 +77,7 @@ namespace Elvinia.Tickets.ViewModels
 
         public override async Task<ICollection<FavoriteGenre>> PerformRequest(CollectionRequestSettings request)
         {
-            var items = await AccountService.GetFavoriteGenres();
-            return items;
+            return await AccountService.GetFavoriteGenres();
         }
 
         protected override FavoriteGenresItemViewModel ConvertItem(FavoriteGenre item)

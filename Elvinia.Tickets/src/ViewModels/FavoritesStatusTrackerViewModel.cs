@@ -66,8 +66,7 @@ namespace Elvinia.Tickets.ViewModels
 
         public override async Task<Watchlist> PerformRequest(RequestSettings request)
         {
-            var items = await AccountService.FetchWatchlist(request.CacheMode);
-            return items;
+            return await AccountService.FetchWatchlist(request.CacheMode);
         }
 
         protected override void OnDataChanged()

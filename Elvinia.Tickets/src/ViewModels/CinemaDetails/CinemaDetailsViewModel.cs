@@ -115,29 +115,29 @@ namespace Elvinia.Tickets.ViewModels.CinemaDetails
         }
 
         /// <summary>
-        /// The FavoriteCinema is cast to Cinema to read the base fields; a null Cinema gives null
-        /// for each of these properties.
+        /// These properties read the base Cinema fields of the FavoriteCinema; a null Cinema gives
+        /// null for each of these properties.
         /// </summary>
-        public string Name => ((Cinema)Cinema)?.Name;
+        public string Name => Cinema?.Name;
 
         public string AddressLine =>
             Cinema == null
                 ? null
-                : Functions.ToCommaString(new[] { ((Cinema)Cinema).Address1, ((Cinema)Cinema).Address2 });
+                : Functions.ToCommaString(new[] { Cinema.Address1, Cinema.Address2 });
 
-        public string PhoneNumber => ((Cinema)Cinema)?.PhoneNumber;
+        public string PhoneNumber => Cinema?.PhoneNumber;
 
-        public string Hint => ((Cinema)Cinema)?.Hint;
+        public string Hint => Cinema?.Hint;
 
-        public string WorkingHours => ((Cinema)Cinema)?.WorkingHours;
+        public string WorkingHours => Cinema?.WorkingHours;
 
-        public string PublicTransport => ((Cinema)Cinema)?.PublicTransport;
+        public string PublicTransport => Cinema?.PublicTransport;
 
-        public string ArrivalInfo => ((Cinema)Cinema)?.ArrivalInfo;
+        public string ArrivalInfo => Cinema?.ArrivalInfo;
 
-        public string ParkingInfo => ((Cinema)Cinema)?.ParkingInfo;
+        public string ParkingInfo => Cinema?.ParkingInfo;
 
-        public string AdditionalInfo => ((Cinema)Cinema)?.Description;
+        public string AdditionalInfo => Cinema?.Description;
 
         public Pin CinemaLocation
         {

@@ -122,8 +122,7 @@ namespace Elvinia.Tickets.ViewModels.Common
             {
                 if (parameterfObj is T)
                 {
-                    T paramT = (T)parameterfObj;
-                    parameterConv = paramT;
+                    parameterConv = (T)parameterfObj;
                 }
                 else
                 {
