@@ -1,4 +1,4 @@
-// Stand-in for the unserved package FFImageLoading (its platform unit helpers, called by 006):
+// Stand-in for the unserved package FFImageLoading (its platform unit helpers, called by Elvinia.Tickets.Android):
 // converts density-independent units to pixels by the screen's scaling factor.
 using System;
 using Xamarin.Forms;
