@@ -187,6 +187,13 @@ namespace Elvinia.Tickets.Tests
             Assert.DoesNotContain($"[E-{other}]", shown);
             Assert.Contains($"[E-{other + 1}]", shown);
 
+            // Taken by another phone after the plan was shown: the refusal shows once loading is gone.
+            var taken = _app.OnMain(() => SelectSeatAsAnotherPhone(session.Model));
+            Tap($"E-{taken}");
+            Assert.True(_app.WaitFor(() => _app.Phone.Dialogs.OpenDialogs.Any(d => d.Message == "This seat is already taken.")));
+            Assert.DoesNotContain(_app.OnMain(() => _app.Phone.Dialogs.OpenDialogs), d => d.Kind == Acr.UserDialogs.DialogKind.Loading);
+            Tap("OK");
+
             Tap("MORE");
             Assert.True(On<SeatsDetailsViewModel>());
             var areas = Locked(() => _app.State.Seed.AreaCategories.Select(a => a.DisplayName).ToList());

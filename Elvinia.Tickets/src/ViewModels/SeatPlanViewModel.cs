@@ -282,9 +282,9 @@ namespace Elvinia.Tickets.ViewModels
                 // and busy state are cleared here because this path returns early.
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
+                    UserDialogs.Instance.HideLoading();
                     await ShowAlert(errorMessage, StringResources.Common_ErrorTitle);
 
-                    UserDialogs.Instance.HideLoading();
                     UpdateBusyState(false);
                     return;
                 }
