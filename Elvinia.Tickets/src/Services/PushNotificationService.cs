@@ -303,12 +303,13 @@ namespace Elvinia.Tickets.Services
             try
             {
                 _pendedException = null;
-                // Polls every 500 ms until the plugin has a token or has reported an error; there
-                // is no timeout.
+                // Polls every 500 ms until the plugin has a token or has reported an error, for at
+                // most 30 seconds; no token by then is a failed registration.
                 _notificationManager.RegisterForPushNotifications();
+                var deadline = DateTime.UtcNow.AddSeconds(30);
                 await Task.Run(async () =>
                 {
-                    while (string.IsNullOrEmpty(_notificationManager.Token) && _pendedException == null)
+                    while (string.IsNullOrEmpty(_notificationManager.Token) && _pendedException == null && DateTime.UtcNow < deadline)
                     {
                         await Task.Delay(500);
                     }
